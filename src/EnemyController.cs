@@ -30,7 +30,7 @@ public class EnemyController : NpcController {
     // AWAKE
 
     public void Awake() {
-        // Only the first instance is stored here; later ones leave it as it is.
+        // Each enemy's own typed reference, through which NpcController reaches this class.
         if (enemyController == null) {
             enemyController = this;
         }

@@ -89,6 +89,8 @@ public class GameManager : MonoBehaviour {
 	
 	
 	internal int npcFadeMaterial;
+	// Bullets and their effects show on hideLayer and hide on halfHideLayer.
+	internal static int hideLayer = 0, halfHideLayer = 1;
 	
 	
 	
@@ -203,7 +205,7 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	private void OwnStart() {
-		if ( DataManager.language != eLanguages.EN ) {
+		if ( DataManager.language != languages.en ) {
 			TextManager.TranslateStaticText(DataManager.language);
 		}
 		

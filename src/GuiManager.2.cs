@@ -239,6 +239,53 @@ public partial class GuiManager : MonoBehaviour {
 		}
 	}
 
+	internal void ToggleQuitWindow(bool show, bool instant = false) {
+
+		ToggleConfirmWindow(PrefabManager.instance.quitWindow, show, 27);
+
+		if (show && PrefabManager.instance.fadeScreen.gameObject.layer == 1) StartCoroutine(ToggleFadeScreen(true));
+		else if (!show && PrefabManager.instance.fadeScreen.gameObject.layer != 1) {
+
+			// Coming back to the app the fade goes at once, without fading out.
+			if (instant) {
+
+				PrefabManager.instance.fadeScreen.sharedMaterial.SetFloat("_Fade", 0f);
+				PrefabManager.instance.fadeScreen.gameObject.layer = 1;
+
+			} else StartCoroutine(ToggleFadeScreen(false));
+		}
+	}
+
+	internal void TogglePauseWindow(bool show) {
+
+		if (PrefabManager.instance.pauseWindow.gameObject.activeSelf == show) return;
+
+		PrefabManager.instance.pauseWindow.gameObject.SetActive(show);
+
+		if (show) {
+
+			oldTimeScale = Time.timeScale;
+			Time.timeScale = 0;
+			GameManager.SetLayer(PrefabManager.instance.pauseWindow, 26);
+			SetButtonLayer(26, true);
+
+		} else {
+
+			Time.timeScale = oldTimeScale;
+			SetOldButtonLayer();
+		}
+	}
+
+	internal IEnumerator QuitApp() {
+
+		ToggleQuitWindow(false);
+
+		yield return StartCoroutine(ToggleLoadingScreen());
+
+		DataManager.instance.SaveSettings();
+		Application.Quit();
+	}
+
 	internal void FakeV() {
 	}
 	
@@ -354,6 +401,30 @@ public partial class GuiManager : MonoBehaviour {
 		PrefabManager.instance.mainMenuBottomBar.gameObject.SetActive(true);
 
 		StartCoroutine(ToggleLoadingScreen());
+	}
+	
+	private void ShowMessageBubble() {
+
+		GameManager.SetLayer(thisTransform.Find("MessageBubble"), 25);
+	}
+
+	private void PrepareSettingsWindow() {
+
+		// A toggle starts with the "on" look; each setting that is off (its key is the button type without "Toggle") flips it.
+		foreach (ButtonController button in buttonList.Values) {
+
+			switch (button.buttonType) {
+
+				case buttonTypes.musicToggle:
+				case buttonTypes.sfxToggle:
+				case buttonTypes.swipeToggle:
+				case buttonTypes.facebookToggle:
+				case buttonTypes.analyticsToggle:
+				case buttonTypes.gamecenterToggle:
+					if (DataManager.settings[button.buttonType.ToString().Replace("Toggle", string.Empty)] == 0) button.SettingsButtonsToggle();
+					break;
+			}
+		}
 	}
 	
 	#endregion ###############################################################################
@@ -514,5 +585,272 @@ public partial class GuiManager : MonoBehaviour {
 		GameManager.instance.StartCoroutine(GameManager.instance.LoadScene("MainMenu"));
 	}
 	
+	private void CreateUpgradeWindow() {
+
+		upgradeSelectButtonList.Clear();
+
+		AddUpgradeSelectButtons(DataManager.unitList, DataManager.unitDataList);
+		AddUpgradeSelectButtons(DataManager.actionList, DataManager.actionDataList);
+	}
+
+	private void AddUpgradeSelectButtons(int[] list, Dictionary<string, int>[] data) {
+
+		int n = 0;
+		for (int i = 0; i < list.Length; i++) {
+
+			if (data[i]["lv"] > 0) {
+
+				upgradeSelectButtonList.Add(NewButton(buttonTypes.upgradeSelect, list[i], new Vector3(-4.5f + (n % 6) * 1.8f, 1.5f - (n / 6) * 1.8f, -1f), PrefabManager.instance.upgradeWindow).transform);
+				n++;
+			}
+		}
+	}
+
+	private void UpdateAcornFieldsAmount() {
+
+		PrefabManager.instance.mapAcornAmount.text = "" + DataManager.acornAmount;
+		PrefabManager.instance.mapLeafAmount.text = "" + DataManager.leafAmount;
+	}
+
+	private void MapTutorialButtons(int step) {
+
+		// Step 1 plays level 1; step 2 goes on to level 2 or plays level 1 again.
+		ShowTutorialButton(PrefabManager.instance.tutorialContinue, step);
+
+		if (step == 2) ShowTutorialButton(PrefabManager.instance.tutorialRestart, 1);
+	}
+
+	private void ShowTutorialButton(ButtonController button, int level) {
+
+		ButtonController levelButton;
+
+		if (MapManager.instance.levelButtons.TryGetValue(level, out levelButton) || MapManager.instance.pathButtons.TryGetValue(level, out levelButton)) button.levelButton = levelButton.thisTransform;
+
+		button.buttonLevel = level;
+		GameManager.SetLayer(button.transform, 25);
+	}
+
+	private void MapTutorialTooltip(int step) {
+
+		NewTooltip(step, true);
+	}
+	
+	#endregion ###############################################################################
+
+	#region Tooltips #########################################################################
+
+	Transform tooltip;
+
+	// A kept tooltip stays until HideTooltip; the others hide themselves after five seconds.
+	internal void NewTooltip(int type, bool keep) {
+
+		HideTooltip();
+
+		DataManager.tooltipStatus[type] = 1;
+
+		tooltip = thisTransform.Find("Tooltip" + type);
+		GameManager.SetLayer(tooltip, 25);
+		tooltipShowing = true;
+
+		if (!keep) Invoke("HideTooltip", 5f);
+	}
+
+	internal void HideTooltip() {
+
+		CancelInvoke("HideTooltip");
+
+		if (!tooltipShowing) return;
+
+		GameManager.SetLayer(tooltip, 1);
+		tooltipShowing = false;
+	}
+
+	#endregion ###############################################################################
+
+	#region Select & Level UI & flow #########################################################
+
+	// Every button the GUI builds at run time (select, level bar, upgrade, shop and result buttons) is a copy of it.
+	public ButtonController buttonPrefab;
+
+	// position is in world space on the GUI camera, or relative to parent when one is given.
+	private ButtonController NewButton(buttonTypes buttonType, int objectType, Vector3 position, Transform parent = null) {
+
+		ButtonController button = (ButtonController)Instantiate(buttonPrefab, parent != null ? parent.position + position : position, Quaternion.identity);
+
+		button.gameObject.name = objectType >= 0 ? ((objectTypes)objectType).ToString() : buttonType.ToString();
+		button.buttonType = buttonType;
+		button.objectType = (objectTypes)objectType;
+		button.transform.SetParent(parent != null ? parent : thisTransform);
+		button.gameObject.SetActive(true);
+		GameManager.SetLayer(button.transform, 25);
+
+		return button;
+	}
+
+	private void SelectUI() {
+
+		buttonLayer = 40;
+
+		if (PrefabManager.instance.loadingScreen.sharedMaterial.GetFloat("_Fade") != 1) PrefabManager.instance.loadingScreen.sharedMaterial.SetFloat("_Fade", 1f);
+
+		GuiSize.ResizeLevel(instance);
+
+		UpdateUnitSlotAmount();
+		UpdateActionSlotAmount();
+
+		StartCoroutine(SelectUIRoutine());
+	}
+
+	private IEnumerator SelectUIRoutine() {
+
+		yield return GameManager.instance.StartCoroutine(GameManager.instance.PrepareLevel());
+
+		GameManager.instance.player = (Transform)Instantiate(PrefabManager.instance.prefabTable[(int)objectTypes.player], new Vector3(2f, 0.5f, 0), Quaternion.identity);
+
+		// The units are chosen while the camera shows the enemies waiting at the end of the level.
+		CameraController.instance.MoveToInstant(PreShowManager.instance.transform.position.x);
+
+		AddSelectButtons(DataManager.unitList, DataManager.unitDataList, buttonTypes.unitSelect, activeUnitButtonTable, 3f);
+		AddSelectButtons(DataManager.actionList, DataManager.actionDataList, buttonTypes.actionSelect, activeActionButtonTable, 1.5f);
+
+		selectContinueButton = NewButton(buttonTypes.selectContinue, -1, new Vector3(GuiSize.borderRight - 1f, GuiSize.borderBottom + 1f, 0)).transform;
+		selectBackButton = NewButton(buttonTypes.selectBack, -1, new Vector3(GuiSize.borderLeft + 1f, GuiSize.borderBottom + 1f, 0)).transform;
+
+		foreach (ButtonController button in buttonList.Values) {
+
+			if (button.buttonType == buttonTypes.powerUpSelect) sItemAmountCheck(button);
+		}
+
+		yield return StartCoroutine(ToggleLoadingScreen());
+	}
+
+	private void AddSelectButtons(int[] list, Dictionary<string, int>[] data, buttonTypes buttonType, Dictionary<int, Transform> table, float y) {
+
+		for (int i = 0; i < list.Length; i++) {
+
+			if (data[i]["lv"] > 0) table.Add(list[i], NewButton(buttonType, list[i], new Vector3(GuiSize.borderLeft + 1f + table.Count * 1.3f, y, 0)).transform);
+		}
+	}
+
+	// A select button moves down into the chosen row while a slot is free, and back up when chosen again.
+	internal void ToggleSelect(ButtonController button) {
+
+		bool unit = button.buttonType == buttonTypes.unitSelect || button.buttonType == buttonTypes.unitDeSelect;
+		Dictionary<int, ButtonController> table = unit ? selectedUnitButtonTable : selectedActionButtonTable;
+		Vector3 position = button.transform.position;
+
+		if (table.Remove((int)button.objectType)) {
+
+			button.buttonType = unit ? buttonTypes.unitSelect : buttonTypes.actionSelect;
+			button.transform.position = new Vector3(position.x, position.y + 3f, position.z);
+
+		} else if (table.Count < (unit ? selectedUnitsMax : selectedActionsMax)) {
+
+			table.Add((int)button.objectType, button);
+			button.buttonType = unit ? buttonTypes.unitDeSelect : buttonTypes.actionDeSelect;
+			button.transform.position = new Vector3(position.x, position.y - 3f, position.z);
+		}
+	}
+
+	internal void UpdateUnitSlotAmount() {
+
+		selectedUnitsMax = 4 + DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, unlockTypes.zalneliaS)]["amount"];
+	}
+
+	internal void UpdateActionSlotAmount() {
+
+		selectedActionsMax = 2 + DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, unlockTypes.actionS)]["amount"];
+	}
+
+	internal void SelectWindowBack() {
+
+		buttonLayer = 40;
+
+		GameManager.instance.StartCoroutine(GameManager.instance.LoadScene("MapMenu"));
+	}
+
+	// Starts the level once the selection is tracked and the power-ups and level stats are set (selectContinue);
+	// the chosen units and actions become the buttons of the level bar.
+	internal IEnumerator LevelUI() {
+
+		buttonLayer = 40;
+
+		yield return StartCoroutine(ToggleLoadingScreen());
+
+		foreach (Transform button in activeUnitButtonTable.Values) button.gameObject.SetActive(false);
+		foreach (Transform button in activeActionButtonTable.Values) button.gameObject.SetActive(false);
+		selectContinueButton.gameObject.SetActive(false);
+		selectBackButton.gameObject.SetActive(false);
+
+		foreach (ButtonController button in buttonList.Values) {
+
+			if (button.buttonType == buttonTypes.powerUpSelect) button.gameObject.SetActive(false);
+		}
+
+		SetLevelButtons(selectedUnitButtonTable, DataManager.unitList, DataManager.unitDataList, buttonTypes.unit, unitKeyButtons, GuiSize.borderLeft + 0.7f, 1.3f);
+		SetLevelButtons(selectedActionButtonTable, DataManager.actionList, DataManager.actionDataList, buttonTypes.action, actionKeyButtons, GuiSize.borderRight - 0.7f, -1.3f);
+
+		foodButton = NewButton(buttonTypes.foodButton, -1, new Vector3(GuiSize.borderRight - 0.7f, GuiSize.borderTop - 0.7f, 0));
+		levelPauseButton = NewButton(buttonTypes.pause, -1, new Vector3(GuiSize.borderLeft + 0.7f, GuiSize.borderTop - 0.7f, 0));
+
+		PreShowManager.instance.HidePreShow();
+
+		CameraController.instance.MoveToStartPos();
+		CameraController.instance.target = PlayerController.instance.thisTransform;
+		CameraController.instance.StartCoroutine(CameraController.instance.FollowTarget());
+
+		GameManager.instance.gameScene = gameScenes.level;
+		AudioManager.instance.LevelMusic();
+		GameManager.instance.StartCoroutine(GameManager.instance.CustomUpdate());
+		GameManager.instance.PowerUpsActivate();
+		GameManager.instance.StartBananaSpawn();
+
+		// Touch screens play the level through DetectTouchLevel; otherwise DetectInput reads mouse and keys.
+		StopCoroutine("DetectTouch");
+		StartCoroutine(Input.touchSupported ? "DetectTouchLevel" : "DetectInput");
+
+		yield return StartCoroutine(ToggleLoadingScreen());
+
+		GameManager.instance.RunLevel();
+		UpdateFoodAmount(0);
+		StartCoroutine(LevelTimer());
+	}
+
+	private void SetLevelButtons(Dictionary<int, ButtonController> table, int[] list, Dictionary<string, int>[] data, buttonTypes buttonType, List<ButtonController> keyButtons, float x, float step) {
+
+		foreach (ButtonController button in table.Values) {
+
+			Dictionary<string, int> entry = data[GameManager.IndexOfInt(list, (int)button.objectType)];
+
+			button.buttonType = buttonType;
+			button.unitCost = entry["cost"];
+			button.refreshTime = entry["refresh"];
+			button.transform.position = new Vector3(x + keyButtons.Count * step, GuiSize.borderBottom + 0.7f, 0);
+			button.gameObject.SetActive(true);
+			keyButtons.Add(button);
+		}
+	}
+
+	// The level clock, and the food that grows back by one every foodRefreshTime seconds.
+	private IEnumerator LevelTimer() {
+
+		float food = 0;
+
+		while (GameManager.instance.gameState == gameStates.running) {
+
+			GameManager.instance.levelTime += Time.deltaTime;
+			GameManager.instance.endlessTimer = Mathf.FloorToInt(GameManager.instance.levelTime);
+
+			food += Time.deltaTime;
+			if (food >= GameManager.instance.foodRefreshTime) {
+
+				food -= GameManager.instance.foodRefreshTime;
+				UpdateFoodAmount(1);
+			}
+
+			yield return null;
+		}
+	}
+
 	#endregion ###############################################################################
 }

@@ -775,4 +775,285 @@ public partial class GuiManager : MonoBehaviour
 		buttonLayer = bLayer;
 	}
 	
+	internal IEnumerator VictoryUI()
+	{
+		if (GameManager.instance.gameState == gameStates.finished)
+			yield break;
+		
+		GameManager.instance.gameState = gameStates.finished;
+		GameManager.instance.victory = true;
+		buttonLayer = 40;
+		
+		SaveVictoryData();
+		SetLevelPlayed(true);
+		
+		// The enemies of a won level are no longer marked new in the pre-show.
+		for (int i = 0; i < GameManager.instance.currentSpawnList.Length / 2; i++)
+		{
+			int index = GameManager.IndexOfInt(DataManager.enemyList, GameManager.instance.currentSpawnList[i, 1]);
+			
+			if (index >= 0 && DataManager.enemyDefeated.Length > index)
+				DataManager.enemyDefeated[index] = 1;
+		}
+		
+		// Winning level 2 ends the map tutorial.
+		if (GameManager.level == 2)
+			DataManager.mapTutorial = 0;
+		
+		TrackManager.Track(trackEventNames.victory, GameManager.instance.leafLevelAward, GameManager.instance.treePercentage);
+		ScoreManager.instance.VictoryPostScore();
+		AudioManager.instance.PlayCollection(audioTypes.victory);
+		
+		yield return new WaitForSeconds(1f);
+		
+		ShowGameOverWindow(GameManager.instance.leafLevelAward + GameManager.instance.leafReplayBonus, showUnlock ? buttonTypes.victoryShowUnlock : buttonTypes.levelContinue);
+	}
+	
+	internal IEnumerator DefeatUI()
+	{
+		if (GameManager.instance.gameState == gameStates.finished)
+			yield break;
+		
+		GameManager.instance.gameState = gameStates.finished;
+		buttonLayer = 40;
+		
+		// A lost level keeps what was collected; SPP saves it when the level is left.
+		DataManager.levelDataList[GameManager.level]["defeat"]++;
+		DataManager.enemiesKilled += GameManager.instance.enemiesKilled;
+		DataManager.acornAC += GameManager.instance.acornLevelCollected;
+		DataManager.leafAmountAchieved += GameManager.instance.leafLevelCollected;
+		
+		if (GameManager.level == 0 && GameManager.instance.endlessTimer > DataManager.endlessTimeScore)
+			DataManager.endlessTimeScore = GameManager.instance.endlessTimer;
+		
+		SetLevelPlayed(false);
+		
+		TrackManager.Track(trackEventNames.defeat);
+		
+		if (GameManager.level == 0)
+			ScoreManager.instance.EndlessPostScore();
+		else
+			ScoreManager.instance.DefeatPostScore();
+		
+		AudioManager.instance.PlayCollection(audioTypes.defeat);
+		
+		yield return new WaitForSeconds(1f);
+		
+		ShowGameOverWindow(GameManager.instance.leafLevelCollected, buttonTypes.levelContinue);
+		NewButton(buttonTypes.levelRetry, -1, new Vector3(-2f, -3f, -1f), PrefabManager.instance.gameOverWindow);
+	}
+	
+	private void SetLevelPlayed(bool victory)
+	{
+		DataManager.lastLevelVictory = victory;
+		DataManager.playedALevel = true;
+		DataManager.playedALevelNum++;
+		DataManager.instance.UpdateAcornAmount(true);
+		DataManager.instance.UpdateLeafAmount();
+	}
+	
+	private void ShowGameOverWindow(int leaves, buttonTypes continueType)
+	{
+		Transform window = PrefabManager.instance.gameOverWindow;
+		
+		window.Find("Leaf").GetComponent<TextMesh>().text = "" + leaves;
+		window.Find("Acorn").GetComponent<TextMesh>().text = "" + GameManager.instance.acornLevelCollected;
+		window.Find("Enemies").GetComponent<TextMesh>().text = "" + GameManager.instance.enemiesKilled;
+		
+		continueButton = NewButton(continueType, -1, new Vector3(2f, -3f, -1f), window).transform;
+		
+		GameManager.SetLayer(window, 25);
+		buttonLayer = 25;
+	}
+	
+	internal IEnumerator SetSaveSlot(int slot)
+	{
+		buttonLayer = 40;
+		DataManager.saveSlot = slot;
+		
+		yield return GameManager.instance.StartCoroutine(GameManager.instance.LoadScene("MapMenu"));
+	}
+	
+	// index 0 is the unlock window's portrait, any other the upgrade details' one.
+	internal void CreateUpgradePortrait(int objectKind, int objectType, Transform container, int index)
+	{
+		if (!PrefabManager.instance.prefabTable.ContainsKey(objectType))
+			return;
+		
+		Transform portrait = (Transform)Instantiate(PrefabManager.instance.prefabTable[objectType], container.position, Quaternion.identity);
+		portrait.SetParent(container);
+		GameManager.SetLayer(portrait, 25);
+		
+		Animation portraitAnim = portrait.GetComponent<Animation>();
+		
+		if (objectKind == 0 && portraitAnim != null)
+			portraitAnim.Play("idle");
+		
+		if (index == 0)
+		{
+			tempPortrait = portrait;
+			tempPortraitAnim = portraitAnim;
+		}
+		else
+		{
+			if (upgradeDetailsPortrait != null)
+				Destroy(upgradeDetailsPortrait.gameObject);
+			
+			upgradeDetailsPortrait = portrait;
+		}
+	}
+	
+	internal void PlayUnitActionSounds(int objectType)
+	{
+		ActionController action = PrefabManager.instance.prefabTable[objectType].GetComponent<ActionController>();
+		
+		if (action != null)
+		{
+			AudioManager.instance.PlayCollection(action.audioAction);
+			AudioManager.instance.PlayCollectionDelayed(action.audioEffect, CameraController.instance.thisTransform.position, 0.5f);
+		}
+		else
+		{
+			AudioManager.instance.PlayCollection(PrefabManager.instance.prefabTable[objectType].GetComponent<NpcController>().audioStart);
+		}
+	}
+	
+	#region Upgrade window
+	
+	int upgradeTab;
+	
+	// Tab 0 lists the units, tab 1 the actions.
+	internal void ToggleUpgradeTabs(int tab)
+	{
+		upgradeTab = tab;
+		
+		foreach (Transform button in upgradeSelectButtonList)
+		{
+			bool unit = GameManager.IntArrayContains(DataManager.unitList, (int)button.GetComponent<ButtonController>().objectType);
+			
+			GameManager.SetLayer(button, unit == (tab == 0) ? 25 : 1);
+		}
+	}
+	
+	// The page arrows show when the open tab holds more than a row of six buttons.
+	internal void ToggleUpgradeArrows()
+	{
+		int amount = 0;
+		
+		foreach (Transform button in upgradeSelectButtonList)
+		{
+			if (GameManager.IntArrayContains(DataManager.unitList, (int)button.GetComponent<ButtonController>().objectType) == (upgradeTab == 0))
+				amount++;
+		}
+		
+		GameManager.SetLayer(PrefabManager.instance.upgradeWindow.Find("ArrowLeft"), amount > 6 ? 25 : 1);
+		GameManager.SetLayer(PrefabManager.instance.upgradeWindow.Find("ArrowRight"), amount > 6 ? 25 : 1);
+	}
+	
+	internal void ToggleUpgradeDetails(int objectKind, int objectType, bool show)
+	{
+		GameManager.SetLayer(PrefabManager.instance.upgradeWindow.Find("Details"), show ? 25 : 1);
+		
+		if (show)
+			UpgradeUpdate(objectKind, objectType);
+	}
+	
+	// Fills the details with the unit's or action's upgrade texts and level, or with the shop texts
+	// and bought amount of any other upgrade.
+	internal void UpgradeUpdate(int objectKind, int objectType)
+	{
+		Transform details = PrefabManager.instance.upgradeWindow.Find("Details");
+		int[] list = objectKind == 8 ? DataManager.actionList : DataManager.unitList;
+		int index = GameManager.IndexOfInt(list, objectType);
+		string title, text;
+		int level;
+		
+		if (index >= 0)
+		{
+			Dictionary<string, string> upgradeText = objectKind == 8 ? DataManager.actionUpgradeDataList[index] : DataManager.unitUpgradeDataList[index];
+			
+			title = upgradeText["title"];
+			text = upgradeText["text"];
+			level = (objectKind == 8 ? DataManager.actionDataList[index] : DataManager.unitDataList[index])["lv"];
+		}
+		else
+		{
+			index = GameManager.IndexOfInt(SManager.sList, objectType);
+			title = (string)SManager.sData[index]["title"];
+			text = (string)SManager.sData[index]["desc"];
+			level = DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, objectType)]["amount"];
+		}
+		
+		details.Find("Title").GetComponent<TextMesh>().text = title;
+		WrapText(details.Find("Text").GetComponent<TextMesh>(), text, 5f);
+		details.Find("Level").GetComponent<TextMesh>().text = "" + level;
+		
+		CreateUpgradePortrait(objectKind, objectType, details.Find("PortraitContainer"), 1);
+		
+		if (PrefabManager.instance.mapUpgradeButton != null)
+			PrefabManager.instance.mapUpgradeButton.UpgradeNotification();
+	}
+	
+	#endregion
+	
+	#region S window
+	
+	internal void ToggleSWindow(int category, int objectType, bool fadeOut, bool fadeIn)
+	{
+		sWindowOpen = !sWindowOpen;
+		
+		if (sWindowOpen)
+		{
+			ToggleSTabs(category, objectType);
+			StartCoroutine("DragS");
+		}
+		else
+		{
+			StopCoroutine("DragS");
+			dragTransform = null;
+		}
+		
+		StartCoroutine(ToggleWindow(PrefabManager.instance.sWindow, fadeOut, fadeIn, PrefabManager.instance.sCamera));
+	}
+	
+	// Lists the shop items of a category in one row on the s layer, scrolled to objectType when it is
+	// one of them.
+	internal void ToggleSTabs(int category, int objectType = -1)
+	{
+		sCatTransform = PrefabManager.instance.sWindow.Find("Items");
+		sDragTransform = sCatTransform;
+		
+		foreach (ButtonController item in sItemList)
+		{
+			buttonList.Remove(item.transform);
+			Destroy(item.gameObject);
+		}
+		
+		sItemList.Clear();
+		
+		float focusX = 0;
+		
+		for (int i = 0; i < SManager.sList.Length; i++)
+		{
+			if ((int)SManager.sData[i]["cat"] == category)
+			{
+				if (SManager.sList[i] == objectType)
+					focusX = sItemList.Count * 3f;
+				
+				ButtonController sItem = NewButton(buttonTypes.sItem, SManager.sList[i], new Vector3(sItemList.Count * 3f - 4.5f, 0, -1f), sCatTransform);
+				GameManager.SetLayer(sItem.transform, sLayer);
+				
+				sItemActiveCheck(sItem);
+				SetSItemText(sItem);
+				sItemAmountCheck(sItem);
+				sItemList.Add(sItem);
+			}
+		}
+		
+		sDragLimitX = Mathf.Max(0, (sItemList.Count - 4) * 3f);
+		sCatTransform.localPosition = new Vector3(-Mathf.Min(focusX, sDragLimitX), 0, 0);
+	}
+	
+	#endregion
+	
 }

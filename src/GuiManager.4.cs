@@ -7,63 +7,31 @@ using System.Collections.Generic;
 using UnityEngine.Purchasing;
 using UnityEngine.Advertisements;
 
-public class GuiManager : MonoBehaviour
+public partial class GuiManager : MonoBehaviour
 {
 	#region Vars
 	// static member to hold the instance
-	internal static GuiManager instance;
 
 	// background click procedure
-	internal Procedure backButtonProcedure;
-	internal Procedure oldBackButtonProcedure;
-	internal bool newTouch;
 
 	// shop windows
-	internal ShopController shopAcornWindow;
-	internal ShopController shopLeafWindow;
 
 	// level window
-	internal Transform bottomBarContainer;
-	internal Transform topBarContainer;
-	Transform selectTopBar;
-	Transform selectBottomBar;
 
-	Transform unitSelectWindow;
-	Transform unitSelectBar;
-	Transform unitSelectedButtons;
 
-	Transform actionSelectWindow;
-	Transform actionSelectBar;
-	Transform actionSelectedButtons;
 
-	internal Transform selectContinueButton;
 
 	// window open state vars
-	internal bool upgradeWindowOpen = false;
-	internal bool sWindowOpen = false;
-	internal bool aWindowOpen = false;
-	internal bool dailyWindowOpen = false;
-	internal bool popUpShowing = false;
-	internal bool popUpClicked = false;
 
-	float lastRealTime;
-	public int buttonLayer;
 	// previos button layers
-	List<int> buttonLayerHistory;
 
 	// units and actions buttons (like one in unit bar)
-	Dictionary<int, Transform> activeUnitButtonTable = new Dictionary<int, Transform>();
-	Dictionary<int, Transform> activeActionButtonTable = new Dictionary<int, Transform>();
-	internal Dictionary<int, ButtonController> selectedUnitButtonTable = new Dictionary<int, ButtonController>();
 
 	// all button controllers
-	internal Dictionary<Transform, ButtonController> buttonList = new Dictionary<Transform, ButtonController>();
 
 	// local vars
-	ArrayList animationStates = new ArrayList();
 
 	// global constants
-	internal static readonly Color colorYellow = new Color(0.859375f, 0.90625f, 0.015625f, 1);
 	#endregion
 
 	// show popUp
@@ -820,4 +788,156 @@ public class GuiManager : MonoBehaviour
 		backButtonProcedure = oldBackButtonProcedure;
 		oldBackButtonProcedure = null;
 	}
+
+	void CheckPopUp()
+	{
+		if (DateTime.Now < DataManager.popUpDate)
+		{
+			return;
+		}
+
+		// A pop-up once clicked (-1) never comes back; a closed one comes back after three days.
+		for (int popUpType = 0; popUpType < 2; popUpType++)
+		{
+			int date = PlayerPrefs.GetInt("PopUpDate" + (popUpTypes)popUpType, 0);
+
+			if (date != -1 && GameManager.getTime() > date + 86400 * 3 && (popUpType == 1 || DataManager.settings["facebook"] == 0))
+			{
+				if (popUpType == 0)
+				{
+					PopUpShow(0);
+				}
+				else
+				{
+					ToggleRateWindow();
+				}
+				return;
+			}
+		}
+	}
+
+	#region S windows
+	// purchase waiting in the s confirm window for sConfirmBuy, and the item sFailedRetry buys again
+	internal int sConfirmKind, sConfirmType;
+	internal ButtonController sConfirmItem;
+	internal string sFailedItem;
+
+	internal void ToggleSConfirmWindow(bool show, ButtonController sItem, int objectKind, int objectType, float price)
+	{
+		Transform window = thisTransform.Find("SConfirmWindow");
+
+		if (show)
+		{
+			sConfirmItem = sItem;
+			sConfirmKind = objectKind;
+			sConfirmType = objectType;
+
+			if (price == 0)
+			{
+				price = SManager.GetP(objectType);
+			}
+
+			window.Find("Text").GetComponent<TextMesh>().text = SManager.sData[GameManager.IndexOfInt(SManager.sList, objectType)]["title"] + "\n" + price;
+
+			// Without enough acorns the window offers the acorn shop instead of the purchase.
+			window.Find("Buy").gameObject.SetActive(DataManager.acornAmount >= price);
+			window.Find("BuyAcorn").gameObject.SetActive(DataManager.acornAmount < price);
+		}
+
+		ToggleConfirmWindow(window, show, 30);
+	}
+
+	internal void ToggleSFailedWindow(bool show, string item, bool sVer)
+	{
+		Transform window = thisTransform.Find("SFailedWindow");
+
+		if (show)
+		{
+			sFailedItem = item;
+			window.Find("Text").GetComponent<TextMesh>().text = sVer ? "The purchase could not be verified." : "The purchase failed.";
+		}
+
+		ToggleConfirmWindow(window, show, 30);
+	}
+
+	internal void ToggleSWaitWindow(bool show)
+	{
+		if (show)
+		{
+			PrefabManager.instance.sWaitText.text = "Please wait...";
+		}
+
+		ToggleConfirmWindow(PrefabManager.instance.sWaitText.transform.parent, show, 30);
+	}
+
+	internal void sUpdateWaitText()
+	{
+		PrefabManager.instance.sWaitText.text = "Verifying purchase...";
+	}
+
+	internal void SpCWait(string orderId, string sku, string devp)
+	{
+		StartCoroutine(SpCWaitRoutine(orderId, sku, devp));
+	}
+
+	// A purchase the store completed but SManager.PC has not granted within 10 seconds counts as not verified.
+	IEnumerator SpCWaitRoutine(string orderId, string sku, string devp)
+	{
+		yield return new WaitForSeconds(10f);
+
+		if (SManager.oid != orderId && SManager.key == devp)
+		{
+			SManager.PFailed(sku, true);
+		}
+	}
+
+	internal void sItemActiveCheck(ButtonController sItem)
+	{
+		int unlockIndex = GameManager.IndexOfInt(DataManager.unlockList, (int)sItem.objectType);
+		int specialIndex = GameManager.IndexOfInt(DataManager.specialUnlockList, (int)sItem.objectType);
+
+		// Upgrades bought up to their max and special unlocks already owned can't be bought again.
+		if ((unlockIndex >= 0 && DataManager.unlockDataList[unlockIndex]["amount"] >= DataManager.unlockDataList[unlockIndex]["max"]) || (specialIndex >= 0 && DataManager.specialUnlockDataList[specialIndex]["lv"] > 0))
+		{
+			sItem.DeActivateButton();
+		}
+		else
+		{
+			sItem.ActivateButton();
+		}
+	}
+
+	internal void SetSItemText(ButtonController sItem)
+	{
+		int index = GameManager.IndexOfInt(SManager.sList, (int)sItem.objectType);
+
+		if (sItem.textMesh != null)
+		{
+			sItem.textMesh.text = (string)SManager.sData[index]["title"];
+		}
+
+		if (sItem.sp != null)
+		{
+			if (SManager.hardCurrFormatedPrice.ContainsKey((int)sItem.objectType))
+			{
+				sItem.UpdateHardPrice();
+			}
+			else
+			{
+				sItem.sp.text = string.Empty + SManager.GetP((int)sItem.objectType);
+			}
+		}
+	}
+
+	internal void sItemAmountCheck(ButtonController sItem)
+	{
+		int index = GameManager.IndexOfInt(DataManager.inventoryList, (int)sItem.objectType);
+
+		if (index >= 0)
+		{
+			sItem.powerUpAmount = DataManager.inventoryData[index]["amount"];
+			sItem.TogglePowerUp();
+		}
+	}
+	#endregion
 }

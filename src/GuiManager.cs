@@ -123,6 +123,18 @@ public partial class GuiManager : MonoBehaviour
         }
     }
 
+    // A negative amount spends food.
+    internal void UpdateFoodAmount(int amount)
+    {
+        int foodLimit = GameManager.instance.foodLimit[GameManager.instance.foodLevel - 1];
+
+        GameManager.instance.foodAmount = Mathf.Clamp(GameManager.instance.foodAmount + amount, 0, foodLimit);
+
+        if (foodButton != null && foodButton.textMesh != null) foodButton.textMesh.text = GameManager.instance.foodAmount + "/" + foodLimit;
+
+        UnitButtonCheck();
+    }
+
     internal bool clickAllowed = true;
     ArrayList animationStates = new ArrayList();
 

@@ -11,8 +11,7 @@ public class UnitController : NpcController
 
     public void Awake()
     {
-        // Only the first unit to wake fills the shared unitController reference; later units leave
-        // it pointing at that first one.
+        // Each unit's own typed reference, through which NpcController reaches this class.
         if (unitController == null)
         {
             unitController = this;
