@@ -839,8 +839,8 @@ public partial class GuiManager : MonoBehaviour
 		
 		yield return new WaitForSeconds(1f);
 		
-		ShowGameOverWindow(GameManager.instance.leafLevelCollected, buttonTypes.levelContinue);
 		NewButton(buttonTypes.levelRetry, -1, new Vector3(-2f, -3f, -1f), PrefabManager.instance.gameOverWindow);
+		ShowGameOverWindow(GameManager.instance.leafLevelCollected, buttonTypes.levelContinue);
 	}
 	
 	private void SetLevelPlayed(bool victory)
@@ -862,8 +862,9 @@ public partial class GuiManager : MonoBehaviour
 		
 		continueButton = NewButton(continueType, -1, new Vector3(2f, -3f, -1f), window).transform;
 		
-		GameManager.SetLayer(window, 25);
-		buttonLayer = 25;
+		// Above the level bar, whose buttons stop reacting.
+		GameManager.SetLayer(window, 26);
+		buttonLayer = 26;
 	}
 	
 	internal IEnumerator SetSaveSlot(int slot)

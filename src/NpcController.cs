@@ -28,7 +28,7 @@ public class NpcController : MonoBehaviour {
 	internal actionStates nextActionState = actionStates.none;
 	internal bool movable = true, baseMode, forceWalk, gettingKnocked, stunned, knockImmune;
 
-	public float health = 100, damage = 10, healPower, healSpeed = 3, speed = 1, attackSpeed = 1, animationWalkSpeed = 1;
+	public float health = 40, damage = 4, healPower, healSpeed = 3, speed = 1, attackSpeed = 1, animationWalkSpeed = 1;
 	public float attackRange = 1, attackTime = 0.3f, damageTime = 2, boostPower, freezeTime = 2, knockBackPowerBase;
 	public float dotUnlock, stunUnlock, snareUnlock, enrageUnlock = 1, bulletXOffset, bulletYOffset;
 	public int knockBackChance, dotChance, dotDeflectChance, freezeChance, healBleedChance, knockBackDeflectBoost;
@@ -200,7 +200,6 @@ public class NpcController : MonoBehaviour {
 				thisAnimation.CrossFade("walk", 0.2f);
 				break;
 			case actionStates.attack:
-				thisAnimation.CrossFade("idle", 0.2f);
 				if (objectType == objectTypes.panda) {
 					Invoke("PandaSit", 0.5f);
 				}
@@ -238,10 +237,6 @@ public class NpcController : MonoBehaviour {
 			enemyController.BigTruckDead();
 		} else if (enemyController != null) {
 			GameManager.instance.enemiesKilled++;
-			int i = GameManager.IndexOfInt(DataManager.enemyList, (int)objectType);
-			if (i >= 0) {
-				DataManager.enemyDefeated[i] = 1;
-			}
 			Drop();
 			Invoke("Remove", 2);
 		} else if (unitController != null) {
@@ -298,7 +293,7 @@ public class NpcController : MonoBehaviour {
 			CancelInvoke("AttackCheck");
 			// The winning side cheers, the other runs away.
 			if (health > 0) {
-				NewActionState(DataManager.lastLevelVictory == (enemyController == null) ? actionStates.cheer : actionStates.runAway);
+				NewActionState(GameManager.instance.victory == (enemyController == null) ? actionStates.cheer : actionStates.runAway);
 			}
 			return;
 		}

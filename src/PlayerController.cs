@@ -24,7 +24,6 @@ public class PlayerController : NpcController {
 		magnet = thisTransform.Find("Magnet");
 		targetLayer = 1 << 13;
 		speed = 3;
-		audioStart = audioTypes.playerStart;
 		audioDead = audioTypes.playerDead;
 		moveRightProcedure = MoveRight;
 		moveLeftProcedure = MoveLeft;
@@ -40,6 +39,7 @@ public class PlayerController : NpcController {
 	}
 
 	void Update() {
+		attacking = actionState == actionStates.attack;
 		if (GameManager.instance.gameState != gameStates.running || actionState == actionStates.dead) {
 			return;
 		}
@@ -59,7 +59,6 @@ public class PlayerController : NpcController {
 				NewActionState(actionStates.attack);
 			}
 		}
-		attacking = actionState == actionStates.attack;
 
 		treeGround = GameManager.instance.homeTree;
 		foreach (Transform tree in GameManager.instance.levelTreeList) {

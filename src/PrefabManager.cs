@@ -126,7 +126,6 @@ public class PrefabManager : MonoBehaviour
 		player.AddComponent<PlayerController>().objectType = objectTypes.player;
 		prefabTable[(int)objectTypes.player] = player.transform;
 
-		// Trees are found by the enemies' ray on layer 18 at height 0.5.
 		homeTree = NewTree("HomeTree");
 		homeTree.tag = "homeTree";
 		tree = NewTree("Tree");
@@ -157,6 +156,7 @@ public class PrefabManager : MonoBehaviour
 		}
 	}
 
+	// Enemies find trees by a ray at height 0.5 on layer 18.
 	TreeController NewTree(string name)
 	{
 		GameObject prefab = NewObject(name, 18);

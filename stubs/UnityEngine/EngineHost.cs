@@ -139,6 +139,7 @@ namespace UnityEngine {
 		static Component Create(GameObject go, Type t) {
 			Component c = (Component)Activator.CreateInstance(t, true);
 			c.Attach(go);
+			if (!IsEngine(t)) Defaults(c);
 			if (c is MonoBehaviour mb) {
 				mb.bornInBuild = building > 0;
 				behaviours.Add(mb);
@@ -395,6 +396,18 @@ namespace UnityEngine {
 				serialized[t] = fs = t.GetFields(All).Where(f => !f.IsStatic && !f.IsInitOnly
 					&& (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Storable(f.FieldType)).ToArray();
 			return fs;
+		}
+
+		// Unity's serializer leaves no serialized string, array, list or [Serializable] object null.
+		static void Defaults(object o) {
+			for (Type t = o.GetType(); t != typeof(object) && !IsEngine(t); t = t.BaseType)
+				foreach (FieldInfo f in Serialized(t)) {
+					Type ft = f.FieldType;
+					if (ft.IsValueType || typeof(Object).IsAssignableFrom(ft) || !(f.GetValue(o) is null)) continue;
+					object v = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft, true);
+					if (!ft.IsArray && !IsList(ft) && ft != typeof(string)) Defaults(v);
+					f.SetValue(o, v);
+				}
 		}
 
 		// ---- placeholders ----
