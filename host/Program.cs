@@ -19,11 +19,11 @@ public static class Program
 	public static void Boot()
 	{
 		EngineHost.RegisterScene("Intro", Intro);
-		EngineHost.RegisterScene("MainMenu", () => Menu());
+		EngineHost.RegisterScene("MainMenu", MainMenu);
 		EngineHost.RegisterScene("MovieIntro", MovieIntro);
 		EngineHost.RegisterScene("Loader", () => Root("Loader", typeof(Loader)));
-		EngineHost.RegisterScene("MapMenu", () => Menu(typeof(MapManager), typeof(InviteFriends), typeof(ShopController), typeof(ConsumeManager), typeof(AchieveManager), typeof(GalleryManager), typeof(DailyRewardManager)));
-		EngineHost.RegisterScene("Level", () => Menu(typeof(PreShowManager)));
+		EngineHost.RegisterScene("MapMenu", MapMenu);
+		EngineHost.RegisterScene("Level", Level);
 		EngineHost.RegisterScene("LuckyDraw", () => Menu(typeof(LuckyDraw)));
 		EngineHost.LoadScene("Intro");
 	}
@@ -39,14 +39,13 @@ public static class Program
 	{
 		GameObject cam = Root("Main Camera", typeof(Camera), typeof(CameraController));
 		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0, 5, -20);
-		new GameObject("AudioListener").AddComponent<AudioListener>().transform.SetParent(cam.transform);
+		// The level is seen from 570 units away through a narrow lens, about 26 units wide.
+		cam.transform.position = new Vector3(0, 4, -570);
+		cam.GetComponent<Camera>().fieldOfView = 1.5f;
+		Child(cam.transform, "AudioListener").gameObject.AddComponent<AudioListener>();
 		Root("LoadingScreen", typeof(MeshRenderer));
 		Root("Intro", typeof(Intro));
 		Root("DataManager", typeof(DataManager));
-		Root("AudioManager", typeof(AudioManager));
-		Root("ScoreManager", typeof(ScoreManager));
-		Root("AdsManager", typeof(AdsManager), typeof(TappxManagerUnity));
 		Root("SListener", typeof(SListener));
 		Root("GuiCover", typeof(GuiCover));
 	}
@@ -57,17 +56,207 @@ public static class Program
 		Root("Movie", typeof(Movie));
 	}
 
+	static PrefabManager prefabs;
+	static Transform gui, hidden;
+
 	static void Menu(params Type[] managers)
 	{
 		Root("GameManager", typeof(GameManager));
-		Root("PrefabManager", typeof(PrefabManager));
-		GameObject gui = Root("GuiCamera", typeof(Camera));
+		prefabs = Root("PrefabManager", typeof(PrefabManager)).GetComponent<PrefabManager>();
+		gui = Root("GuiCamera", typeof(Camera)).transform;
 		Camera camera = gui.GetComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 10;
-		gui.transform.position = new Vector3(0, 0, -100);
-		gui.AddComponent<GuiManager>();
+		gui.position = new Vector3(0, 0, -100);
+		prefabs.quitWindow = ConfirmWindow("quitWindow", "quit", "cancelQuit");
+		hidden = new GameObject("Prefabs").transform;
+		hidden.gameObject.SetActive(false);
+		gui.gameObject.AddComponent<GuiManager>().buttonPrefab = Button(hidden, "button", buttonTypes.unit, 25);
 		foreach (Type t in managers) Root(t.Name, t);
+	}
+
+	static void MainMenu()
+	{
+		Menu(typeof(AudioManager), typeof(ScoreManager), typeof(AdsManager), typeof(TappxManagerUnity));
+		prefabs.mainMenuPlayButton = Button(gui, "play", buttonTypes.play, 25).gameObject.AddComponent<Animation>();
+		prefabs.mainMenuBanner = Child(gui, "mainMenuBanner").gameObject.AddComponent<Animation>();
+		prefabs.settingsButton = Button(gui, "settings", buttonTypes.settings, 25).transform;
+		prefabs.facebookButton = Button(gui, "facebook", buttonTypes.facebook, 25).transform;
+		prefabs.twitterButton = Button(gui, "twitter", buttonTypes.twitter, 25).transform;
+		prefabs.mailFeedbackButton = Button(gui, "mailFeedback", buttonTypes.mailFeedback, 25).transform;
+		prefabs.googlePlayButton = Button(gui, "leaderboard", buttonTypes.leaderboardToggle, 25).transform;
+		prefabs.googlePlayConnectButton = Button(gui, "googlePlayConnect", buttonTypes.googlePlayConnect, 25).transform;
+		prefabs.credits = Child(gui, "credits");
+		Button(gui, "creditsToggle", buttonTypes.creditsToggle, 25);
+		prefabs.saveSlotWindow = SmallWindow("saveSlotWindow");
+		Transform delete = ConfirmWindow("deleteWindow", "saveSlotConfirmDelete", "saveSlotConfirmCancel");
+		for (int i = 1; i <= 3; i++)
+		{
+			Button(prefabs.saveSlotWindow, "saveSlot" + i, buttonTypes.saveSlot, 26).index = i;
+			ButtonController b = Button(prefabs.saveSlotWindow, "deleteSaveSlot" + i, buttonTypes.deleteSaveSlot, 26);
+			b.index = i;
+			b.window = delete;
+		}
+		Button(prefabs.saveSlotWindow, "saveWindowClose", buttonTypes.saveWindowClose, 26);
+		prefabs.settingsWindow = SmallWindow("settingsWindow");
+		foreach (buttonTypes t in new[] { buttonTypes.musicToggle, buttonTypes.sfxToggle, buttonTypes.swipeToggle, buttonTypes.analyticsToggle, buttonTypes.settingsWindowClose, buttonTypes.eulaWebsite, buttonTypes.privacyWebsite })
+			Button(prefabs.settingsWindow, t.ToString(), t, 26);
+		prefabs.facebookSettingsButton = Button(prefabs.settingsWindow, "facebookToggle", buttonTypes.facebookToggle, 26).transform;
+	}
+
+	static void MapMenu()
+	{
+		Menu(typeof(MapManager), typeof(InviteFriends), typeof(ConsumeManager), typeof(AchieveManager), typeof(GalleryManager), typeof(DailyRewardManager));
+		MapManager map = Get<MapManager>();
+		map.levelButtonPrefab = Button(hidden, "levelButton", buttonTypes.levelSelect, 25);
+		prefabs.mapBackButton = Button(gui, "mapBack", buttonTypes.mainMenu, 25).transform;
+		prefabs.mapSettingsButton = Button(gui, "mapSettings", buttonTypes.settings, 25).transform;
+		prefabs.mapScoreButton = Button(gui, "leaderboard", buttonTypes.score, 25).transform;
+		prefabs.mapAchievementButton = Button(gui, "achievements", buttonTypes.aToggle, 25).transform;
+		prefabs.mapEndlessButton = Button(gui, "endless", buttonTypes.endless, 25).transform;
+		prefabs.mapShopButton = Button(gui, "shop", buttonTypes.sToggle, 25).transform;
+		prefabs.dailyWindowButton = Button(gui, "daily", buttonTypes.dailyWindowToggle, 25).transform;
+		prefabs.inviteFriendsButton = Button(gui, "inviteFriends", buttonTypes.inviteFriendToggle, 25).transform;
+		prefabs.mapUpgradeButton = Button(gui, "upgrades", buttonTypes.upgradeWindow, 25);
+		prefabs.buyUnlockMapButton = Button(gui, "unlockMap", buttonTypes.unlockMap, 25);
+		prefabs.buyUnlockMapButton.objectType = (objectTypes)65;
+		prefabs.buyUnlockMapWinterButton = Button(gui, "unlockMapWinter", buttonTypes.unlockMapWinter, 25);
+		prefabs.buyUnlockMapWinterButton.objectType = (objectTypes)96;
+		prefabs.tutorialContinue = Button(gui, "tutorialContinue", buttonTypes.tutorialContinue, 25);
+		prefabs.tutorialRestart = Button(gui, "tutorialRestart", buttonTypes.tutorialRestart, 25);
+		prefabs.tutorialContinue.gameObject.SetActive(false);
+		prefabs.tutorialRestart.gameObject.SetActive(false);
+		prefabs.facebookSignIn = Button(gui, "facebookSignIn", buttonTypes.facebookSignIn, 25);
+		foreach (string amount in new[] { "mapTreeAmount", "mapLeafAmount", "mapAcornAmount" })
+			typeof(PrefabManager).GetField(amount).SetValue(prefabs, Child(Child(gui, amount + "Bar"), amount).gameObject.AddComponent<TextMesh>());
+		prefabs.settingsWindow = SmallWindow("settingsWindow");
+		Button(prefabs.settingsWindow, "settingsWindowClose", buttonTypes.settingsWindowClose, 26);
+		prefabs.upgradeWindow = Window("upgradeWindow", "upgradeDone", "upgradeTab", "upgrade", "upgradeUnitBuy", "upgradeReset");
+		prefabs.sWindow = Window("sWindow", "sToggle", "sTab");
+		prefabs.windowBuyAcorn = Button(gui, "windowBuyAcorn", buttonTypes.windowBuyAcorn, 25);
+		prefabs.windowBuyAcornCancel = Button(gui, "windowBuyAcornCancel", buttonTypes.windowBuyAcornCancel, 25);
+		Button(gui, "inventory", buttonTypes.inventoryToggle, 25);
+
+		AchieveManager achievements = Get<AchieveManager>();
+		achievements.window = Window("achievementWindow", "aToggle", "achievement");
+		achievements.itemContainer = Child(achievements.window, "items");
+		achievements.aItem = Button(hidden, "aItem", buttonTypes.aItem, 28);
+		achievements.tabs = Buttons(achievements.window, "aTab", buttonTypes.aTab, 3, 25);
+		achievements.acceptButton = Button(achievements.window, "aAccept", buttonTypes.aAccept, 25);
+		achievements.doubleButton = Button(achievements.window, "aDouble", buttonTypes.doubleFree, 25);
+
+		DailyRewardManager daily = Get<DailyRewardManager>();
+		daily.window = Window("dailyWindow", "dailyWindowToggle");
+		daily.dayItems = Buttons(daily.window, "dailyItem", buttonTypes.dailyItem, 7, 25);
+		daily.acceptButton = Button(daily.window, "dailyAccept", buttonTypes.dailyAccept, 25);
+		daily.doubleButton = Button(daily.window, "dailyDouble", buttonTypes.doubleFree, 25);
+
+		GalleryManager gallery = Get<GalleryManager>();
+		gallery.galleryButton = Button(gui, "gallery", buttonTypes.galleryToggle, 25).transform;
+		gallery.window = Window("galleryWindow", "galleryToggle", "galleryToggleSpecial");
+		gallery.itemContainer = Child(gallery.window, "items");
+		gallery.galleryItem = Button(hidden, "galleryItem", buttonTypes.galleryItem, 28);
+		gallery.tabs = Buttons(gallery.window, "galleryTab", buttonTypes.galleryTab, 2, 25);
+
+		InviteFriends invite = Get<InviteFriends>();
+		invite.window = Window("inviteWindow");
+		invite.itemContainer = Child(invite.window, "items");
+		invite.closeButton = Button(invite.window, "inviteFriendClose", buttonTypes.inviteFriendToggle, 25);
+		invite.inviteButton = Button(invite.window, "inviteFriendInvite", buttonTypes.inviteFriendInvite, 25);
+		invite.selectAllButton = Button(invite.window, "inviteFriendSelectAll", buttonTypes.inviteFriendSelectAll, 25);
+		invite.inviteItem = Button(hidden, "inviteFriendSelect", buttonTypes.inviteFriendSelect, 28);
+		invite.rewardWindow = ConfirmWindow("inviteRewardWindow", "inviteFriendRewardClose", "inviteFriendRewardAccept");
+		invite.rewardWindowClose = invite.rewardWindow.Find("inviteFriendRewardClose").GetComponent<ButtonController>();
+		invite.rewardWindowAccept = invite.rewardWindow.Find("inviteFriendRewardAccept").GetComponent<ButtonController>();
+		invite.rewardWindowRetry = invite.rewardWindowAccept;
+
+		foreach (objectTypes currency in new[] { objectTypes.acorn, objectTypes.leaf })
+		{
+			ShopController shop = Root(currency + "Shop", typeof(ShopController)).GetComponent<ShopController>();
+			shop.objectType = currency;
+			shop.window = Window(currency + "ShopWindow");
+			Button(shop.window, currency + "ShopClose", buttonTypes.shopCurrencyWindow, 25).objectType = currency;
+			shop.freeButton = Button(shop.window, currency + "Free", buttonTypes.showAd, 25);
+			shop.shopButtons = SManager.hardCurrFormatedPrice.Keys.Select(id => Button(shop.window, "buy" + id, buttonTypes.sItemCurrency, 25)).ToArray();
+			for (int i = 0; i < shop.shopButtons.Length; i++) shop.shopButtons[i].objectType = (objectTypes)SManager.hardCurrFormatedPrice.Keys.ElementAt(i);
+		}
+	}
+
+	static ButtonController[] Buttons(Transform parent, string name, buttonTypes type, int count, int layer) =>
+		Enumerable.Range(0, count).Select(i => { ButtonController b = Button(parent, name + i, type, layer); b.index = i; return b; }).ToArray();
+
+	static void Level()
+	{
+		Menu(typeof(PreShowManager));
+		prefabs.finalWave = Child(Child(Child(gui, "waveBar"), "waves"), "finalWave").gameObject.AddComponent<Animation>();
+		prefabs.pauseWindow = Child(gui, "pauseWindow");
+		prefabs.pauseWindow.position = new Vector3(0, 0, -50);
+		foreach (buttonTypes t in new[] { buttonTypes.unPause, buttonTypes.pauseMapMenu, buttonTypes.pauseRestart, buttonTypes.musicToggle, buttonTypes.sfxToggle, buttonTypes.swipeToggle })
+			Button(prefabs.pauseWindow, t.ToString(), t, 26);
+		prefabs.pauseWindow.gameObject.SetActive(false);
+		prefabs.gameOverWindow = ConfirmWindow("gameOverWindow");
+		prefabs.unlockWindow = Window("unlockWindow", "levelContinue");
+		prefabs.unlockWindow.SetParent(hidden);
+		// The cages of the animals and items a level can unlock, touched through the level camera.
+		PreShowManager preShow = Get<PreShowManager>();
+		preShow.unlockButtons = DataManager.unitList.Concat(DataManager.actionList).Select(id =>
+		{
+			ButtonController b = Button(preShow.transform, "unlock" + (objectTypes)id, buttonTypes.unlockObject, 0);
+			b.transform.position = new Vector3(b.transform.position.x, 20, -10);
+			b.objectType = (objectTypes)id;
+			return b;
+		}).ToArray();
+	}
+
+	// A window that ToggleWindow opens by moving it to y 0; closed it stands at 500, 500.
+	static Transform Window(string name, params string[] buttons)
+	{
+		Transform t = Child(gui, name);
+		t.position = new Vector3(500, 500, -50);
+		foreach (string b in buttons) Button(t, b, Enum.Parse<buttonTypes>(b), 25);
+		return t;
+	}
+
+	static Transform Child(Transform parent, string name)
+	{
+		Transform t = new GameObject(name).transform;
+		t.SetParent(parent, false);
+		return t;
+	}
+
+	static T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>()[0];
+
+	static int cell;
+
+	// Buttons get a cell each on a grid in front of the GUI camera, so a touch at one finds that button.
+	static ButtonController Button(Transform parent, string name, buttonTypes type, int layer)
+	{
+		Transform t = Child(parent, name);
+		t.gameObject.layer = layer;
+		t.gameObject.AddComponent<BoxCollider>();
+		t.position = new Vector3(parent.position.x - 16 + cell % 16 * 2, parent.position.y + 9 - cell / 16 % 10 * 2, parent.position.z + 10 + (cell++ / 160));
+		ButtonController b = t.gameObject.AddComponent<ButtonController>();
+		b.buttonType = type;
+		return b;
+	}
+
+	// A window that ToggleSmallWindow opens: off screen (y 10 or more) until then.
+	static Transform SmallWindow(string name)
+	{
+		Transform t = Child(gui, name);
+		t.gameObject.AddComponent<Animation>();
+		t.position = new Vector3(0, 20, -50);
+		return t;
+	}
+
+	// A window that ToggleConfirmWindow shows by moving it from layer 1 to a button layer.
+	static Transform ConfirmWindow(string name, params string[] buttons)
+	{
+		Transform t = Child(gui, name);
+		t.position = new Vector3(0, 0, -60);
+		foreach (string b in buttons) Button(t, b, Enum.Parse<buttonTypes>(b), 1).window = t;
+		GameManager.SetLayer(t, 1);
+		return t;
 	}
 
 	// The intro movie has no art here: it ends at once and hands on to the Loader, as the player does.
@@ -110,11 +299,18 @@ public static class Program
 		return true;
 	}
 
-	static Collider Button(string name) => EngineHost.AllObjects
-		.Where(o => o.name == name && o.activeInHierarchy && o.GetComponent<Collider>() != null && o.GetComponent<Collider>().enabled)
-		.Select(o => o.GetComponent<Collider>())
+	// A button is found by its name, or by its button type and level or index (levelSelect1, saveSlot2).
+	static Collider Button(string name) => UnityEngine.Object.FindObjectsOfType<Collider>()
+		.Where(c => c.enabled && (c.gameObject.name == name || GuiManager.instance != null && GuiManager.instance.buttonList.TryGetValue(c.transform, out ButtonController b)
+			&& b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.index).ToString() == name))
 		.OrderByDescending(c => GuiManager.instance != null && c.gameObject.layer == GuiManager.instance.buttonLayer)
 		.FirstOrDefault();
+
+	static bool OnScreen(Component c)
+	{
+		Vector3 v = GuiManager.instance.touchCamera.WorldToViewportPoint(c.transform.position);
+		return v.x > -1 && v.x < 2 && v.y > -1 && v.y < 2;
+	}
 
 	public static bool Tap(string name)
 	{
@@ -134,10 +330,10 @@ public static class Program
 		StringWriter s = new StringWriter();
 		s.WriteLine("scene " + EngineHost.CurrentScene);
 		int layer = GuiManager.instance != null ? GuiManager.instance.buttonLayer : -1;
-		foreach (GameObject o in EngineHost.AllObjects.Where(o => o.activeInHierarchy && o.layer == layer && o.GetComponent<Collider>() != null))
-			s.WriteLine("button " + o.name);
-		foreach (GameObject o in EngineHost.AllObjects.Where(o => o.activeInHierarchy && o.GetComponent<TextMesh>() != null && !string.IsNullOrEmpty(o.GetComponent<TextMesh>().text)))
-			s.WriteLine("text " + o.name + ": " + o.GetComponent<TextMesh>().text.Replace("\n", " "));
+		foreach (ButtonController b in UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(b => b.gameObject.layer == layer && OnScreen(b)))
+			s.WriteLine("button " + (b.name.EndsWith("(Clone)") ? b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.index).ToString() : b.name));
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t)))
+			s.WriteLine("text " + t.gameObject.name + ": " + t.text.Replace("\n", " "));
 		return s.ToString();
 	}
 }

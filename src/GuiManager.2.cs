@@ -814,6 +814,15 @@ public partial class GuiManager : MonoBehaviour {
 		GameManager.instance.RunLevel();
 		UpdateFoodAmount(0);
 		StartCoroutine(LevelTimer());
+		if (GameManager.level == 1) StartCoroutine(TutorialTruck());
+	}
+
+	// The tutorial level ends like the others: once its enemies are beaten the truck drives in.
+	private IEnumerator TutorialTruck() {
+
+		GameManager game = GameManager.instance;
+		while (game.gameState == gameStates.running && (!game.spawnFinished || game.enemiesKilled < game.enemiesAmount)) yield return new WaitForSeconds(0.1f);
+		if (game.gameState == gameStates.running) game.bigTruck.StartCoroutine(game.bigTruck.enemyController.BigTruckMove());
 	}
 
 	private void SetLevelButtons(Dictionary<int, ButtonController> table, int[] list, Dictionary<string, int>[] data, buttonTypes buttonType, List<ButtonController> keyButtons, float x, float step) {

@@ -13,8 +13,7 @@ public class NpcController : MonoBehaviour {
 	internal NpcController npcController;
 	internal UnitController unitController;
 	internal EnemyController enemyController;
-	internal bool thisActive = true;
-	internal bool init;
+	internal bool thisActive = true, init;
 
 	internal Transform thisTransform, thisMesh, thisSkeleton, thisHead, thisShadow, thisUnlockMesh, dmgEffects, starEffect, bullet;
 	internal BoxCollider thisCollider;

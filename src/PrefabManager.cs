@@ -130,6 +130,7 @@ public class PrefabManager : MonoBehaviour
 		homeTree.tag = "homeTree";
 		tree = NewTree("Tree");
 		rope = NewObject("Rope", 0).AddComponent<RopeController>();
+		rope.line = rope.GetComponent<LineRenderer>();
 
 		foreach (int id in DataManager.inventoryList)
 		{

@@ -321,6 +321,7 @@ namespace UnityEngine {
 
 		// ---- Instantiate ----
 		internal static T Instantiate<T>(T original, (Vector3 pos, Quaternion rot)? at) where T : Object {
+			if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src is null) return (T)original.Copy();
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();

@@ -16,8 +16,7 @@ namespace UnityEngine {
 	}
 
 	public struct Touch {
-		public int fingerId;
-		public Vector2 position, deltaPosition;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
 

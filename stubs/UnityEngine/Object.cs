@@ -106,11 +106,10 @@ namespace UnityEngine {
 			get => parentT is null ? localRot : parentT.rotation * localRot;
 			set => localRot = parentT is null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
-		public Vector3 lossyScale => parentT is null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
-		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-		public Vector3 InverseTransformPoint(Vector3 p) {
+		internal Vector3 lossyScale => parentT is null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
+		internal Vector3 forward => rotation * Vector3.forward;
+		internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+		internal Vector3 InverseTransformPoint(Vector3 p) {
 			Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
 		}
@@ -118,10 +117,11 @@ namespace UnityEngine {
 		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
-		public Transform root => parentT is null ? this : parentT.root;
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays) {
 			if (parentT == p) return;
+			for (Transform a = p; a != null; a = a.parentT)
+				if (a == this) return;
 			Vector3 pos = position, scl = lossyScale;
 			Quaternion rot = rotation;
 			bool was = gameObject.activeInHierarchy;
@@ -175,7 +175,6 @@ namespace UnityEngine {
 		}
 		public void StopCoroutine(string methodName) => Runtime.StopCoroutines(this, c => c.name == methodName);
 		public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutines(this, c => c == routine);
-		public void StopCoroutine(IEnumerator routine) => Runtime.StopCoroutines(this, c => c.routine == routine);
 		public void StopAllCoroutines() => Runtime.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => Runtime.AddInvoke(this, methodName, time, -1);

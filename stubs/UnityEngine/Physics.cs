@@ -42,7 +42,7 @@ namespace UnityEngine {
 	public abstract class Collider : Component {
 		public bool enabled = true;
 		public PhysicMaterial material;
-		public Rigidbody attachedRigidbody {
+		internal Rigidbody attachedRigidbody {
 			get {
 				for (Transform t = transform; !(t is null); t = t.parent)
 					if (t.gameObject.Get<Rigidbody>() is Rigidbody r) return r;

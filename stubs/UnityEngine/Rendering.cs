@@ -8,7 +8,8 @@ namespace UnityEngine {
 
 	public class Camera : Behaviour {
 		public bool orthographic;
-		public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+		public float orthographicSize = 5, fieldOfView = 60;
+		internal float nearClipPlane = 0.3f;
 		public int cullingMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public TransparencySortMode transparencySortMode;

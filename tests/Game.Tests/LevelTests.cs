@@ -1,0 +1,32 @@
+using UnityEngine;
+using Xunit;
+
+public class LevelTests
+{
+	[Fact]
+	public void NewGameWinsLevelOneAndUnlocksLevelTwo()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		Assert.True(Player.Shows("levelSelect1"));
+		Assert.False(Player.Shows("levelSelect2"));
+
+		Player.PlayLevel(1);
+		Assert.True(GameManager.instance.victory);
+		Player.Tap("victoryShowUnlock");
+		Player.Do("wait 5");
+		Player.Tap("unlockape");
+		Player.Do("wait 10");
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+
+		Assert.Equal("MapMenu", EngineHost.CurrentScene);
+		Assert.True(Player.Shows("levelSelect2"));
+		Assert.Equal(3, DataManager.leafAmount);
+
+		Player.Restart();
+		Player.ToMap();
+		Assert.True(Player.Shows("levelSelect2"));
+		Assert.Equal(3, DataManager.leafAmount);
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Drives the game through the host, as a player does: its scenes, its commands.
+static class Player
+{
+	internal static string dataFolder;
+
+	internal static void NewGame()
+	{
+		dataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Restart();
+	}
+
+	// Quits and starts again on the same saved data.
+	internal static void Restart()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA", dataFolder);
+		Facebook.Unity.FB.StandIn.Reset();
+		EngineHost.Reset();
+		Program.Boot();
+		Do("wait 6");
+	}
+
+	internal static void Do(params string[] commands)
+	{
+		foreach (string command in commands) Program.Command(command);
+	}
+
+	internal static void Tap(string name) => Assert.True(Program.Tap(name), "no button " + name);
+
+	internal static void ToMap()
+	{
+		Tap("play");
+		Do("wait 8");
+		Assert.Equal("MapMenu", EngineHost.CurrentScene);
+	}
+
+	// Plays a level with apes until it ends.
+	internal static void PlayLevel(int level)
+	{
+		Tap("levelSelect" + level);
+		Do("wait 5");
+		Tap("ape");
+		Tap("selectContinue");
+		Do("wait 5");
+		for (int i = 0; i < 30 && GameManager.instance.gameState == gameStates.running; i++)
+		{
+			Do("tap ape", "wait 5");
+		}
+		Do("wait 5");
+	}
+
+	internal static bool Shows(string button) => Program.Show().Split('\n').Contains("button " + button);
+}
