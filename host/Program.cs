@@ -1,5 +1,5 @@
 // The start: plays the part of the Unity player. It builds each scene the game loads, runs frames and
-// reads the player's commands (tap NAME, wait SECONDS, key escape, show, fb login NAME, fb friend NAME, quit).
+// reads the player's commands (tap NAME, wait SECONDS, hold left|right SECONDS, key escape, show, fb login NAME, fb friend NAME, quit).
 using System;
 using System.IO;
 using System.Linq;
@@ -24,7 +24,7 @@ public static class Program
 		EngineHost.RegisterScene("Loader", () => Root("Loader", typeof(Loader)));
 		EngineHost.RegisterScene("MapMenu", MapMenu);
 		EngineHost.RegisterScene("Level", Level);
-		EngineHost.RegisterScene("LuckyDraw", () => Menu(typeof(LuckyDraw)));
+		EngineHost.RegisterScene("LuckyDraw", LuckyDrawScene);
 		EngineHost.LoadScene("Intro");
 	}
 
@@ -80,14 +80,18 @@ public static class Program
 		Menu(typeof(AudioManager), typeof(ScoreManager), typeof(AdsManager), typeof(TappxManagerUnity));
 		prefabs.mainMenuPlayButton = Button(gui, "play", buttonTypes.play, 25).gameObject.AddComponent<Animation>();
 		prefabs.mainMenuBanner = Child(gui, "mainMenuBanner").gameObject.AddComponent<Animation>();
-		prefabs.settingsButton = Button(gui, "settings", buttonTypes.settings, 25).transform;
-		prefabs.facebookButton = Button(gui, "facebook", buttonTypes.facebook, 25).transform;
-		prefabs.twitterButton = Button(gui, "twitter", buttonTypes.twitter, 25).transform;
-		prefabs.mailFeedbackButton = Button(gui, "mailFeedback", buttonTypes.mailFeedback, 25).transform;
-		prefabs.googlePlayButton = Button(gui, "leaderboard", buttonTypes.leaderboardToggle, 25).transform;
-		prefabs.googlePlayConnectButton = Button(gui, "googlePlayConnect", buttonTypes.googlePlayConnect, 25).transform;
-		prefabs.credits = Child(gui, "credits");
-		Button(gui, "creditsToggle", buttonTypes.creditsToggle, 25);
+		prefabs.mainMenuTopBar = Child(gui, "mainMenuTopBar");
+		prefabs.mainMenuBottomBar = Child(gui, "mainMenuBottomBar");
+		prefabs.settingsButton = BarButton(prefabs.mainMenuTopBar, "settings", buttonTypes.settings, 4);
+		prefabs.facebookButton = BarButton(prefabs.mainMenuTopBar, "facebook", buttonTypes.facebook, 2);
+		prefabs.twitterButton = BarButton(prefabs.mainMenuTopBar, "twitter", buttonTypes.twitter, 0);
+		prefabs.facebookSignIn = BarButton(prefabs.mainMenuTopBar, "facebookSignIn", buttonTypes.facebookSignIn, -2).GetComponent<ButtonController>();
+		prefabs.mailFeedbackButton = BarButton(prefabs.mainMenuBottomBar, "mailFeedback", buttonTypes.mailFeedback, -2);
+		prefabs.googlePlayButton = BarButton(prefabs.mainMenuBottomBar, "leaderboard", buttonTypes.leaderboardToggle, -4);
+		prefabs.googlePlayConnectButton = BarButton(prefabs.mainMenuBottomBar, "googlePlayConnect", buttonTypes.googlePlayConnect, -6);
+		// The credits fill the screen while shown; a touch on them closes them.
+		prefabs.credits = Button(gui, "credits", buttonTypes.creditsToggle, 25).transform;
+		prefabs.credits.gameObject.SetActive(false);
 		prefabs.saveSlotWindow = SmallWindow("saveSlotWindow");
 		Transform delete = ConfirmWindow("deleteWindow", "saveSlotConfirmDelete", "saveSlotConfirmCancel");
 		for (int i = 1; i <= 3; i++)
@@ -99,21 +103,24 @@ public static class Program
 		}
 		Button(prefabs.saveSlotWindow, "saveWindowClose", buttonTypes.saveWindowClose, 26);
 		prefabs.settingsWindow = SmallWindow("settingsWindow");
-		foreach (buttonTypes t in new[] { buttonTypes.musicToggle, buttonTypes.sfxToggle, buttonTypes.swipeToggle, buttonTypes.analyticsToggle, buttonTypes.settingsWindowClose, buttonTypes.eulaWebsite, buttonTypes.privacyWebsite })
+		foreach (buttonTypes t in new[] { buttonTypes.musicToggle, buttonTypes.sfxToggle, buttonTypes.swipeToggle, buttonTypes.analyticsToggle, buttonTypes.settingsWindowClose, buttonTypes.eulaWebsite, buttonTypes.privacyWebsite, buttonTypes.creditsToggle })
 			Button(prefabs.settingsWindow, t.ToString(), t, 26);
 		prefabs.facebookSettingsButton = Button(prefabs.settingsWindow, "facebookToggle", buttonTypes.facebookToggle, 26).transform;
 	}
 
 	static void MapMenu()
 	{
-		Menu(typeof(MapManager), typeof(InviteFriends), typeof(ConsumeManager), typeof(AchieveManager), typeof(GalleryManager), typeof(DailyRewardManager));
+		Menu(typeof(MapManager), typeof(InviteFriends), typeof(ConsumeManager), typeof(AchieveManager), typeof(GalleryManager), typeof(DailyRewardManager), typeof(TappxManagerUnity));
 		MapManager map = Get<MapManager>();
 		map.levelButtonPrefab = Button(hidden, "levelButton", buttonTypes.levelSelect, 25);
 		prefabs.mapBackButton = Button(gui, "mapBack", buttonTypes.mainMenu, 25).transform;
 		prefabs.mapSettingsButton = Button(gui, "mapSettings", buttonTypes.settings, 25).transform;
 		prefabs.mapScoreButton = Button(gui, "leaderboard", buttonTypes.score, 25).transform;
 		prefabs.mapAchievementButton = Button(gui, "achievements", buttonTypes.aToggle, 25).transform;
-		prefabs.mapEndlessButton = Button(gui, "endless", buttonTypes.endless, 25).transform;
+		// While endless is locked its button shows the endless window instead.
+		ButtonController endless = Button(gui, "endless", buttonTypes.endless, 25);
+		endless.window = ConfirmWindow("endlessWindow", "endlessWindowClose");
+		prefabs.mapEndlessButton = endless.transform;
 		prefabs.mapShopButton = Button(gui, "shop", buttonTypes.sToggle, 25).transform;
 		prefabs.dailyWindowButton = Button(gui, "daily", buttonTypes.dailyWindowToggle, 25).transform;
 		prefabs.inviteFriendsButton = Button(gui, "inviteFriends", buttonTypes.inviteFriendToggle, 25).transform;
@@ -131,17 +138,51 @@ public static class Program
 			typeof(PrefabManager).GetField(amount).SetValue(prefabs, Child(Child(gui, amount + "Bar"), amount).gameObject.AddComponent<TextMesh>());
 		prefabs.settingsWindow = SmallWindow("settingsWindow");
 		Button(prefabs.settingsWindow, "settingsWindowClose", buttonTypes.settingsWindowClose, 26);
-		prefabs.upgradeWindow = Window("upgradeWindow", "upgradeDone", "upgradeTab", "upgrade", "upgradeUnitBuy", "upgradeReset");
-		prefabs.sWindow = Window("sWindow", "sToggle", "sTab");
+		// The pop-up waits above the screen until PopUpShow moves it down; PopUpShow gives its buttons what they do.
+		Transform popUp = Child(gui, "popUp");
+		popUp.position = new Vector3(0, 22, -2);
+		prefabs.popUpButton = Button(popUp, "popUpButton", buttonTypes.PopUpAction, 26);
+		prefabs.popUpCloseButton = Button(popUp, "popUpCloseButton", buttonTypes.PopUpClose, 26);
+		prefabs.popUpFeedback = Button(popUp, "popUpFeedback", buttonTypes.PopUpAction, 26);
+		prefabs.popUpFeedback.gameObject.SetActive(false);
+		// The rate window: five stars, then Yes or No once a star is touched.
+		Transform rate = ConfirmWindow("rateWindow", "rateYes", "rateNo");
+		prefabs.rateSubmitYes = rate.Find("rateYes");
+		prefabs.rateSubmitNo = rate.Find("rateNo");
+		prefabs.rateSubmitYes.gameObject.SetActive(false);
+		prefabs.rateSubmitNo.gameObject.SetActive(false);
+		prefabs.rateText = Child(rate, "rateText").gameObject.AddComponent<TextMesh>();
+		prefabs.rateStars = Buttons(Child(rate, "rateStars"), "rateStar", buttonTypes.rateStar, 5, 1).Select(b => b.transform).ToArray();
+		prefabs.upgradeWindow = Window("upgradeWindow", "upgradeDone", "upgradeReset");
+		Buttons(prefabs.upgradeWindow, "upgradeTab", buttonTypes.upgradeTab, 2, 25);
+		// The details of the chosen unit or action, hidden on layer 1 until one is chosen.
+		Transform details = Child(prefabs.upgradeWindow, "Details");
+		Button(details, "upgrade", buttonTypes.upgrade, 25);
+		Button(details, "upgradeUnitBuy", buttonTypes.upgradeUnitBuy, 25);
+		GameManager.SetLayer(details, 1);
+		prefabs.upgradeWindow.Find("upgradeReset").GetComponent<ButtonController>().window = ConfirmWindow("upgradeResetWindow", "upgradeResetConfirm", "upgradeResetCancel");
+		prefabs.sWindow = Window("sWindow", "sToggle");
+		Buttons(prefabs.sWindow, "sTab", buttonTypes.sTab, 5, 25);
 		prefabs.windowBuyAcorn = Button(gui, "windowBuyAcorn", buttonTypes.windowBuyAcorn, 25);
-		prefabs.windowBuyAcornCancel = Button(gui, "windowBuyAcornCancel", buttonTypes.windowBuyAcornCancel, 25);
 		Button(gui, "inventory", buttonTypes.inventoryToggle, 25);
+		// The purchase's confirm, failed and wait windows; Buy or BuyAcorn shows as the acorns allow.
+		Transform confirm = ConfirmWindow("SConfirmWindow", "sConfirmCancel");
+		Button(Child(confirm, "Buy"), "sConfirmBuy", buttonTypes.sConfirmBuy, 1);
+		Button(Child(confirm, "BuyAcorn"), "sConfirmBuyAcorn", buttonTypes.sConfirmBuyAcorn, 1);
+		ConfirmWindow("SFailedWindow", "sFailedRetry", "sFailedCancel");
+		prefabs.sWaitText = Text(ConfirmWindow("sWaitWindow", "sWaitCancel"), "sWaitText");
+		ConsumeManager consume = Get<ConsumeManager>();
+		consume.window = ConfirmWindow("consumeWindow", "consumeWindowClose");
+		consume.consumeText = Text(consume.window, "consumeText");
 
 		AchieveManager achievements = Get<AchieveManager>();
 		achievements.window = Window("achievementWindow", "aToggle", "achievement");
 		achievements.itemContainer = Child(achievements.window, "items");
+		// Its copies are made where it stands: in the window, off screen until the window opens.
 		achievements.aItem = Button(hidden, "aItem", buttonTypes.aItem, 28);
+		achievements.aItem.transform.position = achievements.window.position;
 		achievements.tabs = Buttons(achievements.window, "aTab", buttonTypes.aTab, 3, 25);
+		achievements.detailText = Text(achievements.window, "detailText");
 		achievements.acceptButton = Button(achievements.window, "aAccept", buttonTypes.aAccept, 25);
 		achievements.doubleButton = Button(achievements.window, "aDouble", buttonTypes.doubleFree, 25);
 
@@ -157,29 +198,62 @@ public static class Program
 		gallery.itemContainer = Child(gallery.window, "items");
 		gallery.galleryItem = Button(hidden, "galleryItem", buttonTypes.galleryItem, 28);
 		gallery.tabs = Buttons(gallery.window, "galleryTab", buttonTypes.galleryTab, 2, 25);
+		gallery.detailTitle = Text(gallery.window, "detailTitle");
+		gallery.detailText = Text(gallery.window, "detailText");
 
 		InviteFriends invite = Get<InviteFriends>();
 		invite.window = Window("inviteWindow");
-		invite.itemContainer = Child(invite.window, "items");
+		// The friends list drags by the items' parent.
+		invite.itemContainer = Child(Child(invite.window, "list"), "items");
 		invite.closeButton = Button(invite.window, "inviteFriendClose", buttonTypes.inviteFriendToggle, 25);
 		invite.inviteButton = Button(invite.window, "inviteFriendInvite", buttonTypes.inviteFriendInvite, 25);
 		invite.selectAllButton = Button(invite.window, "inviteFriendSelectAll", buttonTypes.inviteFriendSelectAll, 25);
 		invite.inviteItem = Button(hidden, "inviteFriendSelect", buttonTypes.inviteFriendSelect, 28);
+		invite.rewardAmountText = Text(invite.window, "rewardAmountText");
+		invite.selectedFriendsAmountText = Text(invite.window, "selectedFriendsAmountText");
+		invite.retrieveFriendsText = Text(invite.window, "retrieveFriendsText");
 		invite.rewardWindow = ConfirmWindow("inviteRewardWindow", "inviteFriendRewardClose", "inviteFriendRewardAccept");
 		invite.rewardWindowClose = invite.rewardWindow.Find("inviteFriendRewardClose").GetComponent<ButtonController>();
 		invite.rewardWindowAccept = invite.rewardWindow.Find("inviteFriendRewardAccept").GetComponent<ButtonController>();
-		invite.rewardWindowRetry = invite.rewardWindowAccept;
+		// Retry sends the invites again.
+		invite.rewardWindowRetry = Button(invite.rewardWindow, "inviteFriendRetry", buttonTypes.inviteFriendInvite, 1);
+		invite.rewardWindowText = Text(invite.rewardWindow, "rewardWindowText");
+		invite.rewardWindowsRewardDisplay = Child(invite.rewardWindow, "rewardDisplay");
+		invite.rewardWindowAmountText = Text(invite.rewardWindowsRewardDisplay, "rewardWindowAmountText");
 
-		foreach (objectTypes currency in new[] { objectTypes.acorn, objectTypes.leaf })
+		// The window that waits for the Facebook login.
+		Transform login = ConfirmWindow("facebookLoginWindow", "facebookLoginCancel");
+		prefabs.facebookLoginWindowText = Text(login, "facebookLoginWindowText");
+		prefabs.facebookLoginWindowCancel = login.Find("facebookLoginCancel");
+		prefabs.facebookLoginWindowReward = Child(login, "facebookLoginWindowReward");
+
+		// The acorn shop sells the store's acorn packs, the leaf shop the leaf packs bought with acorns; both on layer 26.
+		foreach ((objectTypes currency, objectTypes first, buttonTypes type) in new[] { (objectTypes.acorn, objectTypes.acorn200, buttonTypes.sItemCurrency), (objectTypes.leaf, objectTypes.leaf250, buttonTypes.sItem) })
 		{
 			ShopController shop = Root(currency + "Shop", typeof(ShopController)).GetComponent<ShopController>();
 			shop.objectType = currency;
 			shop.window = Window(currency + "ShopWindow");
-			Button(shop.window, currency + "ShopClose", buttonTypes.shopCurrencyWindow, 25).objectType = currency;
-			shop.freeButton = Button(shop.window, currency + "Free", buttonTypes.showAd, 25);
-			shop.shopButtons = SManager.hardCurrFormatedPrice.Keys.Select(id => Button(shop.window, "buy" + id, buttonTypes.sItemCurrency, 25)).ToArray();
-			for (int i = 0; i < shop.shopButtons.Length; i++) shop.shopButtons[i].objectType = (objectTypes)SManager.hardCurrFormatedPrice.Keys.ElementAt(i);
+			Button(shop.window, currency + "ShopClose", buttonTypes.shopCurrencyWindow, 26).objectType = currency;
+			shop.freeButton = Button(shop.window, currency + "Free", buttonTypes.showAd, 26);
+			shop.shopButtons = Enumerable.Range((int)first, 6).Select(id =>
+			{
+				ButtonController b = Button(shop.window, ((objectTypes)id).ToString(), type, 26);
+				b.objectType = (objectTypes)id;
+				return b;
+			}).ToArray();
+			if (currency == objectTypes.acorn) prefabs.windowBuyAcornCancel = Button(shop.window, "windowBuyAcornCancel", buttonTypes.windowBuyAcornCancel, 26);
 		}
+	}
+
+	// Three face-down cards; the chosen one's prize is won, and may be doubled by an ad or with acorns.
+	static void LuckyDrawScene()
+	{
+		Menu(typeof(LuckyDraw));
+		LuckyDraw draw = Get<LuckyDraw>();
+		draw.cards = Buttons(gui, "card", buttonTypes.cardChoose, 3, 25);
+		draw.acceptButton = Button(gui, "luckyDrawAccept", buttonTypes.luckyDrawAccept, 25);
+		draw.doubleFreeButton = Button(gui, "doubleFree", buttonTypes.doubleFree, 25);
+		draw.doublePayButton = Button(gui, "doublePay", buttonTypes.doublePay, 25);
 	}
 
 	static ButtonController[] Buttons(Transform parent, string name, buttonTypes type, int count, int layer) =>
@@ -199,13 +273,16 @@ public static class Program
 		prefabs.unlockWindow.SetParent(hidden);
 		// The cages of the animals and items a level can unlock, touched through the level camera.
 		PreShowManager preShow = Get<PreShowManager>();
-		preShow.unlockButtons = DataManager.unitList.Concat(DataManager.actionList).Select(id =>
+		preShow.unlockButtons = DataManager.unitList.Concat(DataManager.actionList).Concat(DataManager.inventoryList).Select(id =>
 		{
 			ButtonController b = Button(preShow.transform, "unlock" + (objectTypes)id, buttonTypes.unlockObject, 0);
 			b.transform.position = new Vector3(b.transform.position.x, 20, -10);
 			b.objectType = (objectTypes)id;
 			return b;
 		}).ToArray();
+		// The power-ups chosen with the units (hidden once the level starts), and the melon and mushroom used in it.
+		foreach (int id in DataManager.inventoryList)
+			Button(gui, ((objectTypes)id).ToString(), id == (int)objectTypes.inventoryMelon || id == (int)objectTypes.inventoryMushroom ? buttonTypes.consumeItem : buttonTypes.powerUpSelect, 25).objectType = (objectTypes)id;
 	}
 
 	// A window that ToggleWindow opens by moving it to y 0; closed it stands at 500, 500.
@@ -215,6 +292,14 @@ public static class Program
 		t.position = new Vector3(500, 500, -50);
 		foreach (string b in buttons) Button(t, b, Enum.Parse<buttonTypes>(b), 25);
 		return t;
+	}
+
+	// A text on its parent's layer.
+	static TextMesh Text(Transform parent, string name)
+	{
+		Transform t = Child(parent, name);
+		t.gameObject.layer = parent.gameObject.layer;
+		return t.gameObject.AddComponent<TextMesh>();
 	}
 
 	static Transform Child(Transform parent, string name)
@@ -240,13 +325,34 @@ public static class Program
 		return b;
 	}
 
+	// GuiSize moves the main menu's bars to z 0 and their buttons sideways: these stand in a column right of the grid.
+	static Transform BarButton(Transform bar, string name, buttonTypes type, float y)
+	{
+		Transform t = Button(bar, name, type, 25).transform;
+		t.localPosition = new Vector3(20, y, 0);
+		return t;
+	}
+
 	// A window that ToggleSmallWindow opens: off screen (y 10 or more) until then.
 	static Transform SmallWindow(string name)
 	{
 		Transform t = Child(gui, name);
-		t.gameObject.AddComponent<Animation>();
-		t.position = new Vector3(0, 20, -50);
+		Animation animation = t.gameObject.AddComponent<Animation>();
+		foreach (string clip in new[] { "SmallWindowShow", "SmallWindowHide" }) animation.AddClip(new AnimationClip { name = clip, length = 0.2f }, clip);
+		t.gameObject.AddComponent<SmallWindowClips>();
+		t.position = new Vector3(0, 40, -50);
 		return t;
+	}
+
+	// The small windows' show and hide clips have no art here: they move the window on and off screen.
+	class SmallWindowClips : MonoBehaviour
+	{
+		void LateUpdate()
+		{
+			Animation animation = GetComponent<Animation>();
+			if (animation.IsPlaying("SmallWindowShow")) transform.position = new Vector3(0, 0, -50);
+			else if (animation.IsPlaying("SmallWindowHide")) transform.position = new Vector3(0, 40, -50);
+		}
 	}
 
 	// A window that ToggleConfirmWindow shows by moving it from layer 1 to a button layer.
@@ -287,6 +393,16 @@ public static class Program
 			case "show":
 				Console.WriteLine(Show());
 				break;
+			case "hold":
+				// A finger held on that side of the screen, as a player walks: a fresh touch each other frame.
+				string[] hold = arg.Split(' ');
+				for (int i = 0; i < float.Parse(hold[1], System.Globalization.CultureInfo.InvariantCulture) * 15; i++)
+				{
+					EngineHost.Tap(new Vector2(hold[0] == "left" ? 40 : Screen.width - 40, Screen.height / 2));
+					EngineHost.Step();
+					EngineHost.Step();
+				}
+				break;
 			case "fb":
 				string[] fb = arg.Split(' ', 2);
 				if (fb[0] == "login") FB.StandIn.LogIn(fb[1]);
@@ -299,12 +415,19 @@ public static class Program
 		return true;
 	}
 
-	// A button is found by its name, or by its button type and level or index (levelSelect1, saveSlot2).
+	// A button is found by its name, or by its button type and level or index (levelSelect1, saveSlot2); a pickup by its kind (banana).
 	static Collider Button(string name) => UnityEngine.Object.FindObjectsOfType<Collider>()
-		.Where(c => c.enabled && (c.gameObject.name == name || GuiManager.instance != null && GuiManager.instance.buttonList.TryGetValue(c.transform, out ButtonController b)
+		.Where(c => c.enabled && (c.gameObject.name == name || c.gameObject.layer == 12 && c.gameObject.name == name + "(Clone)" && InLevelView(c) || GuiManager.instance != null && GuiManager.instance.buttonList.TryGetValue(c.transform, out ButtonController b)
 			&& b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.index).ToString() == name))
 		.OrderByDescending(c => GuiManager.instance != null && c.gameObject.layer == GuiManager.instance.buttonLayer)
 		.FirstOrDefault();
+
+	// A pickup (on the collect layer, 12) can be touched while the level camera shows it.
+	static bool InLevelView(Collider c)
+	{
+		Vector3 v = CameraController.instance.thisCamera.WorldToViewportPoint(c.bounds.center);
+		return v.x > 0 && v.x < 1 && v.y > 0 && v.y < 1;
+	}
 
 	static bool OnScreen(Component c)
 	{
@@ -320,7 +443,8 @@ public static class Program
 			Console.WriteLine("no button " + name);
 			return false;
 		}
-		EngineHost.Tap(GuiManager.instance.touchCamera.WorldToScreenPoint(button.bounds.center));
+		Camera camera = button.gameObject.layer == 12 ? CameraController.instance.thisCamera : GuiManager.instance.touchCamera;
+		EngineHost.Tap(camera.WorldToScreenPoint(button.bounds.center));
 		EngineHost.Run(0.2f);
 		return true;
 	}
@@ -329,10 +453,12 @@ public static class Program
 	{
 		StringWriter s = new StringWriter();
 		s.WriteLine("scene " + EngineHost.CurrentScene);
-		int layer = GuiManager.instance != null ? GuiManager.instance.buttonLayer : -1;
-		foreach (ButtonController b in UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(b => b.gameObject.layer == layer && OnScreen(b)))
+		int layer = GuiManager.instance != null ? GuiManager.instance.buttonLayer : -1, sLayer = GuiManager.instance != null ? GuiManager.instance.sLayer : -1;
+		// The buttons that take a touch now: the button layer's, and the dragged lists' on the s layer.
+		foreach (ButtonController b in UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(b => (b.gameObject.layer == layer || b.gameObject.layer == sLayer) && OnScreen(b)))
 			s.WriteLine("button " + (b.name.EndsWith("(Clone)") ? b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.index).ToString() : b.name));
-		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t)))
+		// Layer 1 holds what is hidden.
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text) && t.gameObject.layer != 1 && OnScreen(t)))
 			s.WriteLine("text " + t.gameObject.name + ": " + t.text.Replace("\n", " "));
 		return s.ToString();
 	}

@@ -16,8 +16,8 @@ public class DataManager : MonoBehaviour
 	internal SaveVariables variablesforSaving = new SaveVariables();
 
 	static readonly string[] levelKeys = { "status", "victory", "defeat", "leaf", "percent", "bonus", "killed", "levelUnlock", "levelUnlockDate" };
-	// level, unlockKind (0 unit, 8 action), unlockType
-	static readonly int[,] levelRewards = { { 1, 0, 14 }, { 2, 8, 19 }, { 3, 0, 1 }, { 4, 8, 17 }, { 5, 0, 5 }, { 6, 0, 2 }, { 8, 8, 16 }, { 10, 0, 3 }, { 12, 0, 21 }, { 14, 8, 22 },
+	// level, unlockKind (0 unit, 8 action, 12 item), unlockType
+	static readonly int[,] levelRewards = { { 1, 0, 14 }, { 2, 8, 19 }, { 3, 0, 1 }, { 4, 8, 17 }, { 5, 0, 5 }, { 6, 0, 2 }, { 7, 12, 50 }, { 8, 8, 16 }, { 10, 0, 3 }, { 12, 0, 21 }, { 14, 8, 22 },
 		{ 18, 0, 23 }, { 22, 8, 20 }, { 25, 0, 26 }, { 30, 8, 28 }, { 35, 0, 25 }, { 42, 8, 29 }, { 50, 0, 24 }, { 70, 0, 97 }, { 75, 8, 41 } };
 	// One row per level: 1-66 the normal map, 67-216 the winter map, 0 endless.
 	internal static Dictionary<string, int>[] levelDataList;

@@ -811,6 +811,7 @@ public partial class GuiManager : MonoBehaviour {
 
 		yield return StartCoroutine(ToggleLoadingScreen());
 
+		TrackManager.Track(trackEventNames.levelEnter);
 		GameManager.instance.RunLevel();
 		UpdateFoodAmount(0);
 		StartCoroutine(LevelTimer());

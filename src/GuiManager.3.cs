@@ -548,9 +548,9 @@ public partial class GuiManager : MonoBehaviour
 				dragLayer = 40;
 			}
 			
-			// With slots 2 and 3 inactive, the save slot window is skipped and slot 1 is chosen
+			// With every slot inactive, the save slot window is skipped and slot 1 is chosen
 			// directly. buttonLayer then stays at 40 until SetSaveSlot changes it.
-			if (window == PrefabManager.instance.saveSlotWindow && !Loader.debugMode && DataManager.instance.variablesforSaving.saveSlot2["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot3["active"][0] == 0)
+			if (window == PrefabManager.instance.saveSlotWindow && !Loader.debugMode && DataManager.instance.variablesforSaving.saveSlot1["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot2["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot3["active"][0] == 0)
 			{
 				StartCoroutine(SetSaveSlot(1));
 				yield break;
@@ -784,6 +784,10 @@ public partial class GuiManager : MonoBehaviour
 		GameManager.instance.victory = true;
 		buttonLayer = 40;
 		
+		// Winning level 2 ends the map tutorial; SaveVictoryData saves it.
+		if (GameManager.level == 2)
+			DataManager.mapTutorial = 0;
+		
 		SaveVictoryData();
 		SetLevelPlayed(true);
 		
@@ -795,10 +799,6 @@ public partial class GuiManager : MonoBehaviour
 			if (index >= 0 && DataManager.enemyDefeated.Length > index)
 				DataManager.enemyDefeated[index] = 1;
 		}
-		
-		// Winning level 2 ends the map tutorial.
-		if (GameManager.level == 2)
-			DataManager.mapTutorial = 0;
 		
 		TrackManager.Track(trackEventNames.victory, GameManager.instance.leafLevelAward, GameManager.instance.treePercentage);
 		ScoreManager.instance.VictoryPostScore();

@@ -27,6 +27,8 @@ public class PlayerController : NpcController {
 		audioDead = audioTypes.playerDead;
 		moveRightProcedure = MoveRight;
 		moveLeftProcedure = MoveLeft;
+		// Faces the enemies until it walks: actions are dropped and thrown that way.
+		moveDirection = Vector2.right;
 	}
 
 	void Start() {

@@ -98,7 +98,19 @@ public class PrefabManager : MonoBehaviour
 					break;
 				case eKind.Collect:
 					prefab.AddComponent<BoxCollider>();
-					prefab.AddComponent<CollectController>().objectType = type;
+					// A body of its own, so a touch finds the pickup itself on a tree's body too.
+					prefab.AddComponent<Rigidbody>().useGravity = false;
+					CollectController collect = prefab.AddComponent<CollectController>();
+					collect.objectType = type;
+					// The food a banana or a meat drop gives.
+					if (type == objectTypes.banana || type == objectTypes.meat)
+					{
+						collect.foodAmount = 10;
+					}
+					else if (type == objectTypes.meatBig || type == objectTypes.burger)
+					{
+						collect.foodAmount = 25;
+					}
 					break;
 				case eKind.Action:
 					ActionController action = prefab.AddComponent<ActionController>();
@@ -157,12 +169,30 @@ public class PrefabManager : MonoBehaviour
 		}
 	}
 
-	// Enemies find trees by a ray at height 0.5 on layer 18.
+	// Enemies find trees by a ray at height 0.5 on layer 18: it hits the trunk, a part of the tree's body, whose
+	// right side the cuts wear away (ShrinkTrunk), so they step up to it. The tree's own collider is its crown.
 	TreeController NewTree(string name)
 	{
 		GameObject prefab = NewObject(name, 18);
-		prefab.AddComponent<BoxCollider>().size = new Vector3(1f, 10f, 1f);
-		return prefab.AddComponent<TreeController>();
+		BoxCollider crown = prefab.AddComponent<BoxCollider>();
+		crown.center = new Vector3(0f, 2.5f, 0f);
+		crown.size = new Vector3(2f, 5f, 1f);
+		prefab.AddComponent<Rigidbody>().useGravity = false;
+		Transform trunk = new GameObject("Trunk").transform;
+		trunk.gameObject.layer = 18;
+		trunk.SetParent(prefab.transform, false);
+		trunk.localPosition = new Vector3(0f, -2.5f, 0f);
+		trunk.localScale = new Vector3(2.2f, 5f, 1f);
+		trunk.gameObject.AddComponent<BoxCollider>();
+		TreeController tree = prefab.AddComponent<TreeController>();
+		// A trunk mesh for the whole tree and for each of the six shrink steps (ShrinkTrunk).
+		tree.treeTrunk = new Transform[7];
+		for (int i = 0; i < tree.treeTrunk.Length; i++)
+		{
+			tree.treeTrunk[i] = new GameObject("TrunkMesh" + i).transform;
+			tree.treeTrunk[i].SetParent(prefab.transform, false);
+		}
+		return tree;
 	}
 
 	internal void Trash(Transform item)

@@ -35,6 +35,8 @@ namespace UnityEngine {
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Animation> animations = new List<Animation>();
+		// Every live collider, so the physics queries need not walk every object.
+		internal static readonly List<Collider> colliders = new List<Collider>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -82,6 +84,7 @@ namespace UnityEngine {
 			objects.RemoveAll(o => o.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
 			animations.RemoveAll(a => a.destroyed);
+			colliders.RemoveAll(c => c.destroyed);
 			coroutines.RemoveAll(c => c.done);
 		}
 
@@ -241,6 +244,7 @@ namespace UnityEngine {
 			objects.Clear();
 			behaviours.Clear();
 			animations.Clear();
+			colliders.Clear();
 			coroutines.Clear();
 			invokes.Clear();
 			doomed.Clear();

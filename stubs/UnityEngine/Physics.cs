@@ -14,10 +14,8 @@ namespace UnityEngine {
 
 	public static class Physics {
 		static IEnumerable<Collider> Colliders(int layerMask) {
-			foreach (GameObject g in Runtime.objects) {
-				if (g.destroyed || (layerMask & (1 << g.layer)) == 0 || !g.activeInHierarchy) continue;
-				foreach (Component c in g.components) if (c is Collider k && k.enabled && !k.destroyed) yield return k;
-			}
+			foreach (Collider c in Runtime.colliders)
+				if (!c.destroyed && c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.gameObject.activeInHierarchy) yield return c;
 		}
 
 		static IEnumerable<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask) {
@@ -41,6 +39,7 @@ namespace UnityEngine {
 
 	public abstract class Collider : Component {
 		public bool enabled = true;
+		internal override void Attach(GameObject go) { base.Attach(go); Runtime.colliders.Add(this); }
 		public PhysicMaterial material;
 		internal Rigidbody attachedRigidbody {
 			get {

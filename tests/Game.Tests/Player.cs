@@ -37,6 +37,9 @@ static class Player
 	internal static void ToMap()
 	{
 		Tap("play");
+		Do("wait 2");
+		// Once a save slot is in use, play opens the save slot window.
+		if (Shows("saveSlot1")) Tap("saveSlot1");
 		Do("wait 8");
 		Assert.Equal("MapMenu", EngineHost.CurrentScene);
 	}

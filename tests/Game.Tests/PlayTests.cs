@@ -1,0 +1,201 @@
+using System.Linq;
+using GameAnalyticsSDK;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests
+{
+	// Starts the game again on its save and goes back to the map (through the save slot window once a slot is taken),
+	// closing the pop-up the map may show.
+	static void Again()
+	{
+		Player.Restart();
+		Player.Tap("play");
+		Player.Do("wait 2");
+		if (Player.Shows("saveSlot1")) Player.Tap("saveSlot1");
+		Player.Do("wait 8");
+		Assert.Equal("MapMenu", EngineHost.CurrentScene);
+		if (Player.Shows("popUpCloseButton")) Player.Tap("popUpCloseButton");
+		Player.Do("wait 1");
+	}
+
+	// Levels 1 to last won as SaveVictoryData leaves them (the tutorial done, level 16 opening endless), saved, and the game started again.
+	static void Won(int last)
+	{
+		for (int level = 1; level <= last; level++) DataManager.levelDataList[level]["status"] = DataManager.levelDataList[level]["victory"] = 1;
+		if (last >= 16) DataManager.specialUnlockDataList[GameManager.IndexOfInt(DataManager.specialUnlockList, 48)]["lv"] = 1;
+		DataManager.tutorialLevel = 2;
+		DataManager.mapTutorial = 0;
+		DataManager.instance.SaveData();
+		Again();
+	}
+
+	static void Start(int level, params string[] chosen)
+	{
+		Player.Tap("levelSelect" + level);
+		Player.Do(level == 0 ? "wait 14" : "wait 5");
+		foreach (string button in chosen) Player.Tap(button);
+		Player.Tap("selectContinue");
+		Player.Do("wait 5");
+	}
+
+	// Plays on, with no more animals sent, until the level ends.
+	static void UntilOver()
+	{
+		for (int i = 0; i < 600 && GameManager.instance.gameState != gameStates.finished; i++) Player.Do("wait 1");
+		Player.Do("wait 2");
+	}
+
+	[Fact]
+	public void LostLevelCountsDefeatAndOffersRetryAndMap()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		Won(2);
+		Start(3, "ape");
+		GameAnalytics.Events.Clear();
+		UntilOver();
+		Assert.False(GameManager.instance.victory);
+		Assert.Empty(GameManager.instance.levelTreeList);
+		Assert.True(Player.Shows("levelRetry"));
+		Assert.True(Player.Shows("levelContinue"));
+		Assert.Contains("Progression Fail Continent01 03 Tree35 0", GameAnalytics.Events);
+
+		Player.Tap("levelRetry");
+		Player.Do("wait 8");
+		Assert.Equal(3, GameManager.level);
+		Assert.True(Player.Shows("selectContinue"));
+		Player.Tap("ape");
+		Player.Tap("selectContinue");
+		Player.Do("wait 5");
+		UntilOver();
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+		Assert.Equal("MapMenu", EngineHost.CurrentScene);
+
+		Again();
+		Assert.Equal(2, DataManager.levelDataList[3]["defeat"]);
+		Assert.Equal(0, DataManager.levelDataList[3]["status"]);
+	}
+
+	[Fact]
+	public void LevelTwoIsWonWhenTheTruckFallsAndOpensLevelThree()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		Won(1);
+		Assert.False(Player.Shows("levelSelect3"));
+		Player.PlayLevel(2);
+		Assert.True(GameManager.instance.victory);
+		Assert.Equal(NpcController.actionStates.dead, GameManager.instance.bigTruck.actionState);
+		Assert.Equal(1, DataManager.levelDataList[2]["status"]);
+		Player.Tap("victoryShowUnlock");
+		Player.Do("wait 5");
+		Player.Tap("unlockinstantBanana");
+		Player.Do("wait 10");
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+		Assert.True(Player.Shows("levelSelect3"));
+	}
+
+	static ActionController Action(objectTypes type) =>
+		GameManager.instance.actionControllerTable.Values.FirstOrDefault(a => a.objectType == type && a.gameObject.activeInHierarchy && a.transform.position.y > -40);
+
+	[Fact]
+	public void PlayerWalksPicksBananaUpgradesFoodAndDropsAndThrowsActions()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		foreach (objectTypes action in new[] { objectTypes.coconuts, objectTypes.beeHive })
+			DataManager.actionDataList[GameManager.IndexOfInt(DataManager.actionList, (int)action)]["lv"] = 1;
+		Won(2);
+		Start(2, "ape", "coconuts", "beeHive");
+		Transform player = PlayerController.instance.thisTransform;
+		Player.Do("hold left 1");
+		Assert.Equal(0.5f, player.position.x, 2);
+		Player.Do("hold right 2");
+		Assert.Equal(3.5f, player.position.x, 2);
+
+		Player.Do("wait 15");
+		Player.Tap("foodButton");
+		Assert.Equal(2, GameManager.instance.foodLevel);
+		Assert.Contains("text textMesh: " + GameManager.instance.foodAmount + "/170", Program.Show());
+		int food = GameManager.instance.foodAmount;
+		Player.Tap("banana");
+		Assert.InRange(GameManager.instance.foodAmount, food + 10, food + 13);
+
+		Player.Do("wait 4");
+		Player.Tap("beeHive");
+		Assert.Equal(objectKinds.actionThrow, Action(objectTypes.beeHive).objectKind);
+		Assert.True(Action(objectTypes.beeHive).transform.position.x > player.position.x);
+		Player.Tap("coconuts");
+		Assert.Equal(player.position.x + 1.5f, Action(objectTypes.coconuts).transform.position.x, 2);
+		Player.Do("wait 3");
+		Player.Tap("ape");
+		Player.Do("wait 5");
+		Assert.Contains(GameManager.instance.npcControllerTable.Values, npc => npc.objectType == objectTypes.apeCoconut && npc.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void EndlessOpensAfterLevelSixteenAndSavesItsTime()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		Player.Tap("endless");
+		Assert.True(Player.Shows("endlessWindowClose"));
+		Player.Tap("endlessWindowClose");
+		Assert.True(Player.Shows("endless"));
+
+		Won(16);
+		Player.Tap("endless");
+		Player.Do("wait 14");
+		Assert.Equal(0, GameManager.level);
+		Player.Tap("ape");
+		Player.Tap("selectContinue");
+		Player.Do("wait 5");
+		int[,] firstList = GameManager.instance.currentSpawnList;
+		GameAnalytics.Events.Clear();
+		UntilOver();
+		Assert.False(GameManager.instance.victory);
+		Assert.NotSame(firstList, GameManager.instance.currentSpawnList);
+		int time = GameManager.instance.endlessTimer;
+		Assert.True(time > 60);
+		Assert.Equal(time, DataManager.endlessTimeScore);
+		Assert.Contains("Progression Fail Survival 00 Tree35 " + time, GameAnalytics.Events);
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+
+		Again();
+		Assert.Equal(time, DataManager.endlessTimeScore);
+	}
+
+	[Fact]
+	public void AdForFreeAcornsGivesThemOnce()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		Won(2);
+		Player.Tap("windowBuyAcorn");
+		Assert.True(GuiManager.instance.shopAcornWindow.windowOpen);
+		int acorns = DataManager.acornAmount;
+		GameAnalytics.Events.Clear();
+		Player.Tap("acornFree");
+		Player.Do("wait 1");
+		Assert.Equal(acorns + 5, DataManager.acornAmount);
+		Assert.Contains("Design Ads:Rewarded 1", GameAnalytics.Events);
+		Player.Tap("acornFree");
+		Player.Do("wait 1");
+		Assert.Equal(acorns + 5, DataManager.acornAmount);
+	}
+
+	[Fact]
+	public void LevelStartAndEndAndResourcesAreTrackedOnlyWithAnalyticsOn()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		GameAnalytics.Events.Clear();
+		Player.PlayLevel(1);
+		Assert.Equal(new[] { "Progression Start Continent01 01", "Progression Complete Continent01 01 Tree100 3" },
+			GameAnalytics.Events.Where(e => e.StartsWith("Progression")));
+	}
+}
