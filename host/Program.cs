@@ -1,5 +1,5 @@
 // The start: plays the part of the Unity player. It builds each scene the game loads, runs frames and
-// reads the player's commands (tap NAME, wait SECONDS, hold left|right SECONDS, key escape, show, fb login NAME, fb friend NAME, quit).
+// reads the player's commands (tap NAME, wait SECONDS, key escape, show, fb login NAME, fb friend NAME, quit).
 using System;
 using System.IO;
 using System.Linq;
@@ -392,16 +392,6 @@ public static class Program
 				break;
 			case "show":
 				Console.WriteLine(Show());
-				break;
-			case "hold":
-				// A finger held on that side of the screen, as a player walks: a fresh touch each other frame.
-				string[] hold = arg.Split(' ');
-				for (int i = 0; i < float.Parse(hold[1], System.Globalization.CultureInfo.InvariantCulture) * 15; i++)
-				{
-					EngineHost.Tap(new Vector2(hold[0] == "left" ? 40 : Screen.width - 40, Screen.height / 2));
-					EngineHost.Step();
-					EngineHost.Step();
-				}
 				break;
 			case "fb":
 				string[] fb = arg.Split(' ', 2);

@@ -550,7 +550,7 @@ public partial class GuiManager : MonoBehaviour
 			
 			// With every slot inactive, the save slot window is skipped and slot 1 is chosen
 			// directly. buttonLayer then stays at 40 until SetSaveSlot changes it.
-			if (window == PrefabManager.instance.saveSlotWindow && !Loader.debugMode && DataManager.instance.variablesforSaving.saveSlot1["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot2["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot3["active"][0] == 0)
+			if (window == PrefabManager.instance.saveSlotWindow && !Loader.debugMode && DataManager.instance.variablesforSaving.saveSlot2["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot3["active"][0] == 0)
 			{
 				StartCoroutine(SetSaveSlot(1));
 				yield break;

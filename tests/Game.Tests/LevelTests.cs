@@ -26,7 +26,8 @@ public class LevelTests
 
 		Player.Restart();
 		Player.ToMap();
-		Assert.True(Player.Shows("levelSelect2"));
+		Assert.Equal(1, DataManager.levelDataList[1]["victory"]);
+		Assert.Equal(1, DataManager.tutorialLevel);
 		Assert.Equal(3, DataManager.leafAmount);
 	}
 }

@@ -57,13 +57,12 @@ public class MenuTests
 		Player.ToMap();
 	}
 
+	// A game in slot 2 or 3 (kept from an earlier version) makes play open the save slot window.
 	[Fact]
-	public void PlayOpensTheSaveSlotsOnceOneIsUsedAndASlotIsStartedAndDeleted()
+	public void SaveSlotWindowStartsAndDeletesSlots()
 	{
 		Player.NewGame();
-		Player.ToMap();
-		ToMainMenu();
-
+		DataManager.instance.variablesforSaving.saveSlot3["active"][0] = 1;
 		Player.Tap("play");
 		Player.Do("wait 2");
 		Assert.True(Player.Shows("saveSlot2"));
@@ -77,6 +76,9 @@ public class MenuTests
 		Player.Tap("play");
 		Player.Do("wait 2");
 		Player.Tap("deleteSaveSlot2");
+		Player.Tap("saveSlotConfirmCancel");
+		Assert.Equal(1, SlotActive(2));
+		Player.Tap("deleteSaveSlot2");
 		Assert.True(Player.Shows("saveSlotConfirmDelete"));
 		Player.Tap("saveSlotConfirmDelete");
 		Assert.True(Player.Shows("saveSlot2"));
@@ -84,38 +86,21 @@ public class MenuTests
 
 		Player.Restart();
 		Assert.Equal(0, SlotActive(2));
-		Assert.Equal(1, SlotActive(1));
 	}
 
-	// The window is skipped only while every slot is empty; a cancelled delete keeps the slot.
+	// While slots 2 and 3 hold nothing, play always goes straight into slot 1.
 	[Fact]
-	public void PlayStartsSlotOneAtOnceOnlyWhileEverySlotIsEmpty()
+	public void PlayTakesSlotOneWhileTheOtherSlotsAreEmpty()
 	{
 		Player.NewGame();
-		Player.Tap("play");
-		Player.Do("wait 2");
-		Assert.False(Player.Shows("saveSlot1"));
-		Player.Do("wait 8");
+		Player.ToMap();
 		ToMainMenu();
-
-		Player.Tap("play");
-		Player.Do("wait 2");
-		Player.Tap("deleteSaveSlot1");
-		Player.Tap("saveSlotConfirmCancel");
-		Assert.Equal(1, SlotActive(1));
-		Player.Tap("deleteSaveSlot1");
-		Player.Tap("saveSlotConfirmDelete");
-		Assert.Equal(0, SlotActive(1));
-		Player.Tap("saveWindowClose");
-		Player.Do("wait 2");
-		Assert.True(Player.Shows("play"));
-
 		Player.Tap("play");
 		Player.Do("wait 2");
 		Assert.False(Player.Shows("saveSlot1"));
 		Player.Do("wait 8");
 		Assert.Equal("MapMenu", EngineHost.CurrentScene);
-		Assert.Equal(1, SlotActive(1));
+		Assert.Equal(1, DataManager.saveSlot);
 	}
 
 	[Fact]

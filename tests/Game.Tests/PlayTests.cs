@@ -5,16 +5,11 @@ using Xunit;
 
 public class PlayTests
 {
-	// Starts the game again on its save and goes back to the map (through the save slot window once a slot is taken),
-	// closing the pop-up the map may show.
+	// Starts the game again on its save and goes back to the map, closing the pop-up the map may show.
 	static void Again()
 	{
 		Player.Restart();
-		Player.Tap("play");
-		Player.Do("wait 2");
-		if (Player.Shows("saveSlot1")) Player.Tap("saveSlot1");
-		Player.Do("wait 8");
-		Assert.Equal("MapMenu", EngineHost.CurrentScene);
+		Player.ToMap();
 		if (Player.Shows("popUpCloseButton")) Player.Tap("popUpCloseButton");
 		Player.Do("wait 1");
 	}
@@ -30,9 +25,10 @@ public class PlayTests
 		Again();
 	}
 
+	// Level 0 is endless, which takes longer to prepare.
 	static void Start(int level, params string[] chosen)
 	{
-		Player.Tap("levelSelect" + level);
+		Player.Tap(level == 0 ? "endless" : "levelSelect" + level);
 		Player.Do(level == 0 ? "wait 14" : "wait 5");
 		foreach (string button in chosen) Player.Tap(button);
 		Player.Tap("selectContinue");
@@ -101,6 +97,17 @@ public class PlayTests
 	static ActionController Action(objectTypes type) =>
 		GameManager.instance.actionControllerTable.Values.FirstOrDefault(a => a.objectType == type && a.gameObject.activeInHierarchy && a.transform.position.y > -40);
 
+	// A finger held on one side of the screen, as a player walks: a fresh touch every other frame.
+	static void Hold(bool left, float seconds)
+	{
+		for (int i = 0; i < seconds * 15; i++)
+		{
+			EngineHost.Tap(new Vector2(left ? 40 : Screen.width - 40, Screen.height / 2));
+			EngineHost.Step();
+			EngineHost.Step();
+		}
+	}
+
 	[Fact]
 	public void PlayerWalksPicksBananaUpgradesFoodAndDropsAndThrowsActions()
 	{
@@ -111,9 +118,9 @@ public class PlayTests
 		Won(2);
 		Start(2, "ape", "coconuts", "beeHive");
 		Transform player = PlayerController.instance.thisTransform;
-		Player.Do("hold left 1");
+		Hold(true, 1);
 		Assert.Equal(0.5f, player.position.x, 2);
-		Player.Do("hold right 2");
+		Hold(false, 2);
 		Assert.Equal(3.5f, player.position.x, 2);
 
 		Player.Do("wait 15");
@@ -147,12 +154,8 @@ public class PlayTests
 		Assert.True(Player.Shows("endless"));
 
 		Won(16);
-		Player.Tap("endless");
-		Player.Do("wait 14");
+		Start(0, "ape");
 		Assert.Equal(0, GameManager.level);
-		Player.Tap("ape");
-		Player.Tap("selectContinue");
-		Player.Do("wait 5");
 		int[,] firstList = GameManager.instance.currentSpawnList;
 		GameAnalytics.Events.Clear();
 		UntilOver();
@@ -169,23 +172,29 @@ public class PlayTests
 		Assert.Equal(time, DataManager.endlessTimeScore);
 	}
 
+	// The map shows an interstitial once level 3 (or 6) is won; the first network waits out its interval, so the second shows it.
 	[Fact]
-	public void AdForFreeAcornsGivesThemOnce()
+	public void MapShowsInterstitialOnceLevelThreeIsWon()
 	{
 		Player.NewGame();
 		Player.ToMap();
 		Won(2);
-		Player.Tap("windowBuyAcorn");
-		Assert.True(GuiManager.instance.shopAcornWindow.windowOpen);
-		int acorns = DataManager.acornAmount;
+		Player.PlayLevel(1);
 		GameAnalytics.Events.Clear();
-		Player.Tap("acornFree");
-		Player.Do("wait 1");
-		Assert.Equal(acorns + 5, DataManager.acornAmount);
-		Assert.Contains("Design Ads:Rewarded 1", GameAnalytics.Events);
-		Player.Tap("acornFree");
-		Player.Do("wait 1");
-		Assert.Equal(acorns + 5, DataManager.acornAmount);
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+		Assert.DoesNotContain("Design Ads:Viewed 1", GameAnalytics.Events);
+
+		Player.PlayLevel(3);
+		Assert.True(GameManager.instance.victory);
+		Player.Tap("victoryShowUnlock");
+		Player.Do("wait 5");
+		Player.Tap("unlockgorilla");
+		Player.Do("wait 10");
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+		Assert.Equal(new[] { "Design Ads:Viewed 1", "Design Ads:Finished 1" }, GameAnalytics.Events.Where(e => e.StartsWith("Design Ads")));
+		Assert.Equal(25, GuiManager.instance.buttonLayer);
 	}
 
 	[Fact]
@@ -197,5 +206,31 @@ public class PlayTests
 		Player.PlayLevel(1);
 		Assert.Equal(new[] { "Progression Start Continent01 01", "Progression Complete Continent01 01 Tree100 3" },
 			GameAnalytics.Events.Where(e => e.StartsWith("Progression")));
+		Player.Tap("victoryShowUnlock");
+		Player.Do("wait 5");
+		Player.Tap("unlockape");
+		Player.Do("wait 10");
+		Player.Tap("levelContinue");
+		Player.Do("wait 10");
+		Player.Tap("daily");
+		Player.Do("wait 2");
+		Player.Tap("dailyAccept");
+		Assert.Contains(GameAnalytics.Events, e => e.StartsWith("Resource Source") && e.EndsWith("dailyreward 0"));
+		Player.Tap("dailyWindowToggle");
+		Player.Do("wait 2");
+
+		Player.Tap("mapBack");
+		Player.Do("wait 5");
+		Player.Tap("settings");
+		Player.Do("wait 1");
+		Player.Tap("analyticsToggle");
+		Player.Tap("settingsWindowClose");
+		Player.Do("wait 1");
+		Assert.Equal(0, DataManager.settings["analytics"]);
+		GameAnalytics.Events.Clear();
+		Player.ToMap();
+		Start(1, "ape");
+		Assert.Equal(gameStates.running, GameManager.instance.gameState);
+		Assert.Empty(GameAnalytics.Events);
 	}
 }

@@ -56,6 +56,8 @@ public class SocialTests
 	static string LuckyDrawCard(int acorns)
 	{
 		SavedGame(acorns, 1, 2, 6);
+		// Once level 6 is won, the map asks to log in to Facebook.
+		Player.Tap("popUpCloseButton");
 		Player.PlayLevel(7);
 		Player.Tap("victoryShowUnlock");
 		Player.Do("wait 5", "tap unlockinventoryMelon", "wait 15");
