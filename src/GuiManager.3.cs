@@ -548,7 +548,7 @@ public partial class GuiManager : MonoBehaviour
 				dragLayer = 40;
 			}
 			
-			// With every slot inactive, the save slot window is skipped and slot 1 is chosen
+			// With slots 2 and 3 inactive, the save slot window is skipped and slot 1 is chosen
 			// directly. buttonLayer then stays at 40 until SetSaveSlot changes it.
 			if (window == PrefabManager.instance.saveSlotWindow && !Loader.debugMode && DataManager.instance.variablesforSaving.saveSlot2["active"][0] == 0 && DataManager.instance.variablesforSaving.saveSlot3["active"][0] == 0)
 			{
