@@ -106,9 +106,6 @@ public class ButtonController : MonoBehaviour
 				else if (powerUpAmount > 0) GameManager.instance.selectedPowerUps.Add(type);
 				TogglePowerUp();
 				break;
-			case buttonTypes.cameraMove:
-				// The camera moves while pressed (OnPress); the input loop stops it.
-				break;
 			case buttonTypes.pause:
 				gui.TogglePauseWindow(true);
 				break;
@@ -246,10 +243,6 @@ public class ButtonController : MonoBehaviour
 			case buttonTypes.rateNo:
 				gui.HideRateWindow();
 				break;
-			case buttonTypes.PopUpClose:
-			case buttonTypes.PopUpAction:
-				// PopUpShow gives these their onReleaseProcedure.
-				break;
 
 			case buttonTypes.facebook:
 				GameManager.instance.Facebook();
@@ -382,10 +375,6 @@ public class ButtonController : MonoBehaviour
 			case buttonTypes.sTab:
 				gui.ToggleSTabs(index);
 				break;
-			case buttonTypes.sSlider:
-			case buttonTypes.aSlider:
-				// Dragged on the s layer; a tap does nothing.
-				break;
 			case buttonTypes.sItem:
 				// Store items go to the store; the rest are bought with acorns once confirmed.
 				if ((int)SManager.sData[GameManager.IndexOfInt(SManager.sList, type)]["curr"] == Curr.hard) SManager.B(type);
@@ -485,15 +474,6 @@ public class ButtonController : MonoBehaviour
 			case buttonTypes.luckyDrawAccept:
 				LuckyDraw.instance.LuckyDrawAccept();
 				break;
-			case buttonTypes.recordOptionToggle:
-			case buttonTypes.recordOptionFaceVideo:
-			case buttonTypes.recordOptionFaceAudio:
-			case buttonTypes.recordOptionFaceOff:
-			case buttonTypes.recordOpen:
-			case buttonTypes.recordShare:
-			case buttonTypes.recordPlay:
-				// No device here records video.
-				break;
 		}
 	}
 
@@ -538,6 +518,7 @@ public class ButtonController : MonoBehaviour
 		else if (action.objectKind == objectKinds.actionThrow) action.FlyStart();
 
 		if (objectType == objectTypes.instantBanana) GameManager.instance.InstantBananaSpawn();
+		else if (objectType == objectTypes.playerBig) PlayerController.instance.PlayerBig();
 	}
 
 	void UpgradeFood()

@@ -805,7 +805,6 @@ public partial class GuiManager : MonoBehaviour {
 		GameManager.instance.PowerUpsActivate();
 		GameManager.instance.StartBananaSpawn();
 
-		// Touch screens play the level through DetectTouchLevel; otherwise DetectInput reads mouse and keys.
 		StopCoroutine("DetectTouch");
 		StartCoroutine(Input.touchSupported ? "DetectTouchLevel" : "DetectInput");
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 // reached through the typed self-references unitController / enemyController.
 public class NpcController : MonoBehaviour {
 
-	public enum actionStates { spawn, idle, busy, walk, attack, dead, runAway, cheer, cutTree, parachute, none, playerWalk, climb, stand, collect }
+	public enum actionStates { idle, walk, attack, dead, runAway, cheer, cutTree, parachute, none, playerWalk, climb, stand, collect }
 
 	public objectTypes objectType;
 	internal objectKinds objectKind;

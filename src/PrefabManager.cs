@@ -102,7 +102,6 @@ public class PrefabManager : MonoBehaviour
 					prefab.AddComponent<Rigidbody>().useGravity = false;
 					CollectController collect = prefab.AddComponent<CollectController>();
 					collect.objectType = type;
-					// The food a banana or a meat drop gives.
 					if (type == objectTypes.banana || type == objectTypes.meat)
 					{
 						collect.foodAmount = 10;

@@ -1,11 +1,9 @@
 using UnityEngine;
 
-// Gameplay video recording. No device here records, so only whether it is shown is kept.
+// Gameplay video recording. No device here records.
 public class RecorderReplay : MonoBehaviour
 {
 	internal static RecorderReplay instance;
-
-	internal bool showing;
 
 	void Awake()
 	{
@@ -19,13 +17,7 @@ public class RecorderReplay : MonoBehaviour
 		}
 	}
 
-	internal void Show()
-	{
-		showing = true;
-	}
-
 	internal void Hide()
 	{
-		showing = false;
 	}
 }

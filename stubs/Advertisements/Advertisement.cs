@@ -14,7 +14,7 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		public enum DebugLevel { NONE = 0, ERROR = 1, WARNING = 2, INFO = 4, DEBUG = 8 }
+		public enum DebugLevel { ERROR = 1 }
 
 		public static DebugLevel debugLevel { get; set; }
 		public static bool isSupported => true;

@@ -15,7 +15,6 @@ namespace Facebook.Unity
 	public interface IResult
 	{
 		string Error { get; }
-		bool Cancelled { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 	public interface IGraphResult : IResult { }
@@ -26,12 +25,11 @@ namespace Facebook.Unity
 	class Result : IGraphResult, ILoginResult, IAppRequestResult, IShareResult
 	{
 		public string Error { get; set; }
-		public bool Cancelled { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; } = new Dictionary<string, object>();
 
 		internal static Result Cancel()
 		{
-			var r = new Result { Cancelled = true };
+			var r = new Result();
 			r.ResultDictionary["cancelled"] = true;
 			return r;
 		}

@@ -8,17 +8,16 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum ProductType { Consumable }
+	public enum PurchaseProcessingResult { Pending }
+	public enum InitializationFailureReason { }
+	public enum PurchaseFailureReason { UserCancelled }
 
 	public interface IExtensionProvider { }
 
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
@@ -26,38 +25,26 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
-		void InitiatePurchase(Product product, string payload);
 		void InitiatePurchase(string productId, string payload);
-		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
 		void ConfirmPendingPurchase(Product product);
 	}
 
 	public class ProductDefinition
 	{
 		public string id { get; internal set; }
-		public string storeSpecificId { get; internal set; }
-		public ProductType type { get; internal set; }
 	}
 
-	// The stand-in store has no catalogue of prices or titles: the metadata stays empty.
+	// The stand-in store has no catalogue of prices: the price stays empty.
 	public class ProductMetadata
 	{
-		public string localizedPriceString { get; internal set; } = "";
-		public string localizedTitle { get; internal set; } = "";
-		public string localizedDescription { get; internal set; } = "";
-		public string isoCurrencyCode { get; internal set; } = "";
-		public decimal localizedPrice { get; internal set; }
+		public string localizedPriceString { get; } = "";
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; internal set; }
-		public ProductMetadata metadata { get; internal set; } = new ProductMetadata();
-		public bool availableToPurchase => true;
+		public ProductMetadata metadata { get; } = new ProductMetadata();
 		public string transactionID { get; internal set; }
-		public string receipt { get; internal set; }
-		public bool hasReceipt => !string.IsNullOrEmpty(receipt);
 	}
 
 	public class ProductCollection
@@ -100,7 +87,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products.list.Add(new Product { definition = new ProductDefinition { id = id, storeSpecificId = id, type = type } });
+			products.list.Add(new Product { definition = new ProductDefinition { id = id } });
 			return this;
 		}
 	}
@@ -139,16 +126,6 @@ namespace UnityEngine.Purchasing
 			InitiatePurchase(products.WithID(productId), payload);
 		}
 
-		public void InitiatePurchase(Product product)
-		{
-			InitiatePurchase(product, "");
-		}
-
-		public void InitiatePurchase(string productId)
-		{
-			InitiatePurchase(productId, "");
-		}
-
 		public void InitiatePurchase(Product product, string payload)
 		{
 			if(product == null)
@@ -166,7 +143,6 @@ namespace UnityEngine.Purchasing
 					return;
 				}
 				product.transactionID = "standin." + ++transactions;
-				product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
 				listener.ProcessPurchase(new PurchaseEventArgs(product));
 			});
 		}

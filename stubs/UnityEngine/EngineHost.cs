@@ -18,7 +18,6 @@ namespace UnityEngine {
 		public static Action<string> Log = Console.WriteLine;
 		public static void Reset() => Runtime.Reset();
 		public static string CurrentScene => Runtime.scene;
-		public static IEnumerable<GameObject> AllObjects => Runtime.objects.Where(o => !o.destroyed).ToArray();
 	}
 
 	internal sealed class Invocation {

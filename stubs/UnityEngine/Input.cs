@@ -6,7 +6,7 @@ using System.IO;
 using System.Text.Json;
 
 namespace UnityEngine {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Ended, Canceled }
 
 	public enum KeyCode {
 		Escape = 27, Space = 32,
@@ -78,7 +78,7 @@ namespace UnityEngine {
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
 		Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
 		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional
 	}
 
 	public static class Application {
@@ -111,7 +111,7 @@ namespace UnityEngine {
 		public static Object Load(string path, Type systemTypeInstance) => Runtime.Asset(systemTypeInstance, path.Substring(path.LastIndexOf('/') + 1));
 	}
 
-	// Kept as "i:", "f:" or "s:"-prefixed strings in one JSON file under Application.persistentDataPath.
+	// Kept as "i:" or "s:"-prefixed strings in one JSON file under Application.persistentDataPath.
 	public static class PlayerPrefs {
 		static Dictionary<string, string> prefs;
 		static string file;
@@ -136,13 +136,9 @@ namespace UnityEngine {
 		}
 		static string Get(string key, char kind) => Prefs.TryGetValue(key, out string v) && v[0] == kind ? v.Substring(2) : null;
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => Prefs.Remove(key);
-		public static void DeleteAll() => Prefs.Clear();
 		public static void SetInt(string key, int value) => Prefs[key] = "i:" + value.ToString(CultureInfo.InvariantCulture);
-		public static void SetFloat(string key, float value) => Prefs[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture);
 		public static void SetString(string key, string value) => Prefs[key] = "s:" + value;
 		public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
 	}
 }

@@ -42,7 +42,6 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public Transform transform { get; }
 		public GameObject gameObject => this;
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			placeholder = Runtime.building > 0;
@@ -96,7 +95,7 @@ namespace UnityEngine {
 		internal readonly List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get => localPos; set => localPos = value; }
-		public Quaternion localRotation { get => localRot; set => localRot = value; }
+		public Quaternion localRotation { set => localRot = value; }
 		public Vector3 localScale { get => localScl; set => localScl = value; }
 		public Vector3 position {
 			get => parentT is null ? localPos : parentT.TransformPoint(localPos);
@@ -174,7 +173,6 @@ namespace UnityEngine {
 			return Runtime.StartCoroutine(this, (IEnumerator)Runtime.Call(this, m, withArg ? new[] { value } : null), methodName);
 		}
 		public void StopCoroutine(string methodName) => Runtime.StopCoroutines(this, c => c.name == methodName);
-		public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutines(this, c => c == routine);
 		public void StopAllCoroutines() => Runtime.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => Runtime.AddInvoke(this, methodName, time, -1);

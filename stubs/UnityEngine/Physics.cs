@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine {
 	public struct RaycastHit {
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
 		// The body's transform when the collider belongs to a Rigidbody, as in Unity.
 		public Transform transform => collider is null ? null : (collider.attachedRigidbody?.transform ?? collider.transform);
@@ -22,7 +21,7 @@ namespace UnityEngine {
 			direction = direction.normalized;
 			foreach (Collider c in Colliders(layerMask))
 				if (c.Cast(origin, direction, radius, out float t, out bool inside) && (inside ? radius > 0 : t <= maxDistance))
-					yield return new RaycastHit { collider = c, distance = t, point = origin + direction * t };
+					yield return new RaycastHit { collider = c, distance = t };
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) {
@@ -55,7 +54,7 @@ namespace UnityEngine {
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) {
 			hitInfo = default;
 			if (!enabled || !gameObject.activeInHierarchy || !Cast(ray.origin, ray.direction, 0, out float t, out bool inside) || inside || t > maxDistance) return false;
-			hitInfo = new RaycastHit { collider = this, distance = t, point = ray.GetPoint(t) };
+			hitInfo = new RaycastHit { collider = this, distance = t };
 			return true;
 		}
 	}
@@ -163,7 +162,7 @@ namespace UnityEngine {
 	}
 
 	[Flags]
-	public enum RigidbodyConstraints { None = 0, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32 }
+	public enum RigidbodyConstraints { FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32 }
 
 	public class Rigidbody : Component {
 		public float mass = 1, drag, angularDrag = 0.05f, sleepThreshold = 0.005f;
@@ -171,7 +170,7 @@ namespace UnityEngine {
 		public bool useGravity = true;
 		public RigidbodyConstraints constraints;
 		bool sleeping;
-		public Vector3 position { get => transform.position; set => transform.position = value; }
+		public Vector3 position { get => transform.position; }
 		public bool IsSleeping() => sleeping;
 		public void Sleep() => sleeping = true;
 		public void WakeUp() => sleeping = false;

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
+	public enum TransparencySortMode { CustomAxis }
 
 	public class Camera : Behaviour {
 		public bool orthographic;
@@ -107,7 +107,7 @@ namespace UnityEngine {
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Texture mainTexture;
 		internal Material() { }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+		public Color color { set => SetColor("_Color", value); }
 		public void SetFloat(string name, float value) => floats[name] = value;
 		public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
 		public void SetColor(string name, Color value) => colors[name] = value;
@@ -140,7 +140,7 @@ namespace UnityEngine {
 
 	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1 }
 
 	public class AnimationClip : Object {
 		// Settable here: the host gives clips their length, there being no curves to measure.
@@ -158,7 +158,7 @@ namespace UnityEngine {
 		internal AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; wrapMode = clip.wrapMode; }
 		internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 		public float length => clip.length;
-		public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
+		public float normalizedTime { set => time = value * length; }
 		public static implicit operator bool(AnimationState s) => !(s is null);
 		public static bool operator ==(AnimationState a, AnimationState b) => ReferenceEquals(a, b);
 		public static bool operator !=(AnimationState a, AnimationState b) => !ReferenceEquals(a, b);
@@ -191,7 +191,6 @@ namespace UnityEngine {
 			states.Add(new AnimationState(newName, clip));
 		}
 		public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
-		public bool isPlaying => states.Exists(s => s.enabled);
 		public bool IsPlaying(string name) => states.Exists(s => s.name == name && s.enabled);
 
 		public bool Play() => clip != null && Play(clip.name);

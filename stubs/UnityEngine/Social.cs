@@ -19,8 +19,6 @@ namespace UnityEngine {
 namespace UnityEngine.SocialPlatforms {
 	public interface ILocalUser {
 		bool authenticated { get; }
-		string userName { get; }
-		string id { get; }
 		void Authenticate(Action<bool> callback);
 	}
 
@@ -42,8 +40,6 @@ namespace UnityEngine.SocialPlatforms {
 	public class Local : ISocialPlatform {
 		sealed class User : ILocalUser {
 			public bool authenticated { get; private set; }
-			public string userName => "Player";
-			public string id => "local";
 			public void Authenticate(Action<bool> callback) {
 				authenticated = true;
 				callback?.Invoke(true);

@@ -144,6 +144,25 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void PlayerGrowsBigForTenSecondsWithItsAction()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		DataManager.actionDataList[GameManager.IndexOfInt(DataManager.actionList, (int)objectTypes.playerBig)]["lv"] = 1;
+		Won(2);
+		Start(2, "ape", "playerBig");
+		PlayerController player = PlayerController.instance;
+		float damage = player.damage;
+		Player.Do("wait 5");
+		Player.Tap("playerBig");
+		Assert.Equal(1.5f, player.thisTransform.localScale.x);
+		Assert.Equal(damage * 2, player.damage);
+		Player.Do("wait 11");
+		Assert.Equal(1f, player.thisTransform.localScale.x);
+		Assert.Equal(damage, player.damage);
+	}
+
+	[Fact]
 	public void EndlessOpensAfterLevelSixteenAndSavesItsTime()
 	{
 		Player.NewGame();
