@@ -43,10 +43,6 @@ public class SListener : MonoBehaviour, IStoreListener
 		}
 	}
 
-	public void OnInitializeFailed(InitializationFailureReason error)
-	{
-	}
-
 	internal void P(string sku, string devPayload)
 	{
 		if (controller == null)

@@ -10,7 +10,6 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType { Consumable }
 	public enum PurchaseProcessingResult { Pending }
-	public enum InitializationFailureReason { }
 	public enum PurchaseFailureReason { UserCancelled }
 
 	public interface IExtensionProvider { }

@@ -48,16 +48,6 @@ public class MenuTests
 		Assert.Equal(0, DataManager.mapTutorial);
 	}
 
-	// A new process: Player.Restart keeps the game's statics, and a new session has played no level and shown no pop-up.
-	static void Relaunch()
-	{
-		DataManager.playedALevel = false;
-		DataManager.popUpDate = default;
-		Player.Restart();
-		Player.ToMap();
-	}
-
-	// A game in slot 2 or 3 (kept from an earlier version) makes play open the save slot window.
 	[Fact]
 	public void SaveSlotWindowStartsAndDeletesSlots()
 	{
@@ -226,13 +216,15 @@ public class MenuTests
 		Win(3, "gorilla");
 		Assert.False(Player.Shows("popUpButton"));
 
-		Relaunch();
+		Player.Restart();
+		Player.ToMap();
 		Assert.True(Player.Shows("popUpButton"));
 		Player.Tap("popUpCloseButton");
 		Assert.True(Player.Shows("mapBack"));
 		Assert.True(PlayerPrefs.GetInt("PopUpDatefacebook") > 0);
 
-		Relaunch();
+		Player.Restart();
+		Player.ToMap();
 		List<string> log = CaptureLog();
 		Assert.True(Player.Shows("rateStar0"));
 		Player.Tap("rateStar4");
@@ -241,7 +233,8 @@ public class MenuTests
 		Assert.Contains("OpenURL: " + DataManager.feedbackUrl, log);
 		Assert.True(Player.Shows("mapBack"));
 
-		Relaunch();
+		Player.Restart();
+		Player.ToMap();
 		Assert.True(Player.Shows("mapBack"));
 		Assert.False(Player.Shows("rateStar0") || Player.Shows("popUpButton"));
 	}

@@ -128,7 +128,7 @@ public class PlayTests
 		Assert.Equal(2, GameManager.instance.foodLevel);
 		Assert.Contains("text textMesh: " + GameManager.instance.foodAmount + "/170", Program.Show());
 		int food = GameManager.instance.foodAmount;
-		Player.Tap("banana");
+		Assert.True(Program.Tap("banana"));
 		Assert.InRange(GameManager.instance.foodAmount, food + 10, food + 13);
 
 		Player.Do("wait 4");

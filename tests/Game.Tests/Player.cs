@@ -17,9 +17,14 @@ static class Player
 		Restart();
 	}
 
-	// Quits and starts again on the same saved data.
+	// Quits and starts again on the same saved data. The game's statics outlive the engine's reset: those that a
+	// new session starts without (no level played, no pop-up shown, the map where it opens) are set as a new process has them.
 	internal static void Restart()
 	{
+		DataManager.playedALevel = DataManager.lastLevelVictory = false;
+		DataManager.popUpDate = default;
+		DataManager.oldMapPos[mapTypes.normal] = DataManager.oldMapPos[mapTypes.winter] = Vector3.zero;
+		GameManager.level = 1;
 		Environment.SetEnvironmentVariable("GAME_DATA", dataFolder);
 		Facebook.Unity.FB.StandIn.Reset();
 		EngineHost.Reset();
@@ -32,7 +37,12 @@ static class Player
 		foreach (string command in commands) Program.Command(command);
 	}
 
-	internal static void Tap(string name) => Assert.True(Program.Tap(name), "no button " + name);
+	// Waits, as a player does, up to ten seconds for the button to take touches.
+	internal static void Tap(string name)
+	{
+		for (int i = 0; i < 50 && !Shows(name); i++) Do("wait 0.2");
+		Assert.True(Program.Tap(name), "no button " + name + " in " + Program.Show());
+	}
 
 	internal static void ToMap()
 	{
