@@ -13,12 +13,7 @@ public class LevelTests
 
 		Player.PlayLevel(1);
 		Assert.True(GameManager.instance.victory);
-		Player.Tap("victoryShowUnlock");
-		Player.Do("wait 5");
-		Player.Tap("unlockape");
-		Player.Do("wait 10");
-		Player.Tap("levelContinue");
-		Player.Do("wait 10");
+		Player.TakeUnlock("ape");
 
 		Assert.Equal("MapMenu", EngineHost.CurrentScene);
 		Assert.True(Player.Shows("levelSelect2"));

@@ -85,12 +85,7 @@ public class PlayTests
 		Assert.True(GameManager.instance.victory);
 		Assert.Equal(NpcController.actionStates.dead, GameManager.instance.bigTruck.actionState);
 		Assert.Equal(1, DataManager.levelDataList[2]["status"]);
-		Player.Tap("victoryShowUnlock");
-		Player.Do("wait 5");
-		Player.Tap("unlockinstantBanana");
-		Player.Do("wait 10");
-		Player.Tap("levelContinue");
-		Player.Do("wait 10");
+		Player.TakeUnlock("instantBanana");
 		Assert.True(Player.Shows("levelSelect3"));
 	}
 
@@ -206,12 +201,7 @@ public class PlayTests
 
 		Player.PlayLevel(3);
 		Assert.True(GameManager.instance.victory);
-		Player.Tap("victoryShowUnlock");
-		Player.Do("wait 5");
-		Player.Tap("unlockgorilla");
-		Player.Do("wait 10");
-		Player.Tap("levelContinue");
-		Player.Do("wait 10");
+		Player.TakeUnlock("gorilla");
 		Assert.Equal(new[] { "Design Ads:Viewed 1", "Design Ads:Finished 1" }, GameAnalytics.Events.Where(e => e.StartsWith("Design Ads")));
 		Assert.Equal(25, GuiManager.instance.buttonLayer);
 	}
@@ -225,12 +215,7 @@ public class PlayTests
 		Player.PlayLevel(1);
 		Assert.Equal(new[] { "Progression Start Continent01 01", "Progression Complete Continent01 01 Tree100 3" },
 			GameAnalytics.Events.Where(e => e.StartsWith("Progression")));
-		Player.Tap("victoryShowUnlock");
-		Player.Do("wait 5");
-		Player.Tap("unlockape");
-		Player.Do("wait 10");
-		Player.Tap("levelContinue");
-		Player.Do("wait 10");
+		Player.TakeUnlock("ape");
 		Player.Tap("daily");
 		Player.Do("wait 2");
 		Player.Tap("dailyAccept");

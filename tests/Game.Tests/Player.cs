@@ -1,10 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ByName", "Game.Tests")]
+
+// The game keeps statics from one test to the next, as from one session to the next: the classes run in one order.
+public class ByName : ITestCollectionOrderer
+{
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections) => collections.OrderBy(c => c.DisplayName);
+}
 
 // Drives the game through the host, as a player does: its scenes, its commands.
 static class Player
@@ -67,6 +76,17 @@ static class Player
 			Do("tap ape", "wait 5");
 		}
 		Do("wait 5");
+	}
+
+	// After a win: the unlocked animal or item freed from its cage, then back to the map.
+	internal static void TakeUnlock(string unlock)
+	{
+		Tap("victoryShowUnlock");
+		Do("wait 5");
+		Tap("unlock" + unlock);
+		Do("wait 10");
+		Tap("levelContinue");
+		Do("wait 10");
 	}
 
 	internal static bool Shows(string button) => Program.Show().Split('\n').Contains("button " + button);
