@@ -234,6 +234,7 @@ public class ButtonController : MonoBehaviour
 				gui.PopUpHide(3);
 				break;
 			case buttonTypes.rateStar:
+				TrackManager.Track(trackEventNames.rate, index + 1);
 				gui.RateWindowSubmit();
 				break;
 			case buttonTypes.rateYes:
@@ -580,6 +581,7 @@ public class ButtonController : MonoBehaviour
 		DataManager.leafAmountSpent = 0;
 		DataManager.instance.UpdateLeafAmount();
 		DataManager.instance.SaveData();
+		if (selected != null) GuiManager.instance.UpgradeUpdate(Kind((int)selected.objectType), (int)selected.objectType);
 	}
 
 	static int Kind(int type)

@@ -323,6 +323,7 @@ public class DataManager : MonoBehaviour
 	internal void UpdateAcornAmount(bool update)
 	{
 		acornAmount = acornAB + acornAC + acornAchieved - acornAS;
+		if (update) UpdateMapAmounts();
 	}
 
 	// Levels pay their best leaf value times their best tree percent, plus replay bonuses.
@@ -333,6 +334,13 @@ public class DataManager : MonoBehaviour
 		{
 			leafAmount += Mathf.RoundToInt(level["leaf"] * level["percent"] * 0.01f) + level["bonus"];
 		}
+		UpdateMapAmounts();
+	}
+
+	// An open map shows the new amounts at once.
+	static void UpdateMapAmounts()
+	{
+		if (GameManager.instance != null && GameManager.instance.gameScene == gameScenes.mapMenu && GuiManager.instance != null) GuiManager.instance.UpdateAcornFieldsAmount();
 	}
 
 	internal int GetLeafSavedAmount(int slot)

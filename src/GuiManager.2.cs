@@ -606,7 +606,7 @@ public partial class GuiManager : MonoBehaviour {
 		}
 	}
 
-	private void UpdateAcornFieldsAmount() {
+	internal void UpdateAcornFieldsAmount() {
 
 		PrefabManager.instance.mapAcornAmount.text = "" + DataManager.acornAmount;
 		PrefabManager.instance.mapLeafAmount.text = "" + DataManager.leafAmount;

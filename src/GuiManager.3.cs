@@ -861,6 +861,7 @@ public partial class GuiManager : MonoBehaviour
 		window.Find("Enemies").GetComponent<TextMesh>().text = "" + GameManager.instance.enemiesKilled;
 		
 		continueButton = NewButton(continueType, -1, new Vector3(2f, -3f, -1f), window).transform;
+		NewButton(buttonTypes.facebookBrag, -1, new Vector3(0f, -3f, -1f), window);
 		
 		// Above the level bar, whose buttons stop reacting.
 		GameManager.SetLayer(window, 26);

@@ -5,7 +5,7 @@ public class Loader : MonoBehaviour
 {
 	internal static Loader instance;
 	internal static string nextScene = "MainMenu";
-	internal static string serverUrl = string.Empty;
+	internal static string serverUrl = "https://www.game-site.example/";
 	internal static bool debugMode;
 
 	void Awake()

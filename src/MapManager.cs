@@ -1818,6 +1818,7 @@ public class MapManager : MonoBehaviour
 				// bounds test guards the index.
 				DataManager.levelDataList[levelButtonToUnlock.buttonLevel]["levelUnlock"] = 1;
 				UnlockNewLevels(levelButtonToUnlock);
+				DataManager.instance.SaveData();
 			}
 		}
 	}

@@ -110,7 +110,7 @@ public class MenuTests
 		Player.Tap("facebookToggle");
 		Assert.Equal(1, DataManager.settings["facebook"]);
 		Player.Tap("privacyWebsite");
-		Assert.Contains("OpenURL: privacy", log);
+		Assert.Contains("OpenURL: https://www.game-site.example/privacy", log);
 		Player.Tap("settingsWindowClose");
 		Player.Do("wait 1");
 		Assert.True(Player.Shows("play"));
@@ -228,6 +228,7 @@ public class MenuTests
 		List<string> log = CaptureLog();
 		Assert.True(Player.Shows("rateStar0"));
 		Player.Tap("rateStar4");
+		Assert.Contains("GameAnalytics Design Rate 5", log);
 		Assert.True(Player.Shows("rateYes"));
 		Player.Tap("rateYes");
 		Assert.Contains("OpenURL: " + DataManager.feedbackUrl, log);

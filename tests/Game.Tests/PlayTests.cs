@@ -179,6 +179,8 @@ public class PlayTests
 		Assert.True(time > 60);
 		Assert.Equal(time, DataManager.endlessTimeScore);
 		Assert.Contains("Progression Fail Survival 00 Tree35 " + time, GameAnalytics.Events);
+		Player.Do("fb login Ann", "tap facebookBrag", "wait 1");
+		Assert.Equal("I just survived for " + time / 60 + " minutes! Can you beat it?", Facebook.Unity.FB.StandIn.Posts.Single()["title"]);
 		Player.Tap("levelContinue");
 		Player.Do("wait 10");
 

@@ -28,6 +28,7 @@ public class ShopTests
 		Player.ToMap();
 		ClaimDaily();
 		int leaves = DataManager.leafAmount;
+		Assert.Contains("text mapLeafAmount: " + leaves, Program.Show());
 		Player.Tap("upgrades");
 		Player.Do("wait 2");
 		Player.Tap("ape");
@@ -70,6 +71,7 @@ public class ShopTests
 		Player.Tap("upgrade");
 		Player.Tap("upgradeReset");
 		Player.Tap("upgradeResetConfirm");
+		Assert.Contains("text Level: 1", Program.Show());
 		Assert.Equal(1, Unit(objectTypes.ape)["lv"]);
 		Assert.Equal(leaves, DataManager.leafAmount);
 	}
@@ -106,6 +108,7 @@ public class ShopTests
 		Player.Tap("sConfirmBuy");
 		Assert.Equal(5, Owned(objectTypes.inventoryMelon));
 		Assert.Equal(100, DataManager.acornAmount);
+		Assert.Contains("text mapAcornAmount: 100", Program.Show());
 
 		Player.Restart();
 		Player.ToMap();

@@ -155,6 +155,40 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void BragAfterAWonLevelPostsTheLumberjacksWhacked()
+	{
+		Player.NewGame();
+		Player.Do("fb login Ann");
+		Player.ToMap();
+		Player.PlayLevel(1);
+		Player.Do("tap facebookBrag", "wait 1");
+		Assert.Equal("I just whacked 6 Lumberjacks! Can you beat it?", FB.StandIn.Posts.Single()["title"]);
+	}
+
+	// Level 17 waits for 40 trees or five days; asking friends opens it at once.
+	[Fact]
+	public void LevelOpenedByAskingFriendsStaysOpenAfterARestart()
+	{
+		SavedGame(0, Enumerable.Range(1, 16).ToArray());
+		// Once level 6 is won, the map asks to log in to Facebook.
+		Player.Do("fb login Ann", "fb friend Bob Smith");
+		Player.Tap("popUpCloseButton");
+		Player.Tap("levelSelect17");
+		Player.Tap("mapUnlockAskFriends");
+		Player.Do("wait 8");
+		Assert.Single(FB.StandIn.Requests);
+
+		Player.Restart();
+		Player.ToMap();
+		Assert.Equal(1, DataManager.levelDataList[17]["levelUnlock"]);
+		// The next session's pop-up is the rate window.
+		Player.Do("tap rateStar0", "tap rateNo");
+		Player.Tap("levelSelect17");
+		Player.Do("wait 5");
+		Assert.True(Player.Shows("selectContinue"));
+	}
+
+	[Fact]
 	public void GalleryShowsTheAnimalsAndTheLumberjacks()
 	{
 		Player.NewGame();
