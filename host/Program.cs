@@ -165,10 +165,8 @@ public static class Program
 		Buttons(prefabs.sWindow, "sTab", buttonTypes.sTab, 5, 25);
 		prefabs.windowBuyAcorn = Button(gui, "windowBuyAcorn", buttonTypes.windowBuyAcorn, 25);
 		Button(gui, "inventory", buttonTypes.inventoryToggle, 25);
-		// The purchase's confirm, failed and wait windows; Buy or BuyAcorn shows as the acorns allow.
-		Transform confirm = ConfirmWindow("SConfirmWindow", "sConfirmCancel");
-		Button(Child(confirm, "Buy"), "sConfirmBuy", buttonTypes.sConfirmBuy, 1);
-		Button(Child(confirm, "BuyAcorn"), "sConfirmBuyAcorn", buttonTypes.sConfirmBuyAcorn, 1);
+		// The purchase's confirm, failed and wait windows.
+		SConfirmWindow();
 		ConfirmWindow("SFailedWindow", "sFailedRetry", "sFailedCancel");
 		prefabs.sWaitText = Text(ConfirmWindow("sWaitWindow", "sWaitCancel"), "sWaitText");
 		ConsumeManager consume = Get<ConsumeManager>();
@@ -269,6 +267,7 @@ public static class Program
 			Button(prefabs.pauseWindow, t.ToString(), t, 26);
 		prefabs.pauseWindow.gameObject.SetActive(false);
 		prefabs.gameOverWindow = ConfirmWindow("gameOverWindow");
+		SConfirmWindow();
 		prefabs.unlockWindow = Window("unlockWindow", "levelContinue");
 		prefabs.unlockWindow.SetParent(hidden);
 		// The cages of the animals and items a level can unlock, touched through the level camera.
@@ -292,6 +291,14 @@ public static class Program
 		t.position = new Vector3(500, 500, -50);
 		foreach (string b in buttons) Button(t, b, Enum.Parse<buttonTypes>(b), 25);
 		return t;
+	}
+
+	// A purchase's confirm window: Buy or BuyAcorn shows as the acorns allow.
+	static void SConfirmWindow()
+	{
+		Transform confirm = ConfirmWindow("SConfirmWindow", "sConfirmCancel");
+		Button(Child(confirm, "Buy"), "sConfirmBuy", buttonTypes.sConfirmBuy, 1);
+		Button(Child(confirm, "BuyAcorn"), "sConfirmBuyAcorn", buttonTypes.sConfirmBuyAcorn, 1);
 	}
 
 	// A text on its parent's layer.

@@ -716,6 +716,14 @@ public partial class GuiManager : MonoBehaviour {
 		selectContinueButton = NewButton(buttonTypes.selectContinue, -1, new Vector3(GuiSize.borderRight - 1f, GuiSize.borderBottom + 1f, 0)).transform;
 		selectBackButton = NewButton(buttonTypes.selectBack, -1, new Vector3(GuiSize.borderLeft + 1f, GuiSize.borderBottom + 1f, 0)).transform;
 
+		// A slot more for the chosen units, and one for the chosen skills, each beside its row.
+		foreach (int slot in new[] { unlockTypes.zalneliaS, unlockTypes.actionS }) {
+
+			ButtonController buySlot = NewButton(buttonTypes.buySlot, slot, new Vector3(GuiSize.borderRight - 1f, slot == unlockTypes.zalneliaS ? 0f : -1.5f, 0));
+			sItemActiveCheck(buySlot);
+			SetSItemText(buySlot);
+		}
+
 		foreach (ButtonController button in buttonList.Values) {
 
 			if (button.buttonType == buttonTypes.powerUpSelect) sItemAmountCheck(button);
@@ -784,7 +792,7 @@ public partial class GuiManager : MonoBehaviour {
 
 		foreach (ButtonController button in buttonList.Values) {
 
-			if (button.buttonType == buttonTypes.powerUpSelect) button.gameObject.SetActive(false);
+			if (button.buttonType == buttonTypes.powerUpSelect || button.buttonType == buttonTypes.buySlot) button.gameObject.SetActive(false);
 		}
 
 		SetLevelButtons(selectedUnitButtonTable, DataManager.unitList, DataManager.unitDataList, buttonTypes.unit, unitKeyButtons, GuiSize.borderLeft + 0.7f, 1.3f);
@@ -792,6 +800,7 @@ public partial class GuiManager : MonoBehaviour {
 
 		foodButton = NewButton(buttonTypes.foodButton, -1, new Vector3(GuiSize.borderRight - 0.7f, GuiSize.borderTop - 0.7f, 0));
 		levelPauseButton = NewButton(buttonTypes.pause, -1, new Vector3(GuiSize.borderLeft + 0.7f, GuiSize.borderTop - 0.7f, 0));
+		cameraButton = NewButton(buttonTypes.cameraMove, -1, GuiSize.cameraButtonPos).transform;
 
 		PreShowManager.instance.HidePreShow();
 
@@ -802,10 +811,12 @@ public partial class GuiManager : MonoBehaviour {
 		GameManager.instance.gameScene = gameScenes.level;
 		AudioManager.instance.LevelMusic();
 		GameManager.instance.StartCoroutine(GameManager.instance.CustomUpdate());
+		// The chosen units are pooled first, so that the power-ups that boost the pool (pepper) reach them.
+		foreach (int unit in selectedUnitButtonTable.Keys) GameManager.instance.PrepareObject((int)eKind.NPC, unit, 10);
 		GameManager.instance.PowerUpsActivate();
 		GameManager.instance.StartBananaSpawn();
 
-		StopCoroutine("DetectTouch");
+		StopCoroutine(Input.touchSupported ? "DetectTouch" : "DetectInput");
 		StartCoroutine(Input.touchSupported ? "DetectTouchLevel" : "DetectInput");
 
 		yield return StartCoroutine(ToggleLoadingScreen());

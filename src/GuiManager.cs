@@ -179,9 +179,9 @@ public partial class GuiManager : MonoBehaviour
                     break;
             }
 
-            // Starts the touch loop by its string name; StopCoroutine must use the same name to
-            // stop it.
-            StartCoroutine("DetectTouch");
+            // Starts the touch loop, or the keyboard and mouse loop without a touch screen, by its
+            // string name; StopCoroutine must use the same name to stop it.
+            StartCoroutine(Input.touchSupported ? "DetectTouch" : "DetectInput");
 
         }
     }
@@ -383,11 +383,6 @@ public partial class GuiManager : MonoBehaviour
                     if (Input.GetKeyDown(KeyCode.Space) && foodButton != null && foodButton.buttonActive)
                     {
                         foodButton.OnRelease(true);
-                    }
-
-                    if (Input.GetKeyDown(KeyCode.Escape) && levelPauseButton != null && levelPauseButton.buttonActive)
-                    {
-                        levelPauseButton.OnRelease(true);
                     }
                 }
             }

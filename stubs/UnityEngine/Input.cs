@@ -22,7 +22,7 @@ namespace UnityEngine {
 
 	public static class Input {
 		sealed class FrameInput {
-			internal Touch[] touches = new Touch[0];
+			internal Vector3 position;
 			internal bool down, held, up;
 			internal readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 		}
@@ -30,12 +30,10 @@ namespace UnityEngine {
 		static FrameInput now = new FrameInput();
 		static Vector3 mouse;
 
+		// No touch screen here: a tap is a click of the mouse's first button at the point.
 		internal static void AddTap(Vector2 p) {
-			FrameInput began = new FrameInput { down = true, held = true }, ended = new FrameInput { up = true };
-			began.touches = new[] { new Touch { position = p, phase = TouchPhase.Began } };
-			ended.touches = new[] { new Touch { position = p, phase = TouchPhase.Ended } };
-			pending.Add(began);
-			pending.Add(ended);
+			pending.Add(new FrameInput { down = true, held = true, position = p });
+			pending.Add(new FrameInput { up = true, position = p });
 		}
 		internal static void AddKey(KeyCode k) {
 			FrameInput down = new FrameInput(), up = new FrameInput();
@@ -48,17 +46,17 @@ namespace UnityEngine {
 		internal static void NextFrame() {
 			now = pending.Count > 0 ? pending[0] : new FrameInput();
 			if (pending.Count > 0) pending.RemoveAt(0);
-			if (now.touches.Length > 0) mouse = now.touches[0].position;
+			if (now.down || now.up) mouse = now.position;
 		}
 		internal static void Clear() { pending.Clear(); now = new FrameInput(); mouse = Vector3.zero; }
 
-		public static bool touchSupported => true;
+		public static bool touchSupported => false;
 		public static Vector3 mousePosition => mouse;
 		public static bool GetMouseButton(int button) => button == 0 && now.held;
 		public static bool GetMouseButtonDown(int button) => button == 0 && now.down;
 		public static bool GetMouseButtonUp(int button) => button == 0 && now.up;
-		public static int touchCount => now.touches.Length;
-		public static Touch GetTouch(int index) => now.touches[index];
+		public static int touchCount => 0;
+		public static Touch GetTouch(int index) => throw new ArgumentOutOfRangeException(nameof(index));
 		public static bool GetKey(KeyCode key) => now.keysHeld.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => now.keysDown.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => now.keysUp.Contains(key);

@@ -92,15 +92,10 @@ public class PlayTests
 	static ActionController Action(objectTypes type) =>
 		GameManager.instance.actionControllerTable.Values.FirstOrDefault(a => a.objectType == type && a.gameObject.activeInHierarchy && a.transform.position.y > -40);
 
-	// A finger held on one side of the screen, as a player walks: a fresh touch every other frame.
-	static void Hold(bool left, float seconds)
+	// A walking key pressed again and again: each press walks the player for a frame.
+	static void Press(string key, int times)
 	{
-		for (int i = 0; i < seconds * 15; i++)
-		{
-			EngineHost.Tap(new Vector2(left ? 40 : Screen.width - 40, Screen.height / 2));
-			EngineHost.Step();
-			EngineHost.Step();
-		}
+		for (int i = 0; i < times; i++) Player.Do("key " + key);
 	}
 
 	[Fact]
@@ -113,9 +108,10 @@ public class PlayTests
 		Won(2);
 		Start(2, "ape", "coconuts", "beeHive");
 		Transform player = PlayerController.instance.thisTransform;
-		Hold(true, 1);
+		Press("A", 15);
 		Assert.Equal(0.5f, player.position.x, 2);
-		Hold(false, 2);
+		Press("RightArrow", 15);
+		Press("D", 15);
 		Assert.Equal(3.5f, player.position.x, 2);
 
 		Player.Do("wait 15");
@@ -133,9 +129,24 @@ public class PlayTests
 		Player.Tap("coconuts");
 		Assert.Equal(player.position.x + 1.5f, Action(objectTypes.coconuts).transform.position.x, 2);
 		Player.Do("wait 3");
-		Player.Tap("ape");
+		food = GameManager.instance.foodAmount - GuiManager.instance.selectedUnitButtonTable[(int)objectTypes.ape].unitCost;
+		Player.Do("key Alpha1");
+		Assert.InRange(GameManager.instance.foodAmount, food, food + 2);
 		Player.Do("wait 5");
 		Assert.Contains(GameManager.instance.npcControllerTable.Values, npc => npc.objectType == objectTypes.apeCoconut && npc.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void PepperMakesTheUnitsDeployedWalkFaster()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		DataManager.inventoryData[GameManager.IndexOfInt(DataManager.inventoryList, (int)objectTypes.inventoryPepper)]["amount"] = 1;
+		Won(1);
+		Start(2, "ape", "inventoryPepper");
+		Player.Do("tap ape", "wait 1");
+		// An ape walks at 1 without it.
+		Assert.Equal(1.3f, GameManager.instance.activeNpcController.Single(npc => npc.objectType == objectTypes.ape).currentSpeed, 2);
 	}
 
 	[Fact]

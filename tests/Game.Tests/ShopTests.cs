@@ -156,6 +156,29 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void SlotBoughtOnTheSelectionScreenTakesAFifthUnit()
+	{
+		objectTypes[] units = { objectTypes.ape, objectTypes.gorilla, objectTypes.tiger, objectTypes.cobra, objectTypes.panda };
+		Player.NewGame();
+		Player.ToMap();
+		foreach (objectTypes unit in units) Unit(unit)["lv"] = 1;
+		DataManager.acornAchieved = 700;
+		DataManager.instance.UpdateAcornAmount(true);
+		Player.Tap("levelSelect1");
+		Player.Do("wait 5");
+		foreach (objectTypes unit in units) Player.Tap(unit.ToString());
+		Assert.Equal(4, GuiManager.instance.selectedUnitButtonTable.Count);
+
+		Player.Tap("animalSlot");
+		Assert.Equal(50, DataManager.acornAmount);
+		Player.Tap("panda");
+		Assert.Equal(5, GuiManager.instance.selectedUnitButtonTable.Count);
+		Player.Tap("animalSlot");
+		Assert.True(Player.Shows("sConfirmBuyAcorn"));
+		Assert.Equal(50, DataManager.acornAmount);
+	}
+
+	[Fact]
 	public void ChosenPowerUpIsSpentWhenLevelStartsAndWorks()
 	{
 		Player.NewGame();
