@@ -1,5 +1,5 @@
 // The start: plays the part of the Unity player. It builds each scene the game loads, runs frames and
-// reads the player's commands (tap NAME, wait SECONDS, key escape, show, fb login NAME, fb friend NAME, quit).
+// reads the player's commands (tap NAME, wait SECONDS, key KEY, show, fb login NAME, fb friend NAME, quit).
 using System;
 using System.IO;
 using System.Linq;

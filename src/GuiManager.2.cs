@@ -811,7 +811,7 @@ public partial class GuiManager : MonoBehaviour {
 		GameManager.instance.gameScene = gameScenes.level;
 		AudioManager.instance.LevelMusic();
 		GameManager.instance.StartCoroutine(GameManager.instance.CustomUpdate());
-		// The chosen units are pooled first, so that the power-ups that boost the pool (pepper) reach them.
+		// Ten of each chosen unit are pooled first, so that the power-ups that boost the pool (pepper) reach them.
 		foreach (int unit in selectedUnitButtonTable.Keys) GameManager.instance.PrepareObject((int)eKind.NPC, unit, 10);
 		GameManager.instance.PowerUpsActivate();
 		GameManager.instance.StartBananaSpawn();
