@@ -1,5 +1,5 @@
 // The start: plays the part of the Unity player. It builds each scene the game loads, runs frames and
-// reads the player's commands (tap NAME, wait SECONDS, key escape, show, fb login NAME, fb friend NAME, quit).
+// reads the player's commands (tap NAME, wait SECONDS, key KEY, show, fb login NAME, fb friend NAME, quit).
 using System;
 using System.IO;
 using System.Linq;
@@ -167,10 +167,8 @@ public static class Program
 		Buttons(prefabs.sWindow, "sTab", buttonTypes.sTab, 5, 25);
 		prefabs.windowBuyAcorn = Button(gui, "windowBuyAcorn", buttonTypes.windowBuyAcorn, 25);
 		Button(gui, "inventory", buttonTypes.inventoryToggle, 25);
-		// The purchase's confirm, failed and wait windows; Buy or BuyAcorn shows as the acorns allow.
-		Transform confirm = ConfirmWindow("SConfirmWindow", "sConfirmCancel");
-		Button(Child(confirm, "Buy"), "sConfirmBuy", buttonTypes.sConfirmBuy, 1);
-		Button(Child(confirm, "BuyAcorn"), "sConfirmBuyAcorn", buttonTypes.sConfirmBuyAcorn, 1);
+		// The purchase's confirm, failed and wait windows.
+		SConfirmWindow();
 		ConfirmWindow("SFailedWindow", "sFailedRetry", "sFailedCancel");
 		prefabs.sWaitText = Text(ConfirmWindow("sWaitWindow", "sWaitCancel"), "sWaitText");
 		ConsumeManager consume = Get<ConsumeManager>();
@@ -271,6 +269,7 @@ public static class Program
 			Button(prefabs.pauseWindow, t.ToString(), t, 26);
 		prefabs.pauseWindow.gameObject.SetActive(false);
 		prefabs.gameOverWindow = ConfirmWindow("gameOverWindow");
+		SConfirmWindow();
 		prefabs.unlockWindow = Window("unlockWindow", "levelContinue");
 		prefabs.unlockWindow.SetParent(hidden);
 		// The cages of the animals and items a level can unlock, touched through the level camera.
@@ -294,6 +293,14 @@ public static class Program
 		t.position = new Vector3(500, 500, -50);
 		foreach (string b in buttons) Button(t, b, Enum.Parse<buttonTypes>(b), 25);
 		return t;
+	}
+
+	// A purchase's confirm window: Buy or BuyAcorn shows as the acorns allow.
+	static void SConfirmWindow()
+	{
+		Transform confirm = ConfirmWindow("SConfirmWindow", "sConfirmCancel");
+		Button(Child(confirm, "Buy"), "sConfirmBuy", buttonTypes.sConfirmBuy, 1);
+		Button(Child(confirm, "BuyAcorn"), "sConfirmBuyAcorn", buttonTypes.sConfirmBuyAcorn, 1);
 	}
 
 	// A text on its parent's layer.
