@@ -72,6 +72,9 @@ public static class Program
 		hidden = new GameObject("Prefabs").transform;
 		hidden.gameObject.SetActive(false);
 		gui.gameObject.AddComponent<GuiManager>().buttonPrefab = Button(hidden, "button", buttonTypes.unit, 25);
+		// The tooltips that NewTooltip shows by layer, each with the button that hides it.
+		foreach (int id in new[] { 1, 2, 10, 11, 21, 23, 24, 25 })
+			Button(Child(gui, "Tooltip" + id), "toolTipContinue", buttonTypes.toolTipContinue, 1);
 		foreach (Type t in managers) Root(t.Name, t);
 	}
 
@@ -89,6 +92,7 @@ public static class Program
 		prefabs.mailFeedbackButton = BarButton(prefabs.mainMenuBottomBar, "mailFeedback", buttonTypes.mailFeedback, -2);
 		prefabs.googlePlayButton = BarButton(prefabs.mainMenuBottomBar, "leaderboard", buttonTypes.leaderboardToggle, -4);
 		prefabs.googlePlayConnectButton = BarButton(prefabs.mainMenuBottomBar, "googlePlayConnect", buttonTypes.googlePlayConnect, -6);
+		prefabs.facebookShare = Button(gui, "facebookShare", buttonTypes.facebookShare, 25).transform;
 		// The credits fill the screen while shown; a touch on them closes them.
 		prefabs.credits = Button(gui, "credits", buttonTypes.creditsToggle, 25).transform;
 		prefabs.credits.gameObject.SetActive(false);
@@ -113,6 +117,19 @@ public static class Program
 		Menu(typeof(MapManager), typeof(InviteFriends), typeof(ConsumeManager), typeof(AchieveManager), typeof(GalleryManager), typeof(DailyRewardManager), typeof(TappxManagerUnity));
 		MapManager map = Get<MapManager>();
 		map.levelButtonPrefab = Button(hidden, "levelButton", buttonTypes.levelSelect, 25);
+		// MapLevelSelect moves the axe's parent onto the chosen level.
+		map.mapAxeAnim = Child(Root("mapAxe").transform, "mapAxeAnim").gameObject.AddComponent<Animation>();
+		// The maps' sizes: DragMap moves each by half of what it is larger than the screen (19.6 by 11), enough to bring every level into view.
+		map.mapCollider = Child(map.transform, "mapCollider").gameObject.AddComponent<BoxCollider>();
+		map.mapCollider.size = new Vector3(26, 14, 1);
+		map.mapWinterCollider = Child(map.transform, "mapWinterCollider").gameObject.AddComponent<BoxCollider>();
+		map.mapWinterCollider.size = new Vector3(152, 16, 1);
+		// A locked level's window (its buy button sells Unlock Levels) and the last level's coming soon window.
+		map.unlockLevelsWindow = ConfirmWindow("unlockLevelsWindow", "mapUnlockBuy", "mapUnlockAskFriends", "mapUnlockLevelsClose");
+		map.unlockLevelsWindow.Find("mapUnlockBuy").GetComponent<ButtonController>().objectType = objectTypes.unlockLevels;
+		map.unlockLevelsTimerText = Text(map.unlockLevelsWindow, "unlockLevelsTimerText");
+		map.unlockLevelsTreesAmount = Text(map.unlockLevelsWindow, "unlockLevelsTreesAmount");
+		map.comingSoonWindow = ConfirmWindow("comingSoonWindow", "comingSoonClose");
 		prefabs.mapBackButton = Button(gui, "mapBack", buttonTypes.mainMenu, 25).transform;
 		prefabs.mapSettingsButton = Button(gui, "mapSettings", buttonTypes.settings, 25).transform;
 		prefabs.mapScoreButton = Button(gui, "leaderboard", buttonTypes.score, 25).transform;
@@ -131,8 +148,9 @@ public static class Program
 		prefabs.buyUnlockMapWinterButton.objectType = (objectTypes)96;
 		prefabs.tutorialContinue = Button(gui, "tutorialContinue", buttonTypes.tutorialContinue, 25);
 		prefabs.tutorialRestart = Button(gui, "tutorialRestart", buttonTypes.tutorialRestart, 25);
-		prefabs.tutorialContinue.gameObject.SetActive(false);
-		prefabs.tutorialRestart.gameObject.SetActive(false);
+		// Hidden on layer 1 until ShowTutorialButton puts them on the button layer.
+		GameManager.SetLayer(prefabs.tutorialContinue.transform, 1);
+		GameManager.SetLayer(prefabs.tutorialRestart.transform, 1);
 		prefabs.facebookSignIn = Button(gui, "facebookSignIn", buttonTypes.facebookSignIn, 25);
 		foreach (string amount in new[] { "mapTreeAmount", "mapLeafAmount", "mapAcornAmount" })
 			typeof(PrefabManager).GetField(amount).SetValue(prefabs, Child(Child(gui, amount + "Bar"), amount).gameObject.AddComponent<TextMesh>());
@@ -273,6 +291,14 @@ public static class Program
 		prefabs.unlockWindow.SetParent(hidden);
 		// The cages of the animals and items a level can unlock, touched through the level camera.
 		PreShowManager preShow = Get<PreShowManager>();
+		// The factory levels' two factories, each with the three cracks that SurvivalUnlock shows, under one parent.
+		Func<string, Renderer[]> cracks = name =>
+		{
+			Transform parent = Child(preShow.transform, name);
+			return Enumerable.Range(0, 3).Select(i => (Renderer)Child(parent, "crack" + i).gameObject.AddComponent<MeshRenderer>()).ToArray();
+		};
+		preShow.factory1Cracks = cracks("factory1Cracks");
+		preShow.factory2Cracks = cracks("factory2Cracks");
 		preShow.unlockButtons = DataManager.unitList.Concat(DataManager.actionList).Concat(DataManager.inventoryList).Select(id =>
 		{
 			ButtonController b = Button(preShow.transform, "unlock" + (objectTypes)id, buttonTypes.unlockObject, 0);
@@ -313,13 +339,14 @@ public static class Program
 
 	static int cell;
 
-	// Buttons get a cell each on a grid in front of the GUI camera, so a touch at one finds that button.
+	// Buttons get a cell each on a grid in front of the GUI camera, so a touch at one finds that button. The grid stands above
+	// the screen's band, where the map's level buttons and the lists' copies are, so none of those is covered by a cell.
 	static ButtonController Button(Transform parent, string name, buttonTypes type, int layer)
 	{
 		Transform t = Child(parent, name);
 		t.gameObject.layer = layer;
 		t.gameObject.AddComponent<BoxCollider>();
-		t.position = new Vector3(parent.position.x - 16 + cell % 16 * 2, parent.position.y + 9 - cell / 16 % 10 * 2, parent.position.z + 10 + (cell++ / 160));
+		t.position = new Vector3(parent.position.x - 20 + cell % 20 * 2, parent.position.y + 10 + cell / 20 % 8 * 2, parent.position.z + 10 + (cell++ / 160));
 		ButtonController b = t.gameObject.AddComponent<ButtonController>();
 		b.buttonType = type;
 		return b;
@@ -408,9 +435,12 @@ public static class Program
 	// A button is found by its name, or by its button type and level or index (levelSelect1, saveSlot2); a pickup by its kind (banana).
 	static Collider Button(string name) => UnityEngine.Object.FindObjectsOfType<Collider>()
 		.Where(c => c.enabled && (c.gameObject.name == name || c.gameObject.layer == 12 && c.gameObject.name == name + "(Clone)" && InLevelView(c) || GuiManager.instance != null && GuiManager.instance.buttonList.TryGetValue(c.transform, out ButtonController b)
-			&& b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.index).ToString() == name))
-		.OrderByDescending(c => GuiManager.instance != null && c.gameObject.layer == GuiManager.instance.buttonLayer)
+			&& Name(b) == name))
+		.OrderByDescending(TakesTouches)
 		.FirstOrDefault();
+
+	// A copy is named by its button type and level, or the index its list gives it.
+	static string Name(ButtonController b) => b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.buttonType == buttonTypes.inviteFriendSelect ? b.inviteIndex : b.index).ToString();
 
 	// A pickup (on the collect layer, 12) can be touched while the level camera shows it.
 	static bool InLevelView(Collider c)
@@ -419,10 +449,14 @@ public static class Program
 		return v.x > 0 && v.x < 1 && v.y > 0 && v.y < 1;
 	}
 
+	// The buttons that take a touch now: the button layer's, and the dragged lists' on the s layer.
+	static bool TakesTouches(Component c) => GuiManager.instance != null && (c.gameObject.layer == GuiManager.instance.buttonLayer || c.gameObject.layer == GuiManager.instance.sLayer) && OnScreen(c);
+
+	// The screen and the grid of cells above it; the pop-up's cells, waiting higher up, are not.
 	static bool OnScreen(Component c)
 	{
 		Vector3 v = GuiManager.instance.touchCamera.WorldToViewportPoint(c.transform.position);
-		return v.x > -1 && v.x < 2 && v.y > -1 && v.y < 2;
+		return v.x > -1 && v.x < 2 && v.y > -1 && v.y < 3;
 	}
 
 	public static bool Tap(string name)
@@ -443,10 +477,8 @@ public static class Program
 	{
 		StringWriter s = new StringWriter();
 		s.WriteLine("scene " + EngineHost.CurrentScene);
-		int layer = GuiManager.instance != null ? GuiManager.instance.buttonLayer : -1, sLayer = GuiManager.instance != null ? GuiManager.instance.sLayer : -1;
-		// The buttons that take a touch now: the button layer's, and the dragged lists' on the s layer.
-		foreach (ButtonController b in UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(b => (b.gameObject.layer == layer || b.gameObject.layer == sLayer) && OnScreen(b)))
-			s.WriteLine("button " + (b.name.EndsWith("(Clone)") ? b.buttonType + (b.buttonLevel != 0 ? b.buttonLevel : b.index).ToString() : b.name));
+		foreach (ButtonController b in UnityEngine.Object.FindObjectsOfType<ButtonController>().Where(TakesTouches))
+			s.WriteLine("button " + (b.name.EndsWith("(Clone)") ? Name(b) : b.name));
 		// Layer 1 holds what is hidden.
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(t => !string.IsNullOrEmpty(t.text) && t.gameObject.layer != 1 && OnScreen(t)))
 			s.WriteLine("text " + t.gameObject.name + ": " + t.text.Replace("\n", " "));

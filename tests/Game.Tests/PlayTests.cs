@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using GameAnalyticsSDK;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class PlayTests
@@ -184,6 +186,58 @@ public class PlayTests
 
 		Again();
 		Assert.Equal(time, DataManager.endlessTimeScore);
+	}
+
+	// Level 17 waits for 40 trees or five days; Unlock Levels opens it for acorns, and offers them to a player who has none.
+	[Fact]
+	public void LockedLevelIsBoughtWithAcornsAndStaysOpen()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		Won(16);
+		Player.Tap("levelSelect17");
+		Assert.Contains("text unlockLevelsTreesAmount: 16/40", Program.Show());
+		Player.Tap("mapUnlockLevelsClose");
+		Assert.False(Player.Shows("mapUnlockBuy"));
+
+		Player.Tap("levelSelect17");
+		Player.Tap("mapUnlockBuy");
+		Player.Tap("sConfirmBuyAcorn");
+		StandInStore.PayNextPurchase();
+		Player.Tap("acorn200");
+		Player.Do("wait 1");
+		Player.Tap("windowBuyAcornCancel");
+		Player.Tap("mapUnlockBuy");
+		Assert.Equal(120, DataManager.acornAmount);
+
+		Again();
+		Player.Tap("levelSelect17");
+		Player.Do("wait 5");
+		Assert.Equal("Level", EngineHost.CurrentScene);
+		Assert.Equal(17, GameManager.level);
+	}
+
+	// Once level 66 is won its factories crack and fall, then the animals cheer and the map opens; the item is given three times.
+	[Fact]
+	public void FactoryLevelWonBringsDownTheFactoriesAndGivesThreeItems()
+	{
+		Player.NewGame();
+		Player.ToMap();
+		DataManager.unitDataList[0]["lv"] = 30;
+		Won(65);
+		Start(66, "ape");
+		for (int i = 0; i < 60 && GameManager.instance.gameState == gameStates.running; i++) Player.Do("tap ape", "wait 5");
+		Assert.True(GameManager.instance.victory);
+
+		List<string> log = new List<string>();
+		EngineHost.Log = log.Add;
+		Player.Tap("victoryShowUnlock");
+		Player.Do("wait 5");
+		Player.Tap("unlockinventoryMelon");
+		Player.Do("wait 30");
+		Assert.DoesNotContain(log, line => line.StartsWith("Error"));
+		Assert.Equal("MapMenu", EngineHost.CurrentScene);
+		Assert.Equal(3, DataManager.inventoryData[GameManager.IndexOfInt(DataManager.inventoryList, (int)objectTypes.inventoryMelon)]["amount"]);
 	}
 
 	// The map shows an interstitial once level 3 (or 6) is won; the first network waits out its interval, so the second shows it.
