@@ -117,6 +117,10 @@ public static class Program
 		Menu(typeof(MapManager), typeof(InviteFriends), typeof(ConsumeManager), typeof(AchieveManager), typeof(GalleryManager), typeof(DailyRewardManager), typeof(TappxManagerUnity));
 		MapManager map = Get<MapManager>();
 		map.levelButtonPrefab = Button(hidden, "levelButton", buttonTypes.levelSelect, 25);
+		// The maps stand in the map menu, which ToggleWindow hides while a window is open.
+		map.mapMenu = Child(map.transform, "mapMenu");
+		map.map = Child(map.mapMenu, "map");
+		map.mapWinter = Child(map.mapMenu, "mapWinter");
 		// MapLevelSelect moves the axe's parent onto the chosen level.
 		map.mapAxeAnim = Child(Root("mapAxe").transform, "mapAxeAnim").gameObject.AddComponent<Animation>();
 		// The maps' sizes: DragMap moves each by half of what it is larger than the screen (19.6 by 11), enough to bring every level into view.
@@ -346,7 +350,7 @@ public static class Program
 		Transform t = Child(parent, name);
 		t.gameObject.layer = layer;
 		t.gameObject.AddComponent<BoxCollider>();
-		t.position = new Vector3(parent.position.x - 20 + cell % 20 * 2, parent.position.y + 10 + cell / 20 % 8 * 2, parent.position.z + 10 + (cell++ / 160));
+		t.position = new Vector3(parent.position.x - 25.5f + cell % 18 * 3, parent.position.y + 10 + cell / 18 % 8 * 2, parent.position.z + 10 + (cell++ / 144));
 		ButtonController b = t.gameObject.AddComponent<ButtonController>();
 		b.buttonType = type;
 		return b;
