@@ -344,7 +344,8 @@ public static class Program
 	static int cell;
 
 	// Buttons get a cell each on a grid in front of the GUI camera, so a touch at one finds that button. The grid stands above
-	// the screen's band, where the map's level buttons and the lists' copies are, so none of those is covered by a cell.
+	// the screen's band, where the map's level buttons and the lists' copies are; its cells are three apart, so a button that
+	// GuiSize moves sideways (by about 2.3) covers no other.
 	static ButtonController Button(Transform parent, string name, buttonTypes type, int layer)
 	{
 		Transform t = Child(parent, name);
