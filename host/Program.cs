@@ -142,8 +142,6 @@ public static class Program
 		ButtonController endless = Button(gui, "endless", buttonTypes.endless, 25);
 		endless.window = ConfirmWindow("endlessWindow", "endlessWindowClose");
 		prefabs.mapEndlessButton = endless.transform;
-		// A locked level's window: friends asked open it.
-		map.unlockLevelsWindow = ConfirmWindow("unlockLevelsWindow", "mapUnlockAskFriends");
 		prefabs.mapShopButton = Button(gui, "shop", buttonTypes.sToggle, 25).transform;
 		prefabs.dailyWindowButton = Button(gui, "daily", buttonTypes.dailyWindowToggle, 25).transform;
 		prefabs.inviteFriendsButton = Button(gui, "inviteFriends", buttonTypes.inviteFriendToggle, 25).transform;
