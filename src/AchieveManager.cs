@@ -216,6 +216,7 @@ public class AchieveManager : MonoBehaviour
 			ButtonController item = (ButtonController)Instantiate(aItem, aItem.transform.position, Quaternion.identity);
 			item.transform.parent = itemContainer;
 			item.transform.localScale = Vector3.one;
+			item.index = i;
 			items.Add(item);
 		}
 		acceptButton.DeActivateButton();

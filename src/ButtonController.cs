@@ -361,7 +361,8 @@ public class ButtonController : MonoBehaviour
 				Upgrade((int)selected.objectType);
 				break;
 			case buttonTypes.upgradeUnitBuy:
-				SManager.Ba(itemTypes.fUpgrade, (int)selected.objectType, this);
+				objectType = selected.objectType;
+				SManager.Ba(itemTypes.fUpgrade, (int)objectType, this);
 				break;
 			case buttonTypes.upgradeResetConfirm:
 			case buttonTypes.upgradeResetBuy:

@@ -51,6 +51,7 @@ public class GalleryManager : MonoBehaviour
 			item.transform.parent = itemContainer;
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = new Vector3(-6f + i * itemWidth, 0f, 0f);
+			item.index = i;
 			items.Add(item);
 		}
 	}

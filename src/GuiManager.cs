@@ -359,7 +359,7 @@ public partial class GuiManager : MonoBehaviour
                     }
                 }
 
-                if (Input.anyKeyDown)
+                if (Input.anyKeyDown && !PrefabManager.instance.pauseWindow.gameObject.activeSelf)
                 {
                     // Number keys 1 to 0 map by index to unitKeyButtons; a key past the list's
                     // length, or whose button is null or inactive, does nothing.

@@ -925,7 +925,7 @@ public class ScoreManager : MonoBehaviour {
 			// started.
 			Invoke("FBInit",0.5f);
 		}
-		else{
+		else if(FBIsInitialized()){
 			CallFBLogin();
 		}
 	}

@@ -189,8 +189,14 @@ public class MenuTests
 		Player.Tap("selectContinue");
 		Player.Do("wait 5", "key escape");
 		Assert.Equal(0, Time.timeScale);
+		// While paused the unit and food keys do nothing.
+		int food = GameManager.instance.foodAmount;
+		Player.Do("key Alpha1", "key Space");
+		Assert.Equal(food, GameManager.instance.foodAmount);
 		Player.Tap("unPause");
 		Assert.Equal(1, Time.timeScale);
+		Player.Do("key Alpha1");
+		Assert.True(GameManager.instance.foodAmount < food);
 		Player.Do("key escape", "key escape");
 		Assert.True(Player.Shows("cancelQuit"));
 		Player.Tap("cancelQuit");

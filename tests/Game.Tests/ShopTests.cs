@@ -39,10 +39,21 @@ public class ShopTests
 		Assert.Equal(2, Unit(objectTypes.ape)["lv"]);
 		Assert.Equal(leaves - 20, DataManager.leafAmount);
 
+		// The ape's perk is bought with acorns.
+		DataManager.acornAchieved = 600;
+		DataManager.instance.UpdateAcornAmount(true);
+		Player.Tap("upgradeUnitBuy");
+		Assert.Contains("text mapAcornAmount: 340", Program.Show());
+		Player.Tap("upgradeDone");
+		Player.Do("wait 2");
+		Assert.False(GuiManager.instance.upgradeWindowOpen);
+
 		Player.Restart();
 		Player.ToMap();
 		Assert.Equal(2, Unit(objectTypes.ape)["lv"]);
 		Assert.Equal(leaves - 20, DataManager.leafAmount);
+		Assert.Equal(1, DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, (int)objectTypes.ape)]["amount"]);
+		Assert.Equal(340, DataManager.acornAmount);
 	}
 
 	[Fact]

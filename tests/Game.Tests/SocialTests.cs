@@ -154,6 +154,18 @@ public class SocialTests
 		Assert.Equal(leaves + 10, DataManager.leafAmount);
 	}
 
+	// Six seconds in, the boot's own Facebook init is still pending: a share tapped then waits for it.
+	[Fact]
+	public void ShareTappedWhileFacebookStartsInvitesOnceItIsReady()
+	{
+		Player.NewGame();
+		DataManager.settings["facebook"] = 1;
+		DataManager.instance.SaveSettings();
+		Player.Restart();
+		Player.Do("fb login Ann", "fb friend Bob Smith", "tap facebookShare", "wait 2");
+		Assert.Single(FB.StandIn.Requests);
+	}
+
 	[Fact]
 	public void BragAfterAWonLevelPostsTheLumberjacksWhacked()
 	{
