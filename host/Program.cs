@@ -1,5 +1,5 @@
 // The start: plays the part of the Unity player. It builds each scene the game loads, runs frames and
-// reads the player's commands (tap NAME, wait SECONDS, key KEY, show, fb login NAME, fb friend NAME, quit).
+// reads the player's commands (tap NAME, drag NAME DX DY SECONDS, wait SECONDS, key KEY, show, fb login NAME, fb friend NAME, quit).
 using System;
 using System.IO;
 using System.Linq;
@@ -107,7 +107,7 @@ public static class Program
 		}
 		Button(prefabs.saveSlotWindow, "saveWindowClose", buttonTypes.saveWindowClose, 26);
 		prefabs.settingsWindow = SmallWindow("settingsWindow");
-		foreach (buttonTypes t in new[] { buttonTypes.musicToggle, buttonTypes.sfxToggle, buttonTypes.swipeToggle, buttonTypes.analyticsToggle, buttonTypes.settingsWindowClose, buttonTypes.eulaWebsite, buttonTypes.privacyWebsite, buttonTypes.creditsToggle })
+		foreach (buttonTypes t in new[] { buttonTypes.musicToggle, buttonTypes.sfxToggle, buttonTypes.swipeToggle, buttonTypes.analyticsToggle, buttonTypes.gamecenterToggle, buttonTypes.settingsWindowClose, buttonTypes.zalneliaWebsite, buttonTypes.eulaWebsite, buttonTypes.privacyWebsite, buttonTypes.creditsToggle })
 			Button(prefabs.settingsWindow, t.ToString(), t, 26);
 		prefabs.facebookSettingsButton = Button(prefabs.settingsWindow, "facebookToggle", buttonTypes.facebookToggle, 26).transform;
 	}
@@ -124,10 +124,12 @@ public static class Program
 		// MapLevelSelect moves the axe's parent onto the chosen level.
 		map.mapAxeAnim = Child(Root("mapAxe").transform, "mapAxeAnim").gameObject.AddComponent<Animation>();
 		// The maps' sizes: DragMap moves each by half of what it is larger than the screen (19.6 by 11), enough to bring every level into view.
-		map.mapCollider = Child(map.transform, "mapCollider").gameObject.AddComponent<BoxCollider>();
+		// A touch on a map, on the drag layer, drags it.
+		map.mapCollider = map.map.gameObject.AddComponent<BoxCollider>();
 		map.mapCollider.size = new Vector3(26, 14, 1);
-		map.mapWinterCollider = Child(map.transform, "mapWinterCollider").gameObject.AddComponent<BoxCollider>();
+		map.mapWinterCollider = map.mapWinter.gameObject.AddComponent<BoxCollider>();
 		map.mapWinterCollider.size = new Vector3(152, 16, 1);
+		map.map.gameObject.layer = map.mapWinter.gameObject.layer = 27;
 		// A locked level's window (its buy button sells Unlock Levels) and the last level's coming soon window.
 		map.unlockLevelsWindow = ConfirmWindow("unlockLevelsWindow", "mapUnlockBuy", "mapUnlockAskFriends", "mapUnlockLevelsClose");
 		map.unlockLevelsWindow.Find("mapUnlockBuy").GetComponent<ButtonController>().objectType = objectTypes.unlockLevels;
@@ -246,8 +248,12 @@ public static class Program
 		prefabs.facebookLoginWindowText = Text(login, "facebookLoginWindowText");
 		prefabs.facebookLoginWindowCancel = login.Find("facebookLoginCancel");
 		prefabs.facebookLoginWindowReward = Child(login, "facebookLoginWindowReward");
+		Shops();
+	}
 
-		// The acorn shop sells the store's acorn packs, the leaf shop the leaf packs bought with acorns; both on layer 26.
+	// The acorn shop sells the store's acorn packs, the leaf shop the leaf packs bought with acorns; both on layer 26.
+	static void Shops()
+	{
 		foreach ((objectTypes currency, objectTypes first, buttonTypes type) in new[] { (objectTypes.acorn, objectTypes.acorn200, buttonTypes.sItemCurrency), (objectTypes.leaf, objectTypes.leaf250, buttonTypes.sItem) })
 		{
 			ShopController shop = Root(currency + "Shop", typeof(ShopController)).GetComponent<ShopController>();
@@ -290,15 +296,18 @@ public static class Program
 		prefabs.pauseWindow.gameObject.SetActive(false);
 		prefabs.gameOverWindow = ConfirmWindow("gameOverWindow");
 		SConfirmWindow();
+		Shops();
 		prefabs.unlockWindow = Window("unlockWindow", "levelContinue");
 		prefabs.unlockWindow.SetParent(hidden);
 		// The cages of the animals and items a level can unlock, touched through the level camera.
 		PreShowManager preShow = Get<PreShowManager>();
-		// The factory levels' two factories, each with the three cracks that SurvivalUnlock shows, under one parent.
+		// The factory levels' two factories, each with the three cracks that SurvivalUnlock shows, under one parent; hidden on layer 1 until then.
 		Func<string, Renderer[]> cracks = name =>
 		{
 			Transform parent = Child(preShow.transform, name);
-			return Enumerable.Range(0, 3).Select(i => (Renderer)Child(parent, "crack" + i).gameObject.AddComponent<MeshRenderer>()).ToArray();
+			Renderer[] renderers = Enumerable.Range(0, 3).Select(i => (Renderer)Child(parent, "crack" + i).gameObject.AddComponent<MeshRenderer>()).ToArray();
+			GameManager.SetLayer(parent, 1);
+			return renderers;
 		};
 		preShow.factory1Cracks = cracks("factory1Cracks");
 		preShow.factory2Cracks = cracks("factory2Cracks");
@@ -429,6 +438,11 @@ public static class Program
 			case "tap":
 				Tap(arg);
 				break;
+			case "drag":
+				string[] d = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				Func<int, float> number = i => float.Parse(d[i], System.Globalization.CultureInfo.InvariantCulture);
+				Tap(d[0], new Vector2(number(1), number(2)), number(3));
+				break;
 			case "show":
 				Console.WriteLine(Show());
 				break;
@@ -471,7 +485,8 @@ public static class Program
 		return v.x > -1 && v.x < 2 && v.y > -1 && v.y < 3;
 	}
 
-	public static bool Tap(string name)
+	// A tap, or with an offset (in screen pixels) and a time a drag: pressed on NAME, the pointer moved and held, then let go.
+	public static bool Tap(string name, Vector2 offset = default, float seconds = 0)
 	{
 		Collider button = Button(name);
 		if (button == null || GuiManager.instance == null)
@@ -480,8 +495,8 @@ public static class Program
 			return false;
 		}
 		Camera camera = button.gameObject.layer == 12 ? CameraController.instance.thisCamera : GuiManager.instance.touchCamera;
-		EngineHost.Tap(camera.WorldToScreenPoint(button.bounds.center));
-		EngineHost.Run(0.2f);
+		EngineHost.Tap(camera.WorldToScreenPoint(button.bounds.center), offset, seconds);
+		EngineHost.Run(seconds + 0.2f);
 		return true;
 	}
 

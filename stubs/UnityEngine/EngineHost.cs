@@ -13,7 +13,8 @@ namespace UnityEngine {
 		public static void Run(float seconds) {
 			for (int n = (int)Math.Ceiling(seconds / Runtime.Step - 1e-3); n > 0; n--) Runtime.Frame();
 		}
-		public static void Tap(Vector2 screenPoint) => Input.AddTap(screenPoint);
+		public static void Tap(Vector2 screenPoint, Vector2 offset = default, float seconds = 0) =>
+			Input.AddTap(screenPoint, offset, (int)Math.Ceiling(seconds / Runtime.Step - 1e-3));
 		public static void Key(KeyCode key) => Input.AddKey(key);
 		public static Action<string> Log = Console.WriteLine;
 		public static void Reset() => Runtime.Reset();

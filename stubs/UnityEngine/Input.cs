@@ -30,10 +30,12 @@ namespace UnityEngine {
 		static FrameInput now = new FrameInput();
 		static Vector3 mouse;
 
-		// No touch screen here: a tap is a click of the mouse's first button at the point.
-		internal static void AddTap(Vector2 p) {
+		// No touch screen here: a tap is a click of the mouse's first button at the point; a drag moves the held
+		// pointer by the offset and holds it there for the frames given before it lets go.
+		internal static void AddTap(Vector2 p, Vector2 offset, int frames) {
 			pending.Add(new FrameInput { down = true, held = true, position = p });
-			pending.Add(new FrameInput { up = true, position = p });
+			for (int i = 0; i < frames; i++) pending.Add(new FrameInput { held = true, position = p + offset });
+			pending.Add(new FrameInput { up = true, position = p + offset });
 		}
 		internal static void AddKey(KeyCode k) {
 			FrameInput down = new FrameInput(), up = new FrameInput();
@@ -46,7 +48,7 @@ namespace UnityEngine {
 		internal static void NextFrame() {
 			now = pending.Count > 0 ? pending[0] : new FrameInput();
 			if (pending.Count > 0) pending.RemoveAt(0);
-			if (now.down || now.up) mouse = now.position;
+			if (now.held || now.up) mouse = now.position;
 		}
 		internal static void Clear() { pending.Clear(); now = new FrameInput(); mouse = Vector3.zero; }
 

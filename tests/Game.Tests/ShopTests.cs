@@ -190,6 +190,12 @@ public class ShopTests
 		Player.Tap("animalSlot");
 		Assert.True(Player.Shows("sConfirmBuyAcorn"));
 		Assert.Equal(50, DataManager.acornAmount);
+		Player.Tap("sConfirmBuyAcorn");
+		Assert.True(GuiManager.instance.shopAcornWindow.windowOpen);
+		Player.Tap("windowBuyAcornCancel");
+		Player.Tap("selectContinue");
+		Player.Do("wait 5");
+		Assert.Equal(gameStates.running, GameManager.instance.gameState);
 	}
 
 	[Fact]
