@@ -10,11 +10,11 @@ namespace UnityEngine {
 		public static void RegisterScene(string name, Action build) => Runtime.scenes[name] = build;
 		public static void LoadScene(string name) => Runtime.LoadNow(name);
 		public static void Step() => Runtime.Frame();
+		static int Frames(float seconds) => (int)Math.Ceiling(seconds / Runtime.Step - 1e-3);
 		public static void Run(float seconds) {
-			for (int n = (int)Math.Ceiling(seconds / Runtime.Step - 1e-3); n > 0; n--) Runtime.Frame();
+			for (int n = Frames(seconds); n > 0; n--) Runtime.Frame();
 		}
-		public static void Tap(Vector2 screenPoint, Vector2 offset = default, float seconds = 0) =>
-			Input.AddTap(screenPoint, offset, (int)Math.Ceiling(seconds / Runtime.Step - 1e-3));
+		public static void Tap(Vector2 screenPoint, Vector2 offset = default, float seconds = 0) => Input.AddTap(screenPoint, offset, Frames(seconds));
 		public static void Key(KeyCode key) => Input.AddKey(key);
 		public static Action<string> Log = Console.WriteLine;
 		public static void Reset() => Runtime.Reset();
