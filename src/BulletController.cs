@@ -171,6 +171,7 @@ public class BulletController : MonoBehaviour {
 		}else{
 			target = parentController.treeController.trunk;
 			treeController = parentController.treeController;
+			targetController = null;
 			
 			
 			if(objectType == objectTypes.dynamite){
@@ -276,11 +277,11 @@ public class BulletController : MonoBehaviour {
 	
 	private void Hit(){
 		// The hit effect calls Remove itself when it finishes. Without it, the bullet is removed
-		// after 0.1 s.
-		if(hitEffect != null && targetController.actionState != NpcController.actionStates.dead && targetController.health > 0f ){
+		// after 0.1 s. A tree has no targetController.
+		if(hitEffect != null && (targetController == null || targetController.actionState != NpcController.actionStates.dead && targetController.health > 0f)){
 		HitEffect();
 		}else{
-		dmgEffect.gameObject.layer = GameManager.hideLayer;
+		if(dmgEffect != null) dmgEffect.gameObject.layer = GameManager.hideLayer;
 		Invoke("Remove", 0.1f);
 		}
 		Invoke("HideBullet", 0.05f);
@@ -345,9 +346,7 @@ public class BulletController : MonoBehaviour {
 		thisAnimation.Play("idle");
 		// The rocket flies 7 units left along x from where it is launched, then explodes.
 		targetPos =  new Vector2(thisTransform.position.x - 7f, thisTransform.position.y);
-		// targetList starts empty and nothing here adds to it. Per-target hits apply only to
-		// entries placed in this list.
-		List<NpcController> targetList = new List<NpcController>();
+		List<NpcController> targetList = new List<NpcController>(controller.enemyController.rocketTargets);
 		StartCoroutine(ShootRocketAnim(targetList));
 		AudioManager.instance.PlayCollection(audioTypes.fireworkFly, thisTransform.position, true);
 		}

@@ -385,8 +385,8 @@ public class CameraController : MonoBehaviour
 		StopCoroutine("CameraZoomIn");
 		StopCoroutine("CameraZoomOut");
 		cameraMove = false;
-		// fovPoslimit is not reset here, so the clamp below uses its value from before the reset.
 		thisCamera.fieldOfView = originalFov;
+		fovPoslimit = 0f;
 		if (target != null)
 		{
 			newCameraXPos = Mathf.Clamp(Mathf.SmoothDamp(thisTransform.position.x, target.position.x + 3.0f, ref xVelocity, smoothTime), leftBorder + fovPoslimit, cameraRightBorder - fovPoslimit);

@@ -92,7 +92,7 @@ public class ConsumeManager : MonoBehaviour {
 		// empty.
 		if (SListener.instance != null && SListener.instance.conList.Count > 0)
 		{
-			SListener.instance.Invoke("ConsumeProd", 0.5f);
+			Invoke("ConsumeProd", 0.5f);
 		}
 		else
 		{

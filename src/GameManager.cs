@@ -1769,10 +1769,7 @@ public class GameManager : MonoBehaviour {
 	private int GetTreePercent() {
 		
 		if ( levelTreeList.Count > 0 && LevelData.levelTreePos[level].Length > 0 ) {
-			// Both operands are ints, so the division truncates before the multiply: 3 of 4 trees
-			// gives 3/4 = 0, then 0*100 = 0. Only a full tree list scores 100; any loss reads as 0
-			// and lands in the "under 30" branch of SpawnEnemies.
-			return Mathf.RoundToInt( levelTreeList.Count / LevelData.levelTreePos[level].Length * 100 );
+			return Mathf.RoundToInt( (float)levelTreeList.Count / LevelData.levelTreePos[level].Length * 100 );
 		}
 		return 0;
 	}

@@ -45,8 +45,7 @@ public partial class GuiManager : MonoBehaviour
 		if (PrefabManager.instance.popUpButton != null && !popUpShowing)
 		{
 			popUpClicked = false;
-			// Each call adds another delegate with +=, so handlers pile up on the shared popUp
-			// buttons if the same buttons are shown again.
+			// Each popUp sets its own handlers on the shared popUp buttons, replacing the last one's.
 			switch (popUpType)
 			{
 			case 0: // facebook
@@ -60,7 +59,7 @@ public partial class GuiManager : MonoBehaviour
 					return;
 				}
 
-				PrefabManager.instance.popUpButton.onReleaseProcedure +=
+				PrefabManager.instance.popUpButton.onReleaseProcedure =
 					delegate
 					{
 						instance.popUpClicked = true;
@@ -96,7 +95,7 @@ public partial class GuiManager : MonoBehaviour
 					return;
 				}
 
-				PrefabManager.instance.popUpButton.onReleaseProcedure +=
+				PrefabManager.instance.popUpButton.onReleaseProcedure =
 					delegate
 					{
 						popUpClicked = true;
@@ -143,7 +142,7 @@ public partial class GuiManager : MonoBehaviour
 				{
 					PrefabManager.instance.popUpFeedback.gameObject.SetActive(true);
 
-					PrefabManager.instance.popUpFeedback.onReleaseProcedure +=
+					PrefabManager.instance.popUpFeedback.onReleaseProcedure =
 						delegate
 						{
 							popUpClicked = true;
@@ -163,7 +162,7 @@ public partial class GuiManager : MonoBehaviour
 					return;
 				}
 
-				PrefabManager.instance.popUpButton.onReleaseProcedure +=
+				PrefabManager.instance.popUpButton.onReleaseProcedure =
 					delegate
 					{
 						instance.popUpClicked = true;
@@ -180,7 +179,7 @@ public partial class GuiManager : MonoBehaviour
 					return;
 				}
 
-				PrefabManager.instance.popUpButton.onReleaseProcedure +=
+				PrefabManager.instance.popUpButton.onReleaseProcedure =
 					delegate
 					{
 						popUpClicked = true;
@@ -193,7 +192,7 @@ public partial class GuiManager : MonoBehaviour
 				{
 					PrefabManager.instance.popUpFeedback.gameObject.SetActive(true);
 
-					PrefabManager.instance.popUpFeedback.onReleaseProcedure +=
+					PrefabManager.instance.popUpFeedback.onReleaseProcedure =
 						delegate
 						{
 							popUpClicked = true;
@@ -220,16 +219,16 @@ public partial class GuiManager : MonoBehaviour
 			buttonLayer = 26;
 			// This pushes the next popUp back 20 minutes from now.
 			DataManager.popUpDate = DateTime.Now.AddMinutes(20);
-		}
 		
-		// close button
-		if (PrefabManager.instance.popUpCloseButton != null)
-		{
-			PrefabManager.instance.popUpCloseButton.onReleaseProcedure +=
+			// close button
+			if (PrefabManager.instance.popUpCloseButton != null)
+			{
+				PrefabManager.instance.popUpCloseButton.onReleaseProcedure =
 					delegate
 					{
 						instance.PopUpHide(popUpType);
 					};
+			}
 		}
 	}
 
@@ -415,15 +414,14 @@ public partial class GuiManager : MonoBehaviour
 					(words[i] != "." && words[i] != "," && words[i] != "!" && words[i] != "?" && words[i] != ")" && words[i] != "-"
 					&& words[i] != ":" && words[i] != "、"))
 				{
-					// The "+ 1" removes the separator added in front of the word. In Chinese mode
-					// no space was added, so the cut also takes one more character.
-					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + 1)) + "\n" + words[i];
+					// The cut also removes the space added in front of the word; Chinese mode adds none.
+					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + (DataManager.language == languages.cn ? 0 : 1))) + "\n" + words[i];
 				} else
 				{
 					// Punctuation that overflows the line is not left alone at the start of a new
 					// line. The preceding word moves down with it, so the cut removes that word,
 					// the separating space and the punctuation together.
-					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + 1 + returnTextDone.Length)) + "\n" + returnTextDone + words[i];
+					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + (DataManager.language == languages.cn ? 0 : 1) + returnTextDone.Length)) + "\n" + returnTextDone + words[i];
 				}
 
 				textMesh.text = returnText;

@@ -303,7 +303,7 @@ public partial class GuiManager : MonoBehaviour
 
             // Player walking and shortcut keys are handled only in a running level with a live
             // player.
-            if (GameManager.instance.gameState == gameStates.running && GameManager.instance.gameScene == gameScenes.level && PlayerController.instance.actionState != NpcController.actionStates.dead)
+            if (GameManager.instance.gameState == gameStates.running && GameManager.instance.gameScene == gameScenes.level && PlayerController.instance != null && PlayerController.instance.actionState != NpcController.actionStates.dead)
             {
                 if (PlayerController.instance.movable && PlayerController.instance.groundContact != PlayerController.groundContacts.air)
                 {
@@ -701,10 +701,9 @@ public partial class GuiManager : MonoBehaviour
 
                         if (drag)
                         {
-                            // A drag whose finger moved more than 6 pixels horizontally cancels
-                            // the pending button, so swiping a list does not press what it started
-                            // on. Vertical movement alone does not cancel it.
-                            if (Mathf.Abs(touchUpPos.x - touchDownPos.x) > 6f)
+                            // A drag whose finger moved more than 6 pixels cancels the pending
+                            // button, so swiping a list does not press what it started on.
+                            if (Mathf.Abs(touchUpPos.x - touchDownPos.x) > 6f || Mathf.Abs(touchUpPos.y - touchDownPos.y) > 6f)
                             {
                                 buttonCollider = null;
                                 touchController = null;

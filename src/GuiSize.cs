@@ -573,9 +573,7 @@ public class GuiSize : MonoBehaviour
 
 	public static void ResizeLevel(GuiManager GUIM)
 	{
-		// && binds tighter than ||, so a nonzero horizontal offset enters this block without the
-		// null checks on the four objects.
-		if (cameraHOffset != 0 || cameraVOffset != 0 &&
+		if ((cameraHOffset != 0 || cameraVOffset != 0) &&
 			PrefabManager.instance.tooltipRight != null &&
 			PrefabManager.instance.tooltipLeft != null &&
 			PrefabManager.instance.pauseWindow != null &&

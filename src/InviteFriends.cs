@@ -400,7 +400,7 @@ public class InviteFriends : MonoBehaviour {
 				GuiManager.instance.SaveBackButtonProcedure();
 
 				//set back button to settings buttons
-				GuiManager.instance.backButtonProcedure = delegate { DailyRewardManager.instance.ToggleWindow(); };
+				GuiManager.instance.backButtonProcedure = delegate { instance.ToggleWindow(); };
 				
 				//toggle settings window open/close and fade front end camera
 				GuiManager.instance.StartCoroutine(GuiManager.instance.ToggleWindow(window, fadeOut, fadeIn, PrefabManager.instance.aCamera));

@@ -1179,7 +1179,7 @@ public class MapManager : MonoBehaviour
 			// The fog is placed before the first winter lock level that has no level button yet.
 			// The 6 unit offset keeps the fog just left of that level, and the half collider width
 			// converts back to the fog's local space.
-			if (!levelButtons.ContainsKey(levelLocks[mapTypes.winter][i]) && DataManager.levelDataList[GameManager.level]["levelUnlock"] == 0 && levelPositions[mapTypes.winter].ContainsKey(levelLocks[mapTypes.winter][i]))
+			if (!levelButtons.ContainsKey(levelLocks[mapTypes.winter][i]) && DataManager.levelDataList[levelLocks[mapTypes.winter][i]]["levelUnlock"] == 0 && levelPositions[mapTypes.winter].ContainsKey(levelLocks[mapTypes.winter][i]))
 			{
 				mapWinterFog.localPosition = new Vector3((levelPositions[mapTypes.winter][levelLocks[mapTypes.winter][i]].x - 6f) + mapWinterCollider.size.x * 0.5f, mapWinterFog.localPosition.y, mapWinterFog.localPosition.z);
 				fogSet = true;
@@ -1494,7 +1494,7 @@ public class MapManager : MonoBehaviour
 					{
 						pos1 = new Vector3(maps[mapType].position.x + levelPositions[mapType][level].x, maps[mapType].position.y + levelPositions[mapType][level].y, levelButtonsContainers[mapType].position.z + 0.1f);
 						pos2 = new Vector3(maps[mapType].position.x + travelPos[travelPath[level]].x, maps[mapType].position.y + travelPos[travelPath[level]].y, levelButtonsContainers[mapType].position.z + 0.1f);
-						CreateDots(pos1, pos2, level, -1, mapType);
+						CreateDots(pos1, pos2, level, travelPath[level], mapType);
 					}
 				}
 			}

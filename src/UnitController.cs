@@ -87,10 +87,8 @@ public class UnitController : NpcController
 
                 //action damage is the same as the coconut action. Only the projectile graphics are different for coconut ape. NOTE -2 is the level hotfix
                 int j = GameManager.IndexOfInt(DataManager.actionList, 17); //star coconut
-                // Both j lookups index unitDataList and actionDataList with a position found in
-                // actionList, so these lists must line up too. The sum is scaled to 35%; for
-                // example 20 + 10 gives 10.5.
-                damage = (GameManager.CalculateUnitDamage(DataManager.unitDataList[j]["lv"], DataManager.unitDataList[j]["dmg"]) + GameManager.CalculateUnitDamage(DataManager.actionDataList[j]["lv"], DataManager.actionDataList[j]["dmg"] - 2)) * 0.35f; //35% for wild
+                // The sum is scaled to 35%; for example 20 + 10 gives 10.5.
+                damage = (GameManager.CalculateUnitDamage(DataManager.unitDataList[i]["lv"], DataManager.unitDataList[i]["dmg"]) + GameManager.CalculateUnitDamage(DataManager.actionDataList[j]["lv"], DataManager.actionDataList[j]["dmg"] - 2)) * 0.35f; //35% for wild
             }
 
             //stick ape is a different type but the level setting is the same as normal ape
@@ -103,7 +101,7 @@ public class UnitController : NpcController
 
                 //action damage is the same as the stick action. Only the projectile graphics are different for stick ape. NOTE -2 is the level hotfix
                 int j = GameManager.IndexOfInt(DataManager.actionList, 16);
-                damage = (GameManager.CalculateUnitDamage(DataManager.unitDataList[j]["lv"], DataManager.unitDataList[j]["dmg"]) + GameManager.CalculateUnitDamage(DataManager.actionDataList[j]["lv"], DataManager.actionDataList[j]["dmg"] - 2)) * 0.35f; //35% for wild
+                damage = (GameManager.CalculateUnitDamage(DataManager.unitDataList[i]["lv"], DataManager.unitDataList[i]["dmg"]) + GameManager.CalculateUnitDamage(DataManager.actionDataList[j]["lv"], DataManager.actionDataList[j]["dmg"] - 2)) * 0.35f; //35% for wild
 
                 knockBackPowerBase = 20f;
                 // Action level 1 gives 25, clamped up to 30; level 2 gives 50; higher levels stay
@@ -328,20 +326,20 @@ public class UnitController : NpcController
 
                 if (i == 1)
                 {
-                    // healSpeed is multiplied down to 20%, 30% or 40% of its value depending on i.
-                    healSpeed = healSpeed * 0.2f;
+                    // healSpeed is the time between heals; it is cut by 20%, 30% or 40% depending on i.
+                    healSpeed = healSpeed * 0.8f;
                     healBleedChance = 20;
                 }
                 else
                     if (i == 2)
                     {
-                        healSpeed = healSpeed * 0.3f;
+                        healSpeed = healSpeed * 0.7f;
                         healBleedChance = 40;
                     }
                     else
                         if (i == 3)
                         {
-                            healSpeed = healSpeed * 0.4f;
+                            healSpeed = healSpeed * 0.6f;
                             healBleedChance = 60;
                         }
 

@@ -135,20 +135,29 @@ public class PlayTests
 		Player.Do("key Alpha1");
 		Assert.InRange(GameManager.instance.foodAmount, food, food + 2);
 		Player.Do("wait 5");
-		Assert.Contains(GameManager.instance.npcControllerTable.Values, npc => npc.objectType == objectTypes.apeCoconut && npc.gameObject.activeInHierarchy);
+		NpcController wild = GameManager.instance.npcControllerTable.Values.Single(npc => npc.objectType == objectTypes.apeCoconut && npc.gameObject.activeInHierarchy);
+		// The ape's own damage and the coconut's, at 35%.
+		Dictionary<string, int> ape = DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, (int)objectTypes.ape)];
+		Dictionary<string, int> coconut = DataManager.actionDataList[GameManager.IndexOfInt(DataManager.actionList, (int)objectTypes.coconuts)];
+		Assert.Equal((GameManager.CalculateUnitDamage(ape["lv"], ape["dmg"]) + GameManager.CalculateUnitDamage(coconut["lv"], coconut["dmg"] - 2)) * 0.35f, wild.damage);
 	}
 
 	[Fact]
-	public void PepperMakesTheUnitsDeployedWalkFaster()
+	public void PepperAndPerksChangeTheUnitsDeployed()
 	{
 		Player.NewGame();
 		Player.ToMap();
 		DataManager.inventoryData[GameManager.IndexOfInt(DataManager.inventoryList, (int)objectTypes.inventoryPepper)]["amount"] = 1;
+		DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, (int)objectTypes.deer)]["lv"] = 1;
+		DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, (int)objectTypes.deer)]["amount"] = 1;
 		Won(1);
-		Start(2, "ape", "inventoryPepper");
+		Start(2, "ape", "deer", "inventoryPepper");
 		Player.Do("tap ape", "wait 1");
 		// An ape walks at 1 without it.
 		Assert.Equal(1.3f, GameManager.instance.activeNpcController.Single(npc => npc.objectType == objectTypes.ape).currentSpeed, 2);
+		// The healer heals every 3 s: the pepper takes 0.3 s off, and its first perk 20% of the rest.
+		Player.Do("wait 10", "tap deer", "wait 1");
+		Assert.Equal(2.7f * 0.8f, GameManager.instance.activeNpcController.Single(npc => npc.objectType == objectTypes.deer).healSpeed, 2);
 	}
 
 	[Fact]

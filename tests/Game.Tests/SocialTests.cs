@@ -198,6 +198,9 @@ public class SocialTests
 		Player.Tap("levelSelect17");
 		Player.Do("wait 5");
 		Assert.True(Player.Shows("selectContinue"));
+		// Back on the map, the winter fog still stands before the first winter lock.
+		Player.Do("key escape", "wait 8");
+		Assert.NotEqual(1, MapManager.instance.mapWinterFog.gameObject.layer);
 	}
 
 	[Fact]
