@@ -393,6 +393,8 @@ public partial class GuiManager : MonoBehaviour
 		string returnText = words[0];
 		string returnTextDone = words[0];
 		Renderer lineRenderer = textMesh.GetComponent<Renderer>();
+		// Length of the space put in front of each word; Chinese mode puts none.
+		int separator = DataManager.language == languages.cn ? 0 : 1;
 
 		for (int i = 1; i < words.Length; i++)
 		{
@@ -414,14 +416,14 @@ public partial class GuiManager : MonoBehaviour
 					(words[i] != "." && words[i] != "," && words[i] != "!" && words[i] != "?" && words[i] != ")" && words[i] != "-"
 					&& words[i] != ":" && words[i] != "、"))
 				{
-					// The cut also removes the space added in front of the word; Chinese mode adds none.
-					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + (DataManager.language == languages.cn ? 0 : 1))) + "\n" + words[i];
+					// The cut also removes the separator in front of the word.
+					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + separator)) + "\n" + words[i];
 				} else
 				{
 					// Punctuation that overflows the line is not left alone at the start of a new
 					// line. The preceding word moves down with it, so the cut removes that word,
 					// the separating space and the punctuation together.
-					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + (DataManager.language == languages.cn ? 0 : 1) + returnTextDone.Length)) + "\n" + returnTextDone + words[i];
+					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + separator + returnTextDone.Length)) + "\n" + returnTextDone + words[i];
 				}
 
 				textMesh.text = returnText;
