@@ -442,3 +442,11 @@ internal enum trackEventNames
     settingsMusic, settingsSFX, settingsVibration, settingsTutorial, settingsFacebook, newSaveSlot, deleteSaveSlot, analytics, levelSelect,
     upgradeResetUnit, upgradeResetAction, selectUnit, removeUnit, selectAction, removeAction, unlock, facebookReward, resourceInviteFriends
 }
+
+public static class Curr { public const int hard = 0, soft = 1; }
+
+internal delegate void Procedure();
+
+public static class Scat { public const int a = 0, u = 1, i = 2, l = 3, s = 4; }
+
+public enum aCategories { unClaimed, claimed, online };

@@ -1,7 +1,4 @@
-/// <summary>
-/// The class name ends in "lds"; any code that uses these constants must spell it that way.
-/// </summary>
-public static class GPGSlds {
+public static class GPGSIds {
 	public const string achievement_flopper = "ACHIEVEMENT_FLOPPER_ID";
 	public const string achievement_beast_of_the_wild = "ACHIEVEMENT_BEAST_OF_THE_WILD_ID";
 	public const string achievement_general = "ACHIEVEMENT_GENERAL_ID";
@@ -18,9 +15,6 @@ public static class GPGSlds {
 	public const string achievement_self_challenger_my_man = "ACHIEVEMENT_SELF_CHALLENGER_MY_MAN_ID";
 	public const string achievement_jack_destroyer = "ACHIEVEMENT_JACK_DESTROYER_ID";
 	public const string achievement_the_stag = "ACHIEVEMENT_THE_STAG_ID";
-	/// <summary>
-	/// Leaderboard ids are listed here with the achievement ids; the list order has no meaning.
-	/// </summary>
 	public const string leaderboard_leaf_reward = "LEADERBOARD_LEAF_REWARD_ID";
 	public const string achievement_self_challenger_jr = "ACHIEVEMENT_SELF_CHALLENGER_JR_ID";
 	public const string achievement_kickaroo = "ACHIEVEMENT_KICKAROO_ID";
@@ -33,9 +27,6 @@ public static class GPGSlds {
 	public const string achievement_banana_magnet = "ACHIEVEMENT_BANANA_MAGNET_ID";
 	public const string achievement_wild_thing = "ACHIEVEMENT_WILD_THING_ID";
 	public const string achievement_punchbag_panda = "ACHIEVEMENT_PUNCHBAG_PANDA_ID";
-	/// <summary>
-	/// The double underscore is part of the constant name, so callers must use it as written.
-	/// </summary>
 	public const string achievement__mr_beaver = "ACHIEVEMENT_MR_BEAVER_ID";
 	public const string achievement_forest_dweller = "ACHIEVEMENT_FOREST_DWELLER_ID";
 	public const string achievement_supreme_survivor = "ACHIEVEMENT_SUPREME_SURVIVOR_ID";
@@ -47,10 +38,6 @@ public static class GPGSlds {
 	public const string achievement_suspicious_brew = "ACHIEVEMENT_SUSPICIOUS_BREW_ID";
 	public const string achievement_jack_ravanger = "ACHIEVEMENT_JACK_RAVANGER_ID";
 	public const string achievement_leaf_harvester = "ACHIEVEMENT_LEAF_HARVESTER_ID";
-	/// <summary>
-	/// The trailing underscores are part of these constant names, while the string values end in
-	/// plain "_ID".
-	/// </summary>
 	public const string achievement_leaf_collector___ = "ACHIEVEMENT_LEAF_COLLECTOR_ID";
 	public const string achievement_snowtail_leopard = "ACHIEVEMENT_SNOWTAIL_LEOPARD_ID";
 	public const string leaderboard_trees_saved = "LEADERBOARD_TREES_SAVED_ID";
