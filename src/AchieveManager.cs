@@ -213,7 +213,7 @@ public class AchieveManager : MonoBehaviour
 		Check(null);
 		for (int i = 0; i < count; i++)
 		{
-			ButtonController item = (ButtonController)Instantiate(aItem, aItem.transform.position, Quaternion.identity);
+			ButtonController item = Instantiate(aItem, aItem.transform.position, Quaternion.identity);
 			item.transform.parent = itemContainer;
 			item.transform.localScale = Vector3.one;
 			item.index = i;

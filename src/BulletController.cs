@@ -323,7 +323,7 @@ public class BulletController : MonoBehaviour {
 		Invoke("Remove", thisAnimation["hit"].length);
 		// The cast starts 0.8 right of the dynamite at y=0 and sweeps 1.6 to the left with radius
 		// 1. That covers about x−1.8 to x+1.8 on layers 10 and 16.
-		hitInfoList = Physics.SphereCastAll((Vector2)new Vector2(thisTransform.position.x + 0.8f, 0), 1f, -Vector2.right, 1.6f, (1 << 10) | (1 << 16));
+		hitInfoList = Physics.SphereCastAll(new Vector2(thisTransform.position.x + 0.8f, 0), 1f, -Vector2.right, 1.6f, (1 << 10) | (1 << 16));
 		
 		for(int i=0; i< hitInfoList.Length; i++){
 		// The indexer throws if a hit transform is not in npcControllerTable, so everything on

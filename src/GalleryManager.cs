@@ -47,7 +47,7 @@ public class GalleryManager : MonoBehaviour
 	{
 		for (int i = 0; i < Mathf.Max(DataManager.unitOrder.Length, DataManager.enemyList.Length); i++)
 		{
-			ButtonController item = (ButtonController)Instantiate(galleryItem, galleryItem.transform.position, Quaternion.identity);
+			ButtonController item = Instantiate(galleryItem, galleryItem.transform.position, Quaternion.identity);
 			item.transform.parent = itemContainer;
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = new Vector3(-6f + i * itemWidth, 0f, 0f);

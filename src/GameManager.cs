@@ -401,7 +401,7 @@ public class GameManager : MonoBehaviour {
 			
 			
 			foreach ( ButtonController controller in controllerList ) {
-				text = (TextMesh)Instantiate( PrefabManager.instance.fontNormal, new Vector3(controller.transform.position.x + 0.8f, controller.transform.position.y, controller.transform.position.z - 1.0f), Quaternion.identity );
+				text = Instantiate( PrefabManager.instance.fontNormal, new Vector3(controller.transform.position.x + 0.8f, controller.transform.position.y, controller.transform.position.z - 1.0f), Quaternion.identity );
 				text.characterSize = 0.1f;
 				text.text = string.Empty + controller.buttonLevel;
 				text.transform.SetParent( controller.transform );
@@ -692,7 +692,7 @@ public class GameManager : MonoBehaviour {
 		for ( int i = 0; i < amount; i++ ) {
 			preSampleAnim = false;
 			// New instances park at y -50, off-screen, the same spot RemoveObject returns them to.
-			prepareTransform = (Transform)Instantiate( PrefabManager.instance.prefabTable[objectType], new Vector2(0, -50), Quaternion.identity );
+			prepareTransform = Instantiate( PrefabManager.instance.prefabTable[objectType], new Vector2(0, -50), Quaternion.identity );
 			if ( !objectPoolTable.ContainsKey( objectKind ) ) {
 				Dictionary<int, List<Transform>> newPoolKind = new Dictionary<int, List<Transform>>();
 				objectPoolTable.Add(objectKind, newPoolKind );
@@ -1053,7 +1053,7 @@ public class GameManager : MonoBehaviour {
 		PrepareGrass();
 		yield return new WaitForSeconds(0.01f);
 		
-		Transform playerGround = (Transform)Instantiate( PrefabManager.instance.playerGround, new Vector3(0.0f, -5.68f, 0.0f), Quaternion.identity );
+		Transform playerGround = Instantiate( PrefabManager.instance.playerGround, new Vector3(0.0f, -5.68f, 0.0f), Quaternion.identity );
 		playerGround.parent = levelTransform;
 		yield return new WaitForSeconds(0.01f);
 		
@@ -1092,13 +1092,13 @@ public class GameManager : MonoBehaviour {
 	
 	void PrepareBackground() {
 		float xPos = -10;
-		Transform background = (Transform)Instantiate( PrefabManager.instance.background, new Vector3(xPos, 2.7f, 30), Quaternion.identity );
+		Transform background = Instantiate( PrefabManager.instance.background, new Vector3(xPos, 2.7f, 30), Quaternion.identity );
 		background.parent = levelTransform;
 		backgroundRenderer = background.GetComponent<Renderer>();
 		
 		for ( int i = 0; i < LevelData.levelTreePos[level].Length + 2; i++ ) {
 			xPos += PrefabManager.instance.background.localScale.x;
-			background = (Transform)Instantiate( PrefabManager.instance.background, new Vector3(xPos, 2.7f, 30), Quaternion.identity );
+			background = Instantiate( PrefabManager.instance.background, new Vector3(xPos, 2.7f, 30), Quaternion.identity );
 			background.parent = levelTransform;
 		}
 		
@@ -1236,18 +1236,18 @@ public class GameManager : MonoBehaviour {
 		float xPos = -10;
 		for ( int i = 0; i < LevelData.levelTreePos[level].Length + 3; i++ ) {
 			xPos += PrefabManager.instance.grassLine.localScale.x;
-			grassLine = (Transform)Instantiate( PrefabManager.instance.grassLine, new Vector3(xPos, -1.1f, -80), Quaternion.identity );
+			grassLine = Instantiate( PrefabManager.instance.grassLine, new Vector3(xPos, -1.1f, -80), Quaternion.identity );
 			grassLine.parent = levelTransform;
 		}
 	}
 	
 	void PrepareLevelStop() {
-		stopSign = (Transform)Instantiate( PrefabManager.instance.stopSign, new Vector3(levelWidth + 2.6f, -0.5f, -6.5f), Quaternion.identity );
+		stopSign = Instantiate( PrefabManager.instance.stopSign, new Vector3(levelWidth + 2.6f, -0.5f, -6.5f), Quaternion.identity );
 		stopSign.parent = levelTransform;
 	}
 	
 	IEnumerator PrepareTrees() {
-		TreeController treeController = (TreeController)Instantiate( PrefabManager.instance.homeTree, new Vector3(0.0f, 3.1f, 0.0f), Quaternion.identity );
+		TreeController treeController = Instantiate( PrefabManager.instance.homeTree, new Vector3(0.0f, 3.1f, 0.0f), Quaternion.identity );
 		homeTree = treeController.thisTransform;
 		levelTreeList.Add(homeTree);
 		treeControllerTable.Add(homeTree, treeController);
@@ -1259,7 +1259,7 @@ public class GameManager : MonoBehaviour {
 		// trees, so levels with 9 or more trees share the same starting factor.
 		float hpIncreaseFactor = Mathf.Clamp( LevelData.levelTreePos[level].Length*0.12f + 1f, 1f, 2f );
 		for ( int i = 0; i < LevelData.levelTreePos[level].Length; i++ ) {
-			treeController = (TreeController)Instantiate( PrefabManager.instance.tree, new Vector3((float)LevelData.levelTreePos[level][i], 4.1f, treeZPos), Quaternion.identity );
+			treeController = Instantiate( PrefabManager.instance.tree, new Vector3(LevelData.levelTreePos[level][i], 4.1f, treeZPos), Quaternion.identity );
 			levelTreeList.Add(treeController.thisTransform);
 			treeControllerTable.Add(treeController.thisTransform, treeController);
 			treeController.thisTransform.parent = levelTransform;
@@ -1297,10 +1297,10 @@ public class GameManager : MonoBehaviour {
 			else
 				pos = new Vector3((LevelData.levelTreePos[level][i-1] + 1.25f), 5.91f, 0.0f);
 			
-			RopeController ropeController = (RopeController)Instantiate( PrefabManager.instance.rope, pos, Quaternion.identity );
+			RopeController ropeController = Instantiate( PrefabManager.instance.rope, pos, Quaternion.identity );
 			ropeController.drawRope = false;
 			levelRopeList.Add(ropeController.thisTransform);
-			ropeController.pointB.transform.position = new Vector2( ((float)LevelData.levelTreePos[level][i]-1.15f), 5.91f );
+			ropeController.pointB.transform.position = new Vector2( (LevelData.levelTreePos[level][i]-1.15f), 5.91f );
 			yield return new WaitForSeconds(0.02f);
 			ropeController.BuildRope();
 			yield return new WaitForSeconds(0.04f);

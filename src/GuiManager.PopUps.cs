@@ -658,7 +658,7 @@ public partial class GuiManager : MonoBehaviour
 	internal TextMesh CreateNotifAmount(int amount, Vector3 pos)
 	{
 		// create notif amount instance near actual amount position
-		Transform notifInstance = Instantiate(PrefabManager.instance.notifAmount, pos, Quaternion.identity) as Transform;
+		Transform notifInstance = Instantiate(PrefabManager.instance.notifAmount, pos, Quaternion.identity);
 		TextMesh notif = notifInstance.GetComponentInChildren<TextMesh>();
 		notif.text = string.Empty + amount;
 		// shift x position depending on lenght of string
@@ -729,7 +729,7 @@ public partial class GuiManager : MonoBehaviour
 				instance.SaveBackButtonProcedure();
 				// The back button closes this confirm window. SaveBackButtonProcedure keeps only
 				// one previous procedure, so nesting confirm windows loses the outer one.
-				backButtonProcedure = (Procedure)delegate
+				backButtonProcedure = delegate
 				{
 					ToggleConfirmWindow(window);
 				};

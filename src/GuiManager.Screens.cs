@@ -675,7 +675,7 @@ public partial class GuiManager : MonoBehaviour {
 	// position is in world space on the GUI camera, or relative to parent when one is given.
 	private ButtonController NewButton(buttonTypes buttonType, int objectType, Vector3 position, Transform parent = null) {
 
-		ButtonController button = (ButtonController)Instantiate(buttonPrefab, parent != null ? parent.position + position : position, Quaternion.identity);
+		ButtonController button = Instantiate(buttonPrefab, parent != null ? parent.position + position : position, Quaternion.identity);
 
 		button.gameObject.name = objectType >= 0 ? ((objectTypes)objectType).ToString() : buttonType.ToString();
 		button.buttonType = buttonType;
@@ -705,7 +705,7 @@ public partial class GuiManager : MonoBehaviour {
 
 		yield return GameManager.instance.StartCoroutine(GameManager.instance.PrepareLevel());
 
-		GameManager.instance.player = (Transform)Instantiate(PrefabManager.instance.prefabTable[(int)objectTypes.player], new Vector3(2f, 0.5f, 0), Quaternion.identity);
+		GameManager.instance.player = Instantiate(PrefabManager.instance.prefabTable[(int)objectTypes.player], new Vector3(2f, 0.5f, 0), Quaternion.identity);
 
 		// The units are chosen while the camera shows the enemies waiting at the end of the level.
 		CameraController.instance.MoveToInstant(PreShowManager.instance.transform.position.x);

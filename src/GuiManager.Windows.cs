@@ -256,7 +256,7 @@ public partial class GuiManager : MonoBehaviour
 	{
 		// Instantiated at the prefab's own position, so the popup appears wherever the prefab is
 		// placed.
-		unlockWindow = (Transform)Instantiate(PrefabManager.instance.unlockWindow, PrefabManager.instance.unlockWindow.position, Quaternion.identity);
+		unlockWindow = Instantiate(PrefabManager.instance.unlockWindow, PrefabManager.instance.unlockWindow.position, Quaternion.identity);
 		
 		Transform title = unlockWindow.Find("Title");
 		
@@ -882,7 +882,7 @@ public partial class GuiManager : MonoBehaviour
 		if (!PrefabManager.instance.prefabTable.ContainsKey(objectType))
 			return;
 		
-		Transform portrait = (Transform)Instantiate(PrefabManager.instance.prefabTable[objectType], container.position, Quaternion.identity);
+		Transform portrait = Instantiate(PrefabManager.instance.prefabTable[objectType], container.position, Quaternion.identity);
 		portrait.SetParent(container);
 		GameManager.SetLayer(portrait, 25);
 		

@@ -69,7 +69,7 @@ public class Intro : MonoBehaviour
 		for (int i = 20; i >= 0; --i)
 		{
 			loadingScreen.sharedMaterial.SetFloat(
-				"_Fade", (float)i * 0.05f);
+				"_Fade", i * 0.05f);
 			yield return null;
 		}
 
@@ -79,7 +79,7 @@ public class Intro : MonoBehaviour
 		for (int i = 0; i <= 20; ++i)
 		{
 			loadingScreen.sharedMaterial.SetFloat(
-				"_Fade", (float)i * 0.05f);
+				"_Fade", i * 0.05f);
 			yield return null;
 		}
 		SceneManager.LoadScene("MainMenu");

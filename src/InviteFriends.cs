@@ -320,7 +320,7 @@ public class InviteFriends : MonoBehaviour {
 	private void CreateItem(int itemIndex, float yPos, float xPos){
 
 		//transform prefab invite item
-		ButtonController item = (ButtonController)Instantiate(inviteItem, inviteItem.transform.position, Quaternion.identity);
+		ButtonController item = Instantiate(inviteItem, inviteItem.transform.position, Quaternion.identity);
 		inviteItemList.Add(item);
 
 		//check if you can set a container transform

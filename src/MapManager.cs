@@ -863,8 +863,8 @@ public class MapManager : MonoBehaviour
 			new Vector2((mapColliders[mapTypes.winter].size.x - 50f - GuiSize.sWidth) * 0.5f, (mapColliders[mapTypes.winter].size.y - GuiSize.sHeight) * 0.5f),
 			new Vector2((mapColliders[mapTypes.winter].size.x - GuiSize.sWidth) * 0.5f, (mapColliders[mapTypes.winter].size.y - GuiSize.sHeight) * 0.5f)
 		});
-		mapFocusButtonPos.Add(mapTypes.normal, (Vector3)Vector2.zero);
-		mapFocusButtonPos.Add(mapTypes.winter, (Vector3)Vector2.zero);
+		mapFocusButtonPos.Add(mapTypes.normal, Vector3.zero);
+		mapFocusButtonPos.Add(mapTypes.winter, Vector3.zero);
 
 		int i;
 		//Add level positions to the new dictionary with the level as index
@@ -909,7 +909,7 @@ public class MapManager : MonoBehaviour
 
 		//Preload animation and set animation for top and bottom bar
 		GameManager.PreSampleAnimation(mapAxeAnim);
-		mapMenuTopBar.transform.parent.position = (Vector3)GuiSize.topBarPos;
+		mapMenuTopBar.transform.parent.position = GuiSize.topBarPos;
 		mapMenuBottomBar.transform.parent.position = GuiSize.bottomBarPos;
 
 		//Set that the player can always play on the normal map
@@ -1520,9 +1520,9 @@ public class MapManager : MonoBehaviour
 		float zRotationDot1 = 0;
 
 		// There are three dots per path: at 29%, at the midpoint, and at 71% along it.
-		Renderer curDot1 = (Renderer)Instantiate(mapDot, Vector3.Lerp(pos1, pos2, 0.29f), Quaternion.identity);
+		Renderer curDot1 = Instantiate(mapDot, Vector3.Lerp(pos1, pos2, 0.29f), Quaternion.identity);
 		Renderer curDot2 = null;
-		Renderer curDot3 = (Renderer)Instantiate(mapDot, Vector3.Lerp(pos1, pos2, 0.71f), Quaternion.identity);
+		Renderer curDot3 = Instantiate(mapDot, Vector3.Lerp(pos1, pos2, 0.71f), Quaternion.identity);
 
 		Color continentColor;
 		if (mapType == mapTypes.winter)
@@ -1547,21 +1547,21 @@ public class MapManager : MonoBehaviour
 		//Check if the levels are on top of each other
 		if (pos1.x > pos2.x - 0.8f && pos1.x < pos2.x + 0.8f)
 		{
-			curDot2 = (Renderer)Instantiate(mapDot, Vector3.Lerp(pos1, new Vector3(pos2.x + randomY * 0.5f, pos2.y, pos2.z), 0.5f), Quaternion.identity);
+			curDot2 = Instantiate(mapDot, Vector3.Lerp(pos1, new Vector3(pos2.x + randomY * 0.5f, pos2.y, pos2.z), 0.5f), Quaternion.identity);
 			addAngle = true;
 			xRotation = 0;
 			yRotation = 30;
 		}
 		else if (pos1.x > pos2.x - 1.5f && pos1.x < pos2.x + 1.5f)
 		{
-			curDot2 = (Renderer)Instantiate(mapDot, Vector3.Lerp(pos1, new Vector3(pos2.x + randomY * 0.5f, pos2.y + randomY * 0.5f, pos2.z), 0.5f), Quaternion.identity);
+			curDot2 = Instantiate(mapDot, Vector3.Lerp(pos1, new Vector3(pos2.x + randomY * 0.5f, pos2.y + randomY * 0.5f, pos2.z), 0.5f), Quaternion.identity);
 			addAngle = true;
 			xRotation = 20;
 			yRotation = 0;
 		}
 		else
 		{
-			curDot2 = (Renderer)Instantiate(mapDot, Vector3.Lerp(pos1, new Vector3(pos2.x, pos2.y + randomY, pos2.z), 0.5f), Quaternion.identity);
+			curDot2 = Instantiate(mapDot, Vector3.Lerp(pos1, new Vector3(pos2.x, pos2.y + randomY, pos2.z), 0.5f), Quaternion.identity);
 			addAngle = false;
 			xRotation = 40;
 			yRotation = 0;
@@ -1894,7 +1894,7 @@ public class MapManager : MonoBehaviour
 		if (isTravelButton && travelPos.ContainsKey(level))
 		{
 			// Travel buttons always get buttonLevel -1, whatever their travel key is.
-			levelSelect = (ButtonController)Instantiate(levelButtonPrefab, new Vector3(maps[mapType].position.x + travelPos[level].x, maps[mapType].position.y + travelPos[level].y, levelButtonsContainers[mapType].position.z), Quaternion.identity);
+			levelSelect = Instantiate(levelButtonPrefab, new Vector3(maps[mapType].position.x + travelPos[level].x, maps[mapType].position.y + travelPos[level].y, levelButtonsContainers[mapType].position.z), Quaternion.identity);
 			levelSelect.thisMeshRenderer = levelSelect.levelButtonAnchor;
 			levelSelect.thisMeshRenderer.gameObject.layer = 25;
 			levelSelect.buttonLevel = -1;
@@ -1902,7 +1902,7 @@ public class MapManager : MonoBehaviour
 		//Normal level button
 		else if (levelPositions[mapType].ContainsKey(level))
 		{
-			levelSelect = (ButtonController)Instantiate(levelButtonPrefab, new Vector3(maps[mapType].position.x + levelPositions[mapType][level].x, maps[mapType].position.y + levelPositions[mapType][level].y, levelButtonsContainers[mapType].position.z), Quaternion.identity);
+			levelSelect = Instantiate(levelButtonPrefab, new Vector3(maps[mapType].position.x + levelPositions[mapType][level].x, maps[mapType].position.y + levelPositions[mapType][level].y, levelButtonsContainers[mapType].position.z), Quaternion.identity);
 			levelSelect.buttonLevel = level;
 			SetButtonType(levelSelect, mapType);
 		}

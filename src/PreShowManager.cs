@@ -204,7 +204,7 @@ public class PreShowManager : MonoBehaviour
     // Type 27 goes on its own fixed slot and is taken out of the pool. It still counts toward
     // enemyAmount, so one fewer enemy is picked below.
     if(unitRarityDict.ContainsKey(27)) {
-      enemy = Instantiate(PrefabManager.instance.prefabTable[27], truckSlot, Quaternion.identity) as Transform;
+      enemy = Instantiate(PrefabManager.instance.prefabTable[27], truckSlot, Quaternion.identity);
       enemy.SetParent(enemyContainer);
       enemy.localPosition = truckSlot;
       PrepEnemy(enemy.GetComponent<NpcController>());
@@ -215,7 +215,7 @@ public class PreShowManager : MonoBehaviour
 
     // Type 49 gets the same treatment as 27, on bigTruckSlot.
     if(unitRarityDict.ContainsKey(49)) {
-      enemy = Instantiate(PrefabManager.instance.prefabTable[49], bigTruckSlot, Quaternion.identity) as Transform;
+      enemy = Instantiate(PrefabManager.instance.prefabTable[49], bigTruckSlot, Quaternion.identity);
       enemy.SetParent(enemyContainer);
       enemy.localPosition = bigTruckSlot;
       PrepEnemy(enemy.GetComponent<NpcController>());
@@ -272,7 +272,7 @@ public class PreShowManager : MonoBehaviour
       if(tempEnemySlots.Count > 0) {
         slot = 0;
         // Create enemy
-        enemy = Instantiate(PrefabManager.instance.prefabTable[spawnedEnemyList[i]], tempEnemySlots[0], Quaternion.identity) as Transform;
+        enemy = Instantiate(PrefabManager.instance.prefabTable[spawnedEnemyList[i]], tempEnemySlots[0], Quaternion.identity);
         enemy.SetParent(enemyContainer);
         npcController = enemy.GetComponent<NpcController>();
 
@@ -646,7 +646,7 @@ public class PreShowManager : MonoBehaviour
 
       if(SManager.sData.Length > objectTypeIndex && SManager.sData[objectTypeIndex] != null) {
 
-        newItemSlide = Instantiate(PrefabManager.instance.ItemSlide, new Vector3(xPos, PrefabManager.instance.ItemSlide.position.y, PrefabManager.instance.ItemSlide.position.z), Quaternion.identity) as Transform;
+        newItemSlide = Instantiate(PrefabManager.instance.ItemSlide, new Vector3(xPos, PrefabManager.instance.ItemSlide.position.y, PrefabManager.instance.ItemSlide.position.z), Quaternion.identity);
         Transform title = newItemSlide.Find("Title");
         Transform text = newItemSlide.Find("Text");
         TextMesh titleTextMesh = null;

@@ -113,10 +113,10 @@ public class TreeController : MonoBehaviour
 
     void OwnStart () {
         if (homeTree) {
-            hpBar = (Transform)Instantiate(PrefabManager.instance.hpBar, new Vector3(thisTransform.position.x - 0.5f, thisTransform.position.y + 0.8f, -5.1f), Quaternion.identity);
+            hpBar = Instantiate(PrefabManager.instance.hpBar, new Vector3(thisTransform.position.x - 0.5f, thisTransform.position.y + 0.8f, -5.1f), Quaternion.identity);
         }
         else {
-            hpBar = (Transform)Instantiate(PrefabManager.instance.hpBar, new Vector3(thisTransform.position.x + 0.06f, thisTransform.position.y - 0.11f, -5.1f), Quaternion.identity);
+            hpBar = Instantiate(PrefabManager.instance.hpBar, new Vector3(thisTransform.position.x + 0.06f, thisTransform.position.y - 0.11f, -5.1f), Quaternion.identity);
         }
         hpBar.parent = thisTransform;
         hpBarGreen = hpBar.Find("HpBarGreenMesh").GetComponent<Animation>();
