@@ -336,7 +336,7 @@ public class ActionController : MonoBehaviour
 	{
 		StopAllCoroutines();
 		CancelInvoke();
-		GameManager.instance.RemoveObject(8, (int)objectType, thisTransform, -1);
+		GameManager.instance.RemoveObject((int)eKind.Action, (int)objectType, thisTransform, -1);
 	}
 
 	private IEnumerator BambooStick (NpcController apeController)
@@ -347,7 +347,7 @@ public class ActionController : MonoBehaviour
 		yield return new WaitForSeconds(0.2f);
 		// Category 0, index 15 spawns the armed replacement ape; it inherits position, offset and
 		// health, and the collecting ape is then removed.
-		npcTransform = GameManager.instance.AddObject(0, 15, apeController.transform.position);		
+		npcTransform = GameManager.instance.AddObject((int)eKind.NPC, (int)objectTypes.apeStick, apeController.transform.position);		
 		if(npcTransform != null && GameManager.instance.npcControllerTable.ContainsKey(npcTransform))
 			{
 			npcController = GameManager.instance.npcControllerTable[npcTransform];
@@ -379,7 +379,7 @@ public class ActionController : MonoBehaviour
 		apeController.thisAnimation.CrossFade("getStick", 0.1f);
 		yield return new WaitForSeconds(0.2f);
 		// Same as BambooStick, but spawns index 18 as the replacement.
-		npcTransform = GameManager.instance.AddObject(0, 18, apeController.thisTransform.position);
+		npcTransform = GameManager.instance.AddObject((int)eKind.NPC, (int)objectTypes.apeCoconut, apeController.thisTransform.position);
 		if(npcTransform != null && GameManager.instance.npcControllerTable.ContainsKey(npcTransform))
 			{
 			npcController = GameManager.instance.npcControllerTable[npcTransform];

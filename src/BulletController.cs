@@ -313,7 +313,7 @@ public class BulletController : MonoBehaviour {
 		rocketSpriteAnim.Play("Firework_", -1, 0f);
 		}
 		
-		GameManager.instance.RemoveObject(4, (int)objectType, thisTransform, 0);
+		GameManager.instance.RemoveObject((int)eKind.Bullet, (int)objectType, thisTransform, 0);
 	}
 	
 	public void DynamiteDamage(){

@@ -505,12 +505,12 @@ public class ButtonController : MonoBehaviour
 
 		if (buttonType == buttonTypes.unit)
 		{
-			GameManager.instance.AddObject(0, (int)objectType);
+			GameManager.instance.AddObject((int)eKind.NPC, (int)objectType);
 			return;
 		}
 
 		Transform player = PlayerController.instance.thisTransform;
-		ActionController action = GameManager.instance.actionControllerTable[GameManager.instance.AddObject(8, (int)objectType, player.position)];
+		ActionController action = GameManager.instance.actionControllerTable[GameManager.instance.AddObject((int)eKind.Action, (int)objectType, player.position)];
 
 		if (action.objectKind == objectKinds.actionDrop)
 		{

@@ -418,6 +418,6 @@ public class CollectController : MonoBehaviour
             }
         }
         thisTransform.parent = null;
-		GameManager.instance.RemoveObject(2, (int)objectType, thisTransform, -1);
+		GameManager.instance.RemoveObject((int)eKind.Collect, (int)objectType, thisTransform, -1);
 	}
 }

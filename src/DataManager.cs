@@ -172,8 +172,8 @@ public class DataManager : MonoBehaviour
 		}
 
 		// The ape is played in the tutorial before level 1 unlocks it. Food cost and refresh seconds grow with hp or damage.
-		unitDataList = unitList.Select((id, i) => new Dictionary<string, int>() { { "lv", id == 14 ? 1 : 0 }, { "hp", unitHp[i] }, { "dmg", unitDmg[i] },
-			{ "healPower", id == 26 ? 8 : 0 }, { "cost", unitHp[i] / 4 + 5 }, { "refresh", 2 + unitHp[i] / 60 } }).ToArray();
+		unitDataList = unitList.Select((id, i) => new Dictionary<string, int>() { { "lv", id == (int)objectTypes.ape ? 1 : 0 }, { "hp", unitHp[i] }, { "dmg", unitDmg[i] },
+			{ "healPower", id == (int)objectTypes.deer ? 8 : 0 }, { "cost", unitHp[i] / 4 + 5 }, { "refresh", 2 + unitHp[i] / 60 } }).ToArray();
 		actionDataList = Array.ConvertAll(actionDmg, dmg => new Dictionary<string, int>() { { "lv", 0 }, { "hp", 0 }, { "dmg", dmg }, { "cost", 30 + dmg }, { "refresh", 6 } });
 		unlockDataList = Array.ConvertAll(unlockMax, max => new Dictionary<string, int>() { { "amount", 0 }, { "max", max }, { "buy", 0 } });
 		specialUnlockDataList = Array.ConvertAll(specialUnlockList, id => new Dictionary<string, int>() { { "lv", 0 } });

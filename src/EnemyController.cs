@@ -562,7 +562,7 @@ public class EnemyController : NpcController {
                     break;
 
                 case attackTypes.ranged: {
-                        bullet = GameManager.instance.AddObject(4, (int)bulletType, new Vector2(thisCollider.bounds.center.x + bulletXOffset, thisCollider.bounds.max.y + bulletYOffset));
+                        bullet = GameManager.instance.AddObject((int)eKind.Bullet, (int)bulletType, new Vector2(thisCollider.bounds.center.x + bulletXOffset, thisCollider.bounds.max.y + bulletYOffset));
                         GameManager.instance.bulletControllerTable[bullet].Shoot(enemyController);
                     }
                     break;
@@ -749,7 +749,7 @@ public class EnemyController : NpcController {
                         AudioManager.instance.PlayCollection(audioTypes.fireworkLight, thisTransform.position);
                         yield return new WaitForSeconds(thisAnimation["rocket"].length * 0.43f);
 
-                        bullet = GameManager.instance.AddObject(4, (int)bulletType, new Vector3(thisCollider.bounds.center.x + bulletXOffset, thisCollider.bounds.max.y + bulletYOffset, thisSkeleton.position.z - 0.1f));
+                        bullet = GameManager.instance.AddObject((int)eKind.Bullet, (int)bulletType, new Vector3(thisCollider.bounds.center.x + bulletXOffset, thisCollider.bounds.max.y + bulletYOffset, thisSkeleton.position.z - 0.1f));
                         // AddObject may hand back an object with no bullet controller registered,
                         // so the lookup is guarded.
                         if (GameManager.instance.bulletControllerTable.ContainsKey(bullet)) {

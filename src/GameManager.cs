@@ -715,27 +715,27 @@ public class GameManager : MonoBehaviour {
 			// Kind values 0, 1, 2, 4 and 8 map to controller tables. Any other kind is pooled
 			// without a controller and AddObject would index missing tables for it.
 			switch ( objectKind ) {
-				case 0:
+				case (int)eKind.NPC:
 					npcControllerTable.Add(prepareTransform, prepareTransform.GetComponent<NpcController>());
 					if ( preSampleAnim )
 						PreSampleAnimation( npcControllerTable[prepareTransform].thisAnimation );
 					break;
-				case 1:
+				case (int)eKind.Enemy:
 					npcControllerTable.Add(prepareTransform, prepareTransform.GetComponent<NpcController>());
 					if ( preSampleAnim )
 						PreSampleAnimation( npcControllerTable[prepareTransform].thisAnimation );
 					break;
-				case 2:
+				case (int)eKind.Collect:
 					collectControllerTable.Add(prepareTransform, prepareTransform.GetComponent<CollectController>());
 					if ( preSampleAnim )
 						PreSampleAnimation( collectControllerTable[prepareTransform].thisAnimation );
 					break;
-				case 8:
+				case (int)eKind.Action:
 					actionControllerTable.Add(prepareTransform, prepareTransform.GetComponent<ActionController>());
 					if ( preSampleAnim )
 						PreSampleAnimation( actionControllerTable[prepareTransform].thisAnimation );
 					break;
-				case 4:
+				case (int)eKind.Bullet:
 					bulletControllerTable.Add(prepareTransform, prepareTransform.GetComponent<BulletController>());
 					if ( preSampleAnim )
 						PreSampleAnimation( bulletControllerTable[prepareTransform].thisAnimation );
@@ -942,7 +942,7 @@ public class GameManager : MonoBehaviour {
 			for ( int i = 0; i < currentSpawnList.Length/2; i++ ) {
 				levelTotalTime += currentSpawnList[i,0];
 				if ( currentSpawnList[i,1] >= 0 ) {
-					PrepareObject( 1, currentSpawnList[i,1] );
+					PrepareObject( (int)eKind.Enemy, currentSpawnList[i,1] );
 					yield return new WaitForSeconds( 0.01f );
 					enemiesAmount++;
 				}
@@ -952,67 +952,67 @@ public class GameManager : MonoBehaviour {
 			currentSpawnList = LevelData.GetEndlessSpawnList( 0 );
 			
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 0 ); //pig
+				PrepareObject( (int)eKind.Enemy, 0 ); //pig
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 7 ); //enemies/wild3
+				PrepareObject( (int)eKind.Enemy, 7 ); //enemies/wild3
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 34 ); //dogs
+				PrepareObject( (int)eKind.Enemy, 34 ); //dogs
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 35 ); //dogs
+				PrepareObject( (int)eKind.Enemy, 35 ); //dogs
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 8 ); //enemies/rebel2
+				PrepareObject( (int)eKind.Enemy, 8 ); //enemies/rebel2
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 9 ); //enemies/rebel2
+				PrepareObject( (int)eKind.Enemy, 9 ); //enemies/rebel2
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 0 ); //pigs
+				PrepareObject( (int)eKind.Enemy, 0 ); //pigs
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 10 ); //enemies/rebel3
+				PrepareObject( (int)eKind.Enemy, 10 ); //enemies/rebel3
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 12 ); //enemies/rebel4
+				PrepareObject( (int)eKind.Enemy, 12 ); //enemies/rebel4
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 13 ); //enemies/rebel5
+				PrepareObject( (int)eKind.Enemy, 13 ); //enemies/rebel5
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 8; i++ ) {
-				PrepareObject( 1, 27 ); //enemies/player2
+				PrepareObject( (int)eKind.Enemy, 27 ); //enemies/player2
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 18; i++ ) {
-				PrepareObject( 1, 37 ); //enemies/player5
+				PrepareObject( (int)eKind.Enemy, 37 ); //enemies/player5
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 38 ); //enemies/player4
+				PrepareObject( (int)eKind.Enemy, 38 ); //enemies/player4
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 42 ); //enemies/wild4
+				PrepareObject( (int)eKind.Enemy, 42 ); //enemies/wild4
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 43 ); //enemies/wild5
+				PrepareObject( (int)eKind.Enemy, 43 ); //enemies/wild5
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 14; i++ ) {
-				PrepareObject( 1, 45 ); //enemies/wild1
+				PrepareObject( (int)eKind.Enemy, 45 ); //enemies/wild1
 				yield return new WaitForSeconds( 0.01f );
 			}
 		}
@@ -1020,21 +1020,21 @@ public class GameManager : MonoBehaviour {
 		//Prepare Enemies after level 7
 		if ( level == 0 || level > 7 ) {
 			for ( int i = 0; i < 15; i++ ) {
-				PrepareObject( 1, 34 ); //dogs
+				PrepareObject( (int)eKind.Enemy, 34 ); //dogs
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 15; i++ ) {
-				PrepareObject( 1, 35 ); //dogs
+				PrepareObject( (int)eKind.Enemy, 35 ); //dogs
 				yield return new WaitForSeconds( 0.01f );
 			}
 		}
 		else {
 			for ( int i = 0; i < 15; i++ ) {
-				PrepareObject( 1, 0 ); //pig
+				PrepareObject( (int)eKind.Enemy, 0 ); //pig
 				yield return new WaitForSeconds( 0.01f );
 			}
 			for ( int i = 0; i < 15; i++ ) {
-				PrepareObject( 1, 7 ); //enemies/wild3
+				PrepareObject( (int)eKind.Enemy, 7 ); //enemies/wild3
 				yield return new WaitForSeconds( 0.01f );
 			}
 		}

@@ -544,7 +544,7 @@ public partial class GuiManager : MonoBehaviour
 				GameManager.SetLayer(PrefabManager.instance.rateSubmitYes.transform.parent, 26);
 
 				// The rate popUp's saved date is set to -1 as soon as the window opens.
-				SavePopUpDate(1, -1);
+				SavePopUpDate((int)popUpTypes.rate, -1);
 
 				popUpShowing = true;
 
@@ -801,11 +801,11 @@ public partial class GuiManager : MonoBehaviour
 		{
 			int date = PlayerPrefs.GetInt("PopUpDate" + (popUpTypes)popUpType, 0);
 
-			if (date != -1 && GameManager.getTime() > date + 86400 * 3 && (popUpType == 1 || DataManager.settings["facebook"] == 0))
+			if (date != -1 && GameManager.getTime() > date + 86400 * 3 && (popUpType == (int)popUpTypes.rate || DataManager.settings["facebook"] == 0))
 			{
-				if (popUpType == 0)
+				if (popUpType == (int)popUpTypes.facebook)
 				{
-					PopUpShow(0);
+					PopUpShow((int)popUpTypes.facebook);
 				}
 				else
 				{

@@ -458,12 +458,12 @@ public partial class GuiManager : MonoBehaviour {
 		
 			// The survival tooltip, number 24, takes priority over ads and pop-ups. It shows only
 			// when endless mode has no score and level 16 or special unlock 48 is reached.
-			if (DataManager.tooltipStatus[24] == 0 && DataManager.endlessTimeScore == 0 && (DataManager.levelDataList[16]["status"] == 1 || DataManager.specialUnlockDataList[GameManager.IndexOfInt(DataManager.specialUnlockList, 48)]["lv"] > 0)) survivalTutorial = true;
+			if (DataManager.tooltipStatus[24] == 0 && DataManager.endlessTimeScore == 0 && (DataManager.levelDataList[16]["status"] == 1 || DataManager.specialUnlockDataList[GameManager.IndexOfInt(DataManager.specialUnlockList, specialUnlockTypes.endless)]["lv"] > 0)) survivalTutorial = true;
 			else {
 
 				if (ConsumeManager.instance != null) ConsumeManager.instance.ConsumeProd();
 				
-				if (!popUpShowing && DataManager.settings["versionPopUp"] == 1) PopUpShow(3);
+				if (!popUpShowing && DataManager.settings["versionPopUp"] == 1) PopUpShow((int)popUpTypes.version);
 				
 				if (!popUpShowing && DataManager.language == languages.en && !tooltipShowing) {
 					

@@ -86,7 +86,7 @@ public partial class GuiManager : MonoBehaviour
 		// against the id not being present in the list.
 		if (GameManager.level == 16)
 		{
-			int index = GameManager.IndexOfInt(DataManager.specialUnlockList, 48);
+			int index = GameManager.IndexOfInt(DataManager.specialUnlockList, specialUnlockTypes.endless);
 			
 			if (DataManager.specialUnlockDataList.Length > index && DataManager.specialUnlockDataList[index] != null)
 			{
@@ -115,8 +115,8 @@ public partial class GuiManager : MonoBehaviour
 							GameManager.instance.leafLevelAward = 0;
 						
 						// Unit 14 is raised to level 1 unless it is already at level 2 or higher.
-						if (DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, 14)]["lv"] < 2)
-							DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, 14)]["lv"] = 1;
+						if (DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, (int)objectTypes.ape)]["lv"] < 2)
+							DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, (int)objectTypes.ape)]["lv"] = 1;
 						
 						showUnlock = true;
 					}

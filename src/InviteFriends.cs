@@ -377,7 +377,7 @@ public class InviteFriends : MonoBehaviour {
 				//check if your first time logging in and reward for gifts are enabled or not
 				if(DataManager.settings["facebook"] == 0 && DataManager.settings["facebookGift"] == 0){
 					//pop up show follow us on facebook pop up
-					GuiManager.instance.PopUpShow(0);
+					GuiManager.instance.PopUpShow((int)popUpTypes.facebook);
 				} else {
 
 					//set show facebook reward pop up on successfull login

@@ -261,7 +261,7 @@ public class NpcController : MonoBehaviour {
 	}
 
 	private void DropSpawn(int type) {
-		Transform drop = GameManager.instance.AddObject(2, type, thisCollider.bounds.center);
+		Transform drop = GameManager.instance.AddObject((int)eKind.Collect, type, thisCollider.bounds.center);
 		if (drop != null) {
 			GameManager.instance.collectControllerTable[drop].GroundSpawn();
 		}
@@ -271,7 +271,7 @@ public class NpcController : MonoBehaviour {
 		StopAllInvokes();
 		StopAllCoroutines();
 		thisTransform.parent = null;
-		GameManager.instance.RemoveObject(enemyController != null ? 1 : 0, (int)objectType, thisTransform, thisOffset);
+		GameManager.instance.RemoveObject(enemyController != null ? (int)eKind.Enemy : (int)eKind.NPC, (int)objectType, thisTransform, thisOffset);
 		thisOffset = -1;
 	}
 
@@ -380,7 +380,7 @@ public class NpcController : MonoBehaviour {
 				targetController.TakeDamage(attackColor, damageType, damageTime, currentDamage, moveDirection, dotUnlock, stunUnlock, snareUnlock, knockBackPower);
 				break;
 			case attackTypes.ranged:
-				bullet = GameManager.instance.AddObject(4, (int)bulletType, new Vector2(thisCollider.bounds.center.x + bulletXOffset, thisCollider.bounds.max.y + bulletYOffset));
+				bullet = GameManager.instance.AddObject((int)eKind.Bullet, (int)bulletType, new Vector2(thisCollider.bounds.center.x + bulletXOffset, thisCollider.bounds.max.y + bulletYOffset));
 				GameManager.instance.bulletControllerTable[bullet].Shoot(npcController);
 				break;
 		}

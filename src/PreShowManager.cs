@@ -330,7 +330,7 @@ public class PreShowManager : MonoBehaviour
     }
     else {
       // Place big truck behind enemy
-      GameManager.instance.AddObject(1, 49, new Vector3((GameManager.instance.levelWidth + GameManager.instance.bigTruckOffset), 1.69f, -1));
+      GameManager.instance.AddObject((int)eKind.Enemy, (int)objectTypes.jackBigTruck, new Vector3((GameManager.instance.levelWidth + GameManager.instance.bigTruckOffset), 1.69f, -1));
     }
   }
 

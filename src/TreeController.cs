@@ -132,10 +132,10 @@ public class TreeController : MonoBehaviour
 
         int index = -1;
         if (homeTree) {
-            index = GameManager.IndexOfInt(DataManager.unlockList, 84);
+            index = GameManager.IndexOfInt(DataManager.unlockList, (int)objectTypes.homeTreeHealth);
         }
         else {
-            index = GameManager.IndexOfInt(DataManager.unlockList, 83);
+            index = GameManager.IndexOfInt(DataManager.unlockList, (int)objectTypes.treeHealth);
         }
         int amount = 1;
         // Unlock data only applies when the unlock is found and its entry exists; an amount of 1
@@ -169,7 +169,7 @@ public class TreeController : MonoBehaviour
 
     internal void SpawnFoodInstant () {
         for (int i = 0; i < foodSlotList.Count; i++) {
-            foodTransform = GameManager.instance.AddObject(2, 6, foodSlotList[i]);
+            foodTransform = GameManager.instance.AddObject((int)eKind.Collect, (int)eCollects.Banana, foodSlotList[i]);
             if (foodTransform) {
                 collectController = GameManager.instance.collectControllerTable[foodTransform];
                 foodControllers.Add(collectController);
@@ -194,7 +194,7 @@ public class TreeController : MonoBehaviour
             foodPos = foodSlotList[randomFoodSlot];
             foodSlotList.RemoveAt(randomFoodSlot);
 
-            foodTransform = GameManager.instance.AddObject(2, 6, foodPos);
+            foodTransform = GameManager.instance.AddObject((int)eKind.Collect, (int)eCollects.Banana, foodPos);
             if (foodTransform) {
                 collectController = GameManager.instance.collectControllerTable[foodTransform];
                 foodControllers.Add(collectController);

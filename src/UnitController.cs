@@ -78,15 +78,15 @@ public class UnitController : NpcController
             //coconut ape is a different type but the level setting is the same as normal ape
             if (objectType == objectTypes.apeCoconut)
             {
-                typeTemp = 14; //normal ape unit type
+                typeTemp = (int)objectTypes.ape; //normal ape unit type
                 // IndexOfInt returns a list position, so unitDataList and unitList must stay in
                 // the same order.
-                int i = GameManager.IndexOfInt(DataManager.unitList, 14); //normal ape unit data list is the same for the coconut ape. Just different attack and model.
+                int i = GameManager.IndexOfInt(DataManager.unitList, (int)objectTypes.ape); //normal ape unit data list is the same for the coconut ape. Just different attack and model.
 
                 health = GameManager.CalculateUnitHp(DataManager.unitDataList[i]["lv"], DataManager.unitDataList[i]["hp"]);
 
                 //action damage is the same as the coconut action. Only the projectile graphics are different for coconut ape. NOTE -2 is the level hotfix
-                int j = GameManager.IndexOfInt(DataManager.actionList, 17); //star coconut
+                int j = GameManager.IndexOfInt(DataManager.actionList, (int)objectTypes.coconuts); //star coconut
                 // The sum is scaled to 35%; for example 20 + 10 gives 10.5.
                 damage = (GameManager.CalculateUnitDamage(DataManager.unitDataList[i]["lv"], DataManager.unitDataList[i]["dmg"]) + GameManager.CalculateUnitDamage(DataManager.actionDataList[j]["lv"], DataManager.actionDataList[j]["dmg"] - 2)) * 0.35f; //35% for wild
             }
@@ -94,13 +94,13 @@ public class UnitController : NpcController
             //stick ape is a different type but the level setting is the same as normal ape
             else if (objectType == objectTypes.apeStick)
             {
-                typeTemp = 14; //normal ape unit type
-                int i = GameManager.IndexOfInt(DataManager.unitList, 14); //normal ape unit data list is the same for the stick ape. Just different attack and model.
+                typeTemp = (int)objectTypes.ape; //normal ape unit type
+                int i = GameManager.IndexOfInt(DataManager.unitList, (int)objectTypes.ape); //normal ape unit data list is the same for the stick ape. Just different attack and model.
 
                 health = GameManager.CalculateUnitHp(DataManager.unitDataList[i]["lv"], DataManager.unitDataList[i]["hp"]);
 
                 //action damage is the same as the stick action. Only the projectile graphics are different for stick ape. NOTE -2 is the level hotfix
-                int j = GameManager.IndexOfInt(DataManager.actionList, 16);
+                int j = GameManager.IndexOfInt(DataManager.actionList, (int)objectTypes.bambooSticks);
                 damage = (GameManager.CalculateUnitDamage(DataManager.unitDataList[i]["lv"], DataManager.unitDataList[i]["dmg"]) + GameManager.CalculateUnitDamage(DataManager.actionDataList[j]["lv"], DataManager.actionDataList[j]["dmg"] - 2)) * 0.35f; //35% for wild
 
                 knockBackPowerBase = 20f;

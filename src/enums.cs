@@ -375,7 +375,7 @@ public enum buttonTypes
 
 /// <summary>
 /// One id space for every prefab (PrefabManager.prefabTable), spawn list, shop product and unlock. The numbers are
-/// fixed by the code (prefabTable[27], AddObject(1, 49), the shop's product ids, UnitUnlockEffect's case labels...)
+/// fixed by the code (prefabTable[27], the shop's product ids, UnitUnlockEffect's case labels...)
 /// and the names are store SKUs and mesh names.
 /// </summary>
 public enum objectTypes
