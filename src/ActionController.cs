@@ -417,9 +417,9 @@ public class ActionController : MonoBehaviour
 
 	public void BeeHiveDamage ()
 	{
-		for(int i2 = 0; i2 < Mathf.Clamp(beeHiveHitInfoList.Length, 0, 20); i2 ++)
+		for(int i = 0; i < Mathf.Clamp(beeHiveHitInfoList.Length, 0, 20); i ++)
 		{
-			npcController = GameManager.instance.npcControllerTable[beeHiveHitInfoList[i2].transform];
+			npcController = GameManager.instance.npcControllerTable[beeHiveHitInfoList[i].transform];
 			if(npcController != null && npcController.health > 0)
 			{
 				npcController.TakeDamage(attackColor, damageType, damageTime, damage, moveDirection, 0f, 0f, 0f, 0f);
@@ -444,9 +444,9 @@ public class ActionController : MonoBehaviour
 		hitInfoList = Physics.SphereCastAll(new Vector2(birdMouth.position.x - 0.7f - attackRange, 1f), 1.0f, Vector2.right, attackRange * 2f, 1 << 13);
 		// The catch count is ceil(level * 0.4), capped at four and at the number of hits: level 5
 		// gives 2.
-		for(int i2 = 0; i2 < Mathf.Clamp(Mathf.CeilToInt(thisLevel * 0.4f), 0, Mathf.Clamp(hitInfoList.Length, 0, 4)); i2 ++)
+		for(int i = 0; i < Mathf.Clamp(Mathf.CeilToInt(thisLevel * 0.4f), 0, Mathf.Clamp(hitInfoList.Length, 0, 4)); i ++)
 		{
-			npcController = GameManager.instance.npcControllerTable[hitInfoList[i2].transform];
+			npcController = GameManager.instance.npcControllerTable[hitInfoList[i].transform];
 			if(npcController != null && npcController.health > 0)
 			{
 				// Trucks and big trucks cannot be eaten by the bird.

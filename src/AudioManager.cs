@@ -180,20 +180,20 @@ public class AudioManager : MonoBehaviour{
 		
 	}
 	
-	internal void PlayfromString(string theString, Vector3 pos){
+	internal void PlayfromString(string soundName, Vector3 pos){
 		
-		int tmpState = 0;
+		int soundType = 0;
 		
 		try{
          // Any name that doesn't parse gives 0. Value 0 is treated as "no sound", so it falls
          // through to the fallback below.
-         tmpState = (int)System.Enum.Parse(typeof(audioTypes), theString);
+         soundType = (int)System.Enum.Parse(typeof(audioTypes), soundName);
 		 }catch(System.Exception ){
-		 tmpState = 0;
+		 soundType = 0;
         }
 		
-		if(tmpState != 0){
-		PlayCollection((audioTypes)tmpState, pos);
+		if(soundType != 0){
+		PlayCollection((audioTypes)soundType, pos);
 		}else{
 			//Probably won't use custom naming for sounds, but this is just here incase
 			if(GameManager.instance.gameScene == gameScenes.mapMenu){

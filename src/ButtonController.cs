@@ -84,7 +84,7 @@ public class ButtonController : MonoBehaviour
 				TrackManager.TrackUnitAndActionSelect();
 				GameManager.instance.SetpowerUps();
 				GameManager.instance.SetAvarageUpgradeLevel();
-				GameManager.instance.SetCarDorDmg();
+				GameManager.instance.SetCarDotDmg();
 				gui.StartCoroutine(gui.LevelUI());
 				break;
 			case buttonTypes.selectBack:
@@ -666,7 +666,7 @@ public class ButtonController : MonoBehaviour
 		thisMesh2.gameObject.SetActive(GameManager.instance.selectedPowerUps.Contains((int)objectType));
 	}
 
-	internal void FaceboookTryAgain()
+	internal void FacebookTryAgain()
 	{
 		StopCoroutine("FacebookConnectAnim");
 		thisMesh2.localRotation = Quaternion.identity;

@@ -132,8 +132,8 @@ public class CameraController : MonoBehaviour
 			widthOffset = 0.0f;
 			// Narrow screens widen the view instead of moving the borders. Example: fov 60 at
 			// aspect 1.333 gives 60*1.5/1.333 = 67.5, scaled by 0.97 to about 65.5.
-			float heightOffset = ((thisCamera.fieldOfView * 1.5f) / thisCamera.aspect);
-			thisCamera.fieldOfView = (heightOffset * 0.97f);
+			float widenedFov = ((thisCamera.fieldOfView * 1.5f) / thisCamera.aspect);
+			thisCamera.fieldOfView = (widenedFov * 0.97f);
 		}
 		else
 		{

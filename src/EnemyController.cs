@@ -542,10 +542,10 @@ public class EnemyController : NpcController {
         }
     }
 
-    private bool TreeInRange(TreeController targetController) {
+    private bool TreeInRange(TreeController tree) {
         // With a collider min x of 10 and a tree range of 1.3, the trunk's right edge must be past
         // 9.1.
-        if (targetController.trunkCollider.bounds.max.x > thisCollider.bounds.min.x + 0.4f - treeAttackRange) {
+        if (tree.trunkCollider.bounds.max.x > thisCollider.bounds.min.x + 0.4f - treeAttackRange) {
             return true;
         }
         return false;

@@ -358,7 +358,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 	
-	internal void SetCarDorDmg() {
+	internal void SetCarDotDmg() {
 		// Multiplies the stored value, so each call compounds. Levels 1-6 halve it, 7-13 raise it
 		// 1.5x, and endless and 14+ scale by upgrade level, clamped to 0.25-0.5.
 		if ( level > 0 && level < 7 ) {
@@ -615,26 +615,26 @@ public class GameManager : MonoBehaviour {
 						newPos = new Vector3( levelTreeList[Mathf.Clamp(levelTreeList.Count - 1, 0, 1)].position.x + UnityEngine.Random.Range(3.5f, 5), yPos, 0 );
 					}
 					else {
-						int randRange;
+						int treeIndex;
 						if ( level == 15 ) {
-							randRange = UnityEngine.Random.Range(0, Mathf.Clamp(levelTreeList.Count - 1, 1, 20));
+							treeIndex = UnityEngine.Random.Range(0, Mathf.Clamp(levelTreeList.Count - 1, 1, 20));
 						}
 						else {
-							randRange = UnityEngine.Random.Range(0, Mathf.Clamp(levelTreeList.Count - 1, 0, 20));
+							treeIndex = UnityEngine.Random.Range(0, Mathf.Clamp(levelTreeList.Count - 1, 0, 20));
 						}
 						
 						// Steps one index away from the last tree used so consecutive spawns
 						// differ. oldTreePosSpawn is static and survives level loads.
-						if ( randRange == oldTreePosSpawn ) {
-							if ( randRange > 0 ) {
-								randRange--;
+						if ( treeIndex == oldTreePosSpawn ) {
+							if ( treeIndex > 0 ) {
+								treeIndex--;
 							}
 							else {
-								randRange = Mathf.Clamp(randRange + 1, 0, levelTreeList.Count - 1);
+								treeIndex = Mathf.Clamp(treeIndex + 1, 0, levelTreeList.Count - 1);
 							}
 						}
-						oldTreePosSpawn = randRange;
-						newPos = new Vector3( levelTreeList[randRange].position.x + UnityEngine.Random.Range(3.5f, 5), yPos, 0 );
+						oldTreePosSpawn = treeIndex;
+						newPos = new Vector3( levelTreeList[treeIndex].position.x + UnityEngine.Random.Range(3.5f, 5), yPos, 0 );
 					}
 					
 					
@@ -1214,7 +1214,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 	
-	internal void SetLevelWith() {
+	internal void SetLevelWidth() {
 		// With only the home tree left the width shrinks to 9; otherwise it is 6.2 past the last
 		// standing tree.
 		if ( level > 0 && levelTreeList.Count >= 1 && levelTreeList[levelTreeList.Count - 1] != null ) {

@@ -139,15 +139,15 @@ public partial class GuiManager : MonoBehaviour {
 								if (PlayerController.instance.actionState != NpcController.actionStates.dead && PlayerController.instance.movable && PlayerController.instance.groundContact != PlayerController.groundContacts.air) {
 
 									touchIdle = Time.time;
-									playerWorldPos = CameraController.instance.thisCamera.WorldToScreenPoint(PlayerController.instance.thisTransform.position);
+									playerScreenPos = CameraController.instance.thisCamera.WorldToScreenPoint(PlayerController.instance.thisTransform.position);
 									// A dead zone of 10 pixels on each side of the player's screen
 									// position stops left and right moves from flickering when the
 									// finger is near the player.
-									if (touch.position.x - 10 > playerWorldPos.x) {
+									if (touch.position.x - 10 > playerScreenPos.x) {
 
 										if (playerRightAllowed) PlayerController.instance.moveRightProcedure();
 
-									} else if (touch.position.x + 10 < playerWorldPos.x) {
+									} else if (touch.position.x + 10 < playerScreenPos.x) {
 
 										if (playerLeftAllowed) PlayerController.instance.moveLeftProcedure();
 									}
@@ -854,17 +854,17 @@ public partial class GuiManager : MonoBehaviour {
 	// The level clock, and the food that grows back by one every foodRefreshTime seconds.
 	private IEnumerator LevelTimer() {
 
-		float food = 0;
+		float foodTimer = 0;
 
 		while (GameManager.instance.gameState == gameStates.running) {
 
 			GameManager.instance.levelTime += Time.deltaTime;
 			GameManager.instance.endlessTimer = Mathf.FloorToInt(GameManager.instance.levelTime);
 
-			food += Time.deltaTime;
-			if (food >= GameManager.instance.foodRefreshTime) {
+			foodTimer += Time.deltaTime;
+			if (foodTimer >= GameManager.instance.foodRefreshTime) {
 
-				food -= GameManager.instance.foodRefreshTime;
+				foodTimer -= GameManager.instance.foodRefreshTime;
 				UpdateFoodAmount(1);
 			}
 

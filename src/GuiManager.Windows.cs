@@ -301,14 +301,14 @@ public partial class GuiManager : MonoBehaviour
 				Transform statsLevel = unlockWindow.Find("Details/Stats/Level");
 				if (statsLevel != null)
 				{
-					TextMesh tmo = statsLevel.GetComponent<TextMesh>();
+					TextMesh statsLevelNumberTxt = statsLevel.GetComponent<TextMesh>();
 					
-					if (tmo != null && PrefabManager.instance.fontNumber != null && PrefabManager.instance.helsinkiWhite != null)
+					if (statsLevelNumberTxt != null && PrefabManager.instance.fontNumber != null && PrefabManager.instance.helsinkiWhite != null)
 					{
-						tmo.font = PrefabManager.instance.fontNumber.font;
-						tmo.GetComponent<Renderer>().sharedMaterial = PrefabManager.instance.helsinkiWhite;
-						tmo.transform.position = new Vector3(tmo.transform.position.x - 0.3f, tmo.transform.position.y, tmo.transform.position.z);
-						tmo.characterSize = 0.1f;
+						statsLevelNumberTxt.font = PrefabManager.instance.fontNumber.font;
+						statsLevelNumberTxt.GetComponent<Renderer>().sharedMaterial = PrefabManager.instance.helsinkiWhite;
+						statsLevelNumberTxt.transform.position = new Vector3(statsLevelNumberTxt.transform.position.x - 0.3f, statsLevelNumberTxt.transform.position.y, statsLevelNumberTxt.transform.position.z);
+						statsLevelNumberTxt.characterSize = 0.1f;
 					}
 				}
 				
@@ -373,26 +373,26 @@ public partial class GuiManager : MonoBehaviour
 		float textWidth = (7.1f) * unlockWindow.localScale.x;
 		
 		Dictionary<string, int> dict = new Dictionary<string, int>();
-		Dictionary<string, string> text2 = new Dictionary<string, string>();
+		Dictionary<string, string> upgradeText = new Dictionary<string, string>();
 		
 		// unlockType is an id. It is mapped to a list position through IndexOfInt before any data
 		// lookup.
-		int index = DataManager.levelDataList[GameManager.level]["unlockType"];
+		int unlockType = DataManager.levelDataList[GameManager.level]["unlockType"];
 		
 		switch (DataManager.levelDataList[GameManager.level]["unlockKind"])
 		{
 			case 0: // unit
-				dict = DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, index)];
-				text2 = DataManager.unitUpgradeDataList[GameManager.IndexOfInt(DataManager.unitList, index)];
+				dict = DataManager.unitDataList[GameManager.IndexOfInt(DataManager.unitList, unlockType)];
+				upgradeText = DataManager.unitUpgradeDataList[GameManager.IndexOfInt(DataManager.unitList, unlockType)];
 				
 				titleTxt.text = TextManager.GetText("new animal");
 
 				// The head mesh name is built from the objectTypes enum name. Moving the mesh to
 				// layer 25 makes it visible; a missing mesh is skipped.
-				Transform tmp = unlockWindow.Find("HeadPortraits/UIHead" + GameManager.UppercaseFirst(((objectTypes)index).ToString()) + "Mesh");
-				if (tmp != null)
+				Transform headMesh = unlockWindow.Find("HeadPortraits/UIHead" + GameManager.UppercaseFirst(((objectTypes)unlockType).ToString()) + "Mesh");
+				if (headMesh != null)
 				{
-					tmp.gameObject.layer = 25;
+					headMesh.gameObject.layer = 25;
 				}
 				
 				mpb.SetColor("_Color", colorUnitLight);
@@ -401,11 +401,11 @@ public partial class GuiManager : MonoBehaviour
 				mpb.SetColor("_Color", colorEpicLight);
 				detailsSpecialTextTitle.GetComponent<Renderer>().SetPropertyBlock(mpb);
 				
-				WrapText(detailSpecialTxt, GameManager.UppercaseFirst(GalleryManager.unitSpecialText[GameManager.IndexOfInt(DataManager.unitOrder, index)]["effect"]), textWidth);
+				WrapText(detailSpecialTxt, GameManager.UppercaseFirst(GalleryManager.unitSpecialText[GameManager.IndexOfInt(DataManager.unitOrder, unlockType)]["effect"]), textWidth);
 			break;
 			case 8: // action
-				dict = DataManager.actionDataList[GameManager.IndexOfInt(DataManager.actionList, index)];
-				text2 = DataManager.actionUpgradeDataList[GameManager.IndexOfInt(DataManager.actionList, index)];
+				dict = DataManager.actionDataList[GameManager.IndexOfInt(DataManager.actionList, unlockType)];
+				upgradeText = DataManager.actionUpgradeDataList[GameManager.IndexOfInt(DataManager.actionList, unlockType)];
 				
 				titleTxt.text = TextManager.GetText("new skill");
 				
@@ -420,14 +420,14 @@ public partial class GuiManager : MonoBehaviour
 			break;
 		}
 		
-		// Only unit and action unlocks fill dict and text2. Any other kind leaves them empty, and
+		// Only unit and action unlocks fill dict and upgradeText. Any other kind leaves them empty, and
 		// these key lookups would throw.
-		textTitleTxt.text = text2["unlockTitle"];
+		textTitleTxt.text = upgradeText["unlockTitle"];
 		
-		WrapText(textTxt, text2["unlockText"], textWidth - 2);
-		detailTitleTxt.text = "" + text2["title"];
+		WrapText(textTxt, upgradeText["unlockText"], textWidth - 2);
+		detailTitleTxt.text = upgradeText["title"];
 		
-		WrapText(detailTxt, text2["text"], textWidth);
+		WrapText(detailTxt, upgradeText["text"], textWidth);
 		
 		// Stats are shown multiplied by 4, and a 0 is replaced with "-" below.
 		statsHPTxt.text = "" + dict["hp"] * 4;

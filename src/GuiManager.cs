@@ -505,18 +505,18 @@ public partial class GuiManager : MonoBehaviour
                 {
                     touchIdle = Time.time;
 
-                    playerWorldPos = CameraController.instance.thisCamera.WorldToScreenPoint(PlayerController.instance.thisTransform.position);
+                    playerScreenPos = CameraController.instance.thisCamera.WorldToScreenPoint(PlayerController.instance.thisTransform.position);
 
                     // A 10 pixel dead zone on each side of the player's screen position keeps the
                     // player from jittering when the cursor is on top of it.
-                    if (Input.mousePosition.x - 10f > playerWorldPos.x)
+                    if (Input.mousePosition.x - 10f > playerScreenPos.x)
                     {
                         if (playerRightAllowed)
                         {
                             PlayerController.instance.moveRightProcedure();
                         }
                     }
-                    else if (Input.mousePosition.x + 10f < playerWorldPos.x)
+                    else if (Input.mousePosition.x + 10f < playerScreenPos.x)
                     {
                         if (playerLeftAllowed)
                         {
@@ -867,7 +867,7 @@ public partial class GuiManager : MonoBehaviour
 
     float touchIdleMax = 3f;
 
-    internal Vector3 playerWorldPos = new Vector3(0, 0, 0);
+    internal Vector3 playerScreenPos = new Vector3(0, 0, 0);
 
     internal bool playerRightAllowed = true;
     internal bool playerLeftAllowed = true;

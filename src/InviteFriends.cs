@@ -162,27 +162,27 @@ public class InviteFriends : MonoBehaviour {
 			//set parent container layer to layer 1
 			GameManager.SetLayer(itemContainer, 1);
 
-			float xPos = 0.0f;
+			float rowY = 0.0f;
 
 			//initial values
-			float yPos = -2.98f;
-			float yPos2 = 2.36f;
+			float leftX = -2.98f;
+			float rightX = 2.36f;
 			// Items fill two columns: x alternates between -2.98 and 2.36, and each row moves 1.14
 			// down after the right item, so item 4 sits at (-2.98, -2.28).
-			float xPosSide = yPos;
+			float columnX = leftX;
 
 			//do this for all facebook friends and create invite item from prefab
 			for(int i=0;i<friendsData.Count;i++){
 				//create item
-				CreateItem(i, xPos, xPosSide);
+				CreateItem(i, rowY, columnX);
 				//switch from left to right
-				if(xPosSide == yPos){
-					xPosSide = yPos2;
+				if(columnX == leftX){
+					columnX = rightX;
 				} else {
-					xPosSide = yPos;
+					columnX = leftX;
 					// The row offset is passed as the item's y position; more rows push the drag
 					// limit lower.
-					xPos -= 1.14f;
+					rowY -= 1.14f;
 				}
 			}
 

@@ -1517,7 +1517,6 @@ public class MapManager : MonoBehaviour
 		bool addAngle = false;
 		float xRotation = 50;
 		float yRotation = 0;
-		float zRotationDot1 = 0;
 
 		// There are three dots per path: at 29%, at the midpoint, and at 71% along it.
 		Renderer curDot1 = Instantiate(mapDot, Vector3.Lerp(pos1, pos2, 0.29f), Quaternion.identity);
@@ -1567,7 +1566,6 @@ public class MapManager : MonoBehaviour
 			yRotation = 0;
 		}
 
-		zRotationDot1 = GetAngle(pos1, pos2);
 		curDot1.transform.SetParent(levelButtonsContainers[mapType]);
 		curDot2.transform.SetParent(levelButtonsContainers[mapType]);
 		curDot3.transform.SetParent(levelButtonsContainers[mapType]);
@@ -2031,15 +2029,15 @@ public class MapManager : MonoBehaviour
 	private bool CheckCompletedLevelUnlockStatus(int level)
 	{
 
-		int itemUnlocked = -1;
+		int unlockIndex = -1;
 
 		//Check if the unlock item has been unlocked or not
 		if (DataManager.levelDataList[level]["unlockKind"] == 0)
 		{
-			itemUnlocked = GameManager.IndexOfInt(DataManager.unitList, DataManager.levelDataList[level]["unlockType"]);
-			if (itemUnlocked >= 0 && DataManager.unitDataList.Length > itemUnlocked && DataManager.unitDataList[itemUnlocked] != null)
+			unlockIndex = GameManager.IndexOfInt(DataManager.unitList, DataManager.levelDataList[level]["unlockType"]);
+			if (unlockIndex >= 0 && DataManager.unitDataList.Length > unlockIndex && DataManager.unitDataList[unlockIndex] != null)
 			{
-				if (DataManager.unitDataList[itemUnlocked]["lv"] == 0)
+				if (DataManager.unitDataList[unlockIndex]["lv"] == 0)
 				{
 					return true;
 				}
@@ -2047,10 +2045,10 @@ public class MapManager : MonoBehaviour
 		}
 		else if (DataManager.levelDataList[level]["unlockKind"] == 8)
 		{
-			itemUnlocked = GameManager.IndexOfInt(DataManager.actionList, DataManager.levelDataList[level]["unlockType"]);
-			if (itemUnlocked >= 0 && DataManager.actionDataList.Length > itemUnlocked && DataManager.actionDataList[itemUnlocked] != null)
+			unlockIndex = GameManager.IndexOfInt(DataManager.actionList, DataManager.levelDataList[level]["unlockType"]);
+			if (unlockIndex >= 0 && DataManager.actionDataList.Length > unlockIndex && DataManager.actionDataList[unlockIndex] != null)
 			{
-				if (DataManager.actionDataList[itemUnlocked]["lv"] == 0)
+				if (DataManager.actionDataList[unlockIndex]["lv"] == 0)
 				{
 					return true;
 				}
@@ -2091,7 +2089,7 @@ public class MapManager : MonoBehaviour
 		// Buy continent from the map amount
 		int amount = DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, 65)]["amount"];
 
-		bool greaterThen = true;
+		bool allCompleted = true;
 		int newAmount = amount;
 		// The steps run as a chain, one after another. The flag is never reset, so once a range
 		// has an unplayed level, no later step can raise the amount.
@@ -2105,11 +2103,11 @@ public class MapManager : MonoBehaviour
 				{
 					if (DataManager.levelDataList[i]["status"] == 0)
 					{
-						greaterThen = false;
+						allCompleted = false;
 					}
 				}
 			}
-			if (greaterThen)
+			if (allCompleted)
 			{
 				newAmount = 1;
 			}
@@ -2123,11 +2121,11 @@ public class MapManager : MonoBehaviour
 				{
 					if (DataManager.levelDataList[i]["status"] == 0)
 					{
-						greaterThen = false;
+						allCompleted = false;
 					}
 				}
 			}
-			if (greaterThen)
+			if (allCompleted)
 			{
 				newAmount = 2;
 			}
@@ -2141,11 +2139,11 @@ public class MapManager : MonoBehaviour
 				{
 					if (DataManager.levelDataList[i]["status"] == 0)
 					{
-						greaterThen = false;
+						allCompleted = false;
 					}
 				}
 			}
-			if (greaterThen)
+			if (allCompleted)
 			{
 				newAmount = 3;
 			}
@@ -2159,11 +2157,11 @@ public class MapManager : MonoBehaviour
 				{
 					if (DataManager.levelDataList[i]["status"] == 0)
 					{
-						greaterThen = false;
+						allCompleted = false;
 					}
 				}
 			}
-			if (greaterThen)
+			if (allCompleted)
 			{
 				newAmount = 4;
 			}
@@ -2188,7 +2186,7 @@ public class MapManager : MonoBehaviour
 		// Buy continent from map winter amount
 		int amount = DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, 96)]["amount"];
 
-		bool greaterThen = true;
+		bool allCompleted = true;
 		int newAmount = amount;
 		if (newAmount == 0)
 		{
@@ -2200,11 +2198,11 @@ public class MapManager : MonoBehaviour
 				{
 					if (DataManager.levelDataList[i]["status"] == 0)
 					{
-						greaterThen = false;
+						allCompleted = false;
 					}
 				}
 			}
-			if (greaterThen)
+			if (allCompleted)
 			{
 				newAmount = 1;
 			}
@@ -2218,11 +2216,11 @@ public class MapManager : MonoBehaviour
 				{
 					if (DataManager.levelDataList[i]["status"] == 0)
 					{
-						greaterThen = false;
+						allCompleted = false;
 					}
 				}
 			}
-			if (greaterThen)
+			if (allCompleted)
 			{
 				newAmount = 2;
 			}

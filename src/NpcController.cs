@@ -67,7 +67,7 @@ public class NpcController : MonoBehaviour {
 		hpBar = thisTransform.Find("HpBar");
 		hpBarSliderAnim = hpBar.Find("HpBarGreenMesh").GetComponent<Animation>();
 		hpBarRed = hpBar.Find("HpBarRedMesh");
-		Vector2 hpBarPos = GethpBarPos((int)objectType, thisHead);
+		Vector2 hpBarPos = GetHpBarPos((int)objectType, thisHead);
 		hpBar.position = new Vector3(hpBarPos.x, hpBarPos.y, -1);
 		HideHpBar();
 		rotationLock = new RotationLock(thisTransform);
@@ -558,7 +558,7 @@ public class NpcController : MonoBehaviour {
 		GameManager.SetLayer(hpBar, 1);
 	}
 
-	internal static Vector2 GethpBarPos(int type, Transform head) {
+	internal static Vector2 GetHpBarPos(int type, Transform head) {
 		return new Vector2(head.position.x, head.position.y + (type == (int)objectTypes.jackBigTruck ? 1.5f : 0.6f));
 	}
 }

@@ -132,7 +132,7 @@ public class PreShowManager : MonoBehaviour
     int enemyAmount = EnemyAmount();
 
     Transform enemy = null;
-    Dictionary<int, float> unitRarityDict = new Dictionary<int, float>();
+    Dictionary<int, float> enemyRarityDict = new Dictionary<int, float>();
     // This is the same list object as enemySlots, not a copy, so the Insert and RemoveAt calls
     // below change the field itself and carry over to any later call on this instance.
     List<Vector3> tempEnemySlots = enemySlots;
@@ -160,42 +160,42 @@ public class PreShowManager : MonoBehaviour
       // enemyAmount reaches 6, except 34 and 35, which keep 1 until enemyAmount reaches 8. Each
       // repeat adds 1, or 0.5 for types 9, 10, 12, 42 and 43.
       if(enemyType >= 0) {
-        if(!unitRarityDict.ContainsKey(enemyType)) {
+        if(!enemyRarityDict.ContainsKey(enemyType)) {
           if(exceptionList2.Contains(enemyType)) {
             if(enemyAmount < 6) {
-              unitRarityDict.Add(enemyType, 1);
+              enemyRarityDict.Add(enemyType, 1);
             }
             else if(enemyAmount < 8) {
               if(enemyType == 34 || enemyType == 35) {
-                unitRarityDict.Add(enemyType, 1);
+                enemyRarityDict.Add(enemyType, 1);
               }
               else {
-                unitRarityDict.Add(enemyType, 0);
+                enemyRarityDict.Add(enemyType, 0);
               }
             }
             else {
-              unitRarityDict.Add(enemyType, 0);
+              enemyRarityDict.Add(enemyType, 0);
             }
           }
           else {
-            unitRarityDict.Add(enemyType, 1);
+            enemyRarityDict.Add(enemyType, 1);
           }
         }
 
-        else if(!exceptionList2.Contains(enemyType) && unitRarityDict.ContainsKey(enemyType)) {
-          if(unitRarityDict[enemyType] < 3) {
+        else if(!exceptionList2.Contains(enemyType) && enemyRarityDict.ContainsKey(enemyType)) {
+          if(enemyRarityDict[enemyType] < 3) {
             if(enemyType == 9 || enemyType == 12 || enemyType == 10 || enemyType == 43 || enemyType == 42) {
-              unitRarityDict[enemyType] += 0.5f;
+              enemyRarityDict[enemyType] += 0.5f;
             }
             else {
-              unitRarityDict[enemyType] += 1;
+              enemyRarityDict[enemyType] += 1;
             }
           }
           // unitRarityFullDivision tracks the highest weight reached by a repeat, and it is the
           // starting threshold of the selection loop. If no type repeats it stays 0, and the loop
           // makes a single pass.
-          if(unitRarityDict[enemyType] > unitRarityFullDivision) {
-            unitRarityFullDivision = unitRarityDict[enemyType];
+          if(enemyRarityDict[enemyType] > unitRarityFullDivision) {
+            unitRarityFullDivision = enemyRarityDict[enemyType];
           }
         }
       }
@@ -203,31 +203,31 @@ public class PreShowManager : MonoBehaviour
 
     // Type 27 goes on its own fixed slot and is taken out of the pool. It still counts toward
     // enemyAmount, so one fewer enemy is picked below.
-    if(unitRarityDict.ContainsKey(27)) {
+    if(enemyRarityDict.ContainsKey(27)) {
       enemy = Instantiate(PrefabManager.instance.prefabTable[27], truckSlot, Quaternion.identity);
       enemy.SetParent(enemyContainer);
       enemy.localPosition = truckSlot;
       PrepEnemy(enemy.GetComponent<NpcController>());
 
-      unitRarityDict.Remove(27);
+      enemyRarityDict.Remove(27);
       enemyAmount -= 1;
     }
 
     // Type 49 gets the same treatment as 27, on bigTruckSlot.
-    if(unitRarityDict.ContainsKey(49)) {
+    if(enemyRarityDict.ContainsKey(49)) {
       enemy = Instantiate(PrefabManager.instance.prefabTable[49], bigTruckSlot, Quaternion.identity);
       enemy.SetParent(enemyContainer);
       enemy.localPosition = bigTruckSlot;
       PrepEnemy(enemy.GetComponent<NpcController>());
 
-      unitRarityDict.Remove(49);
+      enemyRarityDict.Remove(49);
       enemyAmount -= 1;
     }
 
-    // The keys are copied first because unitRarityDict is changed inside the loop below, and
+    // The keys are copied first because enemyRarityDict is changed inside the loop below, and
     // changing a dictionary while enumerating its Keys throws.
     List<int> tempList = new List<int>();
-    foreach(int value in unitRarityDict.Keys) {
+    foreach(int value in enemyRarityDict.Keys) {
       tempList.Add(value);
     }
 
@@ -236,7 +236,7 @@ public class PreShowManager : MonoBehaviour
 
       // Order within a pass follows dictionary key order.
       foreach(int value in tempList) {
-        if(spawnedEnemyList.Count < enemyAmount && unitRarityDict[value] >= unitRarityFullDivision) {
+        if(spawnedEnemyList.Count < enemyAmount && enemyRarityDict[value] >= unitRarityFullDivision) {
           if(value == 13 || value == 92 || value == 91) {
             // Insert ice_golem or snowmage or snowmage_elf at start
             spawnedEnemyList.Insert(0, value);
@@ -244,7 +244,7 @@ public class PreShowManager : MonoBehaviour
           else {
             spawnedEnemyList.Add(value);
           }
-          unitRarityDict[value] -= 1;
+          enemyRarityDict[value] -= 1;
         }
       }
 
@@ -260,13 +260,13 @@ public class PreShowManager : MonoBehaviour
     }
 
     int slot = 0;
-    float slotY = 0;
+    float maxY = 0;
     float minY = 100f;
 
     for(int i = 0; i < spawnedEnemyList.Count; i++) {
       // Every enemy defaults to the first free slot.
       slot = 0;
-      slotY = 0;
+      maxY = 0;
       minY = 100f;
 
       if(tempEnemySlots.Count > 0) {
@@ -281,12 +281,12 @@ public class PreShowManager : MonoBehaviour
         if(npcController != null && npcController.thisCollider != null) {
           npcController.thisActive = false;
 
-          // These types take the free slot with the greatest y. Because slotY starts at 0, slot 0
+          // These types take the free slot with the greatest y. Because maxY starts at 0, slot 0
           // is kept if no slot has y above 0.
           if(npcController.objectType == objectTypes.jackBigAxe || npcController.objectType == objectTypes.jackSanta) {
             for(int slotLoop = 0; slotLoop < tempEnemySlots.Count; slotLoop++) {
-              if(tempEnemySlots[slotLoop].y > slotY) {
-                slotY = tempEnemySlots[slotLoop].y;
+              if(tempEnemySlots[slotLoop].y > maxY) {
+                maxY = tempEnemySlots[slotLoop].y;
                 slot = slotLoop;
               }
             }
@@ -444,7 +444,7 @@ public class PreShowManager : MonoBehaviour
               continue;
             }
 
-            Vector2 hpBarPosition = NpcController.GethpBarPos(DataManager.enemyList[i], npcController.thisHead);
+            Vector2 hpBarPosition = NpcController.GetHpBarPos(DataManager.enemyList[i], npcController.thisHead);
             newEnemySpotted.position = new Vector3(hpBarPosition.x + 0.03f, hpBarPosition.y + 0.45f, newEnemySpotted.position.z);
 
             // Set title
@@ -819,31 +819,31 @@ public class PreShowManager : MonoBehaviour
 
     factory1.sharedMaterial = PrefabManager.instance.guiMaterialFade3;
     factory2.sharedMaterial = PrefabManager.instance.guiMaterialFade3;
-    foreach(Renderer trans in factory1Cracks) {
-      trans.sharedMaterial = PrefabManager.instance.guiMaterialFade3;
+    foreach(Renderer crack in factory1Cracks) {
+      crack.sharedMaterial = PrefabManager.instance.guiMaterialFade3;
     }
-    foreach(Renderer trans in factory2Cracks) {
-      trans.sharedMaterial = PrefabManager.instance.guiMaterialFade3;
+    foreach(Renderer crack in factory2Cracks) {
+      crack.sharedMaterial = PrefabManager.instance.guiMaterialFade3;
     }
     yield return new WaitForSeconds(.03f);
 
     factory1.sharedMaterial = PrefabManager.instance.guiMaterialFade2;
     factory2.sharedMaterial = PrefabManager.instance.guiMaterialFade2;
-    foreach(Renderer trans in factory1Cracks) {
-      trans.sharedMaterial = PrefabManager.instance.guiMaterialFade2;
+    foreach(Renderer crack in factory1Cracks) {
+      crack.sharedMaterial = PrefabManager.instance.guiMaterialFade2;
     }
-    foreach(Renderer trans in factory2Cracks) {
-      trans.sharedMaterial = PrefabManager.instance.guiMaterialFade2;
+    foreach(Renderer crack in factory2Cracks) {
+      crack.sharedMaterial = PrefabManager.instance.guiMaterialFade2;
     }
     yield return new WaitForSeconds(.03f);
 
     factory1.sharedMaterial = PrefabManager.instance.guiMaterialFade1;
     factory2.sharedMaterial = PrefabManager.instance.guiMaterialFade1;
-    foreach(Renderer trans in factory1Cracks) {
-      trans.sharedMaterial = PrefabManager.instance.guiMaterialFade1;
+    foreach(Renderer crack in factory1Cracks) {
+      crack.sharedMaterial = PrefabManager.instance.guiMaterialFade1;
     }
-    foreach(Renderer trans in factory2Cracks) {
-      trans.sharedMaterial = PrefabManager.instance.guiMaterialFade1;
+    foreach(Renderer crack in factory2Cracks) {
+      crack.sharedMaterial = PrefabManager.instance.guiMaterialFade1;
     }
     yield return new WaitForSeconds(.03f);
 

@@ -5,7 +5,7 @@ public class RopeController : MonoBehaviour {
 	public GameObject pointA;
 	public GameObject pointB;
 	
-	bool rope;
+	bool ropeBuilt;
 	private float resolution = 2.4f;
 	
 	private float ropeDrag = 0.05f;
@@ -64,13 +64,13 @@ public class RopeController : MonoBehaviour {
 	}
 	
 	public void OnBecameVisible(){
-		if (rope && GameManager.instance.gameScene == gameScenes.level) {
+		if (ropeBuilt && GameManager.instance.gameScene == gameScenes.level) {
 			drawRope = true;
 		}
 	}
 	
 	public void OnBecameInvisible(){
-		if (rope && GameManager.instance.gameScene == gameScenes.level) {
+		if (ropeBuilt && GameManager.instance.gameScene == gameScenes.level) {
 			drawRope = false;
 		}
 	}
@@ -111,13 +111,13 @@ public class RopeController : MonoBehaviour {
 		segmentPos[segments - 1] = pointB.transform.position;
 		// Needs at least two segments (distance times 2.4 of at least 2). The span is split into
 		// segments - 1 steps, e.g. distance 5 gives 12 segments and 11 steps of distance/11.
-		float diffirenceVector = segments - 1;
+		float stepCount = segments - 1;
 		
-		Vector3 segmentVectorforCalc = (pointB.transform.position - pointA.transform.position) / diffirenceVector;
+		Vector3 segmentStep = (pointB.transform.position - pointA.transform.position) / stepCount;
 
 		//Loop through all positions
 		for (int i = 0; i < segments; i++) {
-			Vector3 segmentVector = segmentVectorforCalc * i + pointA.transform.position;
+			Vector3 segmentVector = segmentStep * i + pointA.transform.position;
 			segmentPos[i] = segmentVector;
 			if(i==0){
 				ropeGameObjects[0] = pointA;
@@ -138,17 +138,17 @@ public class RopeController : MonoBehaviour {
 		ropeGameObjects[i].layer = gameObject.layer;
 		
 		//Add Rigidbody
-		Rigidbody thisGameObject = ropeGameObjects[i].AddComponent<Rigidbody>();
-		thisGameObject.drag = ropeDrag;
-		thisGameObject.angularDrag = ropeAngularDrag;
+		Rigidbody thisRigidbody = ropeGameObjects[i].AddComponent<Rigidbody>();
+		thisRigidbody.drag = ropeDrag;
+		thisRigidbody.angularDrag = ropeAngularDrag;
 		// Mass per segment grows with segment count, e.g. 12 segments weigh 0.36 each.
-		thisGameObject.mass = ropeGameObjects.Length * 0.03f;
-		thisGameObject.sleepThreshold = 0.2f;
-		thisGameObject.solverIterationCount = iterationCount;
-		thisGameObject.useGravity = true;
+		thisRigidbody.mass = ropeGameObjects.Length * 0.03f;
+		thisRigidbody.sleepThreshold = 0.2f;
+		thisRigidbody.solverIterationCount = iterationCount;
+		thisRigidbody.useGravity = true;
 		// Keeps segments in their starting Z plane, turning only about Z.
-		thisGameObject.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezePositionZ;
-		ropeRigidbodies[i] = thisGameObject;
+		thisRigidbody.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezePositionZ;
+		ropeRigidbodies[i] = thisRigidbody;
 		
 		//Add Collider
 		CapsuleCollider thisCollider = ropeGameObjects[i].AddComponent<CapsuleCollider>();
@@ -173,7 +173,7 @@ public class RopeController : MonoBehaviour {
 		} else if (i > 1 && i < ropeGameObjects.Length) {
 			thisJoint.connectedBody = ropeRigidbodies[i-1];
 		}
-		rope = true;
+		ropeBuilt = true;
 	}
 
 	#region Deactivate

@@ -459,7 +459,7 @@ public class TreeController : MonoBehaviour
             }
 
             if (GameManager.level > 0) {
-                GameManager.instance.SetLevelWith();
+                GameManager.instance.SetLevelWidth();
             }
         }
     }
