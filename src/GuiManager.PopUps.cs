@@ -9,31 +9,6 @@ using UnityEngine.Advertisements;
 
 public partial class GuiManager : MonoBehaviour
 {
-	#region Vars
-	// static member to hold the instance
-
-	// background click procedure
-
-	// shop windows
-
-	// level window
-
-
-
-
-	// window open state vars
-
-	// previos button layers
-
-	// units and actions buttons (like one in unit bar)
-
-	// all button controllers
-
-	// local vars
-
-	// global constants
-	#endregion
-
 	// show popUp
 	// popUpType - 0 - facebook
 	//			 - 1 - rate
@@ -106,33 +81,33 @@ public partial class GuiManager : MonoBehaviour
 						{
 							try
 							{
-								Application.OpenURL(string.Empty + DataManager.samsungReviewURL);
+								Application.OpenURL(DataManager.samsungReviewURL);
 							}
 							catch (Exception)
 							{
-								Application.OpenURL(string.Empty + DataManager.samsungReviewURLWeb);
+								Application.OpenURL(DataManager.samsungReviewURLWeb);
 							}
 						}
 						else if (DataManager.androidPlatform == androidPlatforms.amazon)
 						{
 							try
 							{
-								Application.OpenURL(string.Empty + DataManager.amazonReviewURL);
+								Application.OpenURL(DataManager.amazonReviewURL);
 							}
 							catch (Exception)
 							{
-								Application.OpenURL(string.Empty + DataManager.amazonReviewURLWeb);
+								Application.OpenURL(DataManager.amazonReviewURLWeb);
 							}
 						}
 						else
 						{
 							try
 							{
-								Application.OpenURL(string.Empty + DataManager.reviewURL);
+								Application.OpenURL(DataManager.reviewURL);
 							}
 							catch (Exception)
 							{
-								Application.OpenURL(string.Empty + DataManager.reviewURLWeb);
+								Application.OpenURL(DataManager.reviewURLWeb);
 							}
 						}
 					};
@@ -149,7 +124,7 @@ public partial class GuiManager : MonoBehaviour
 
 							SavePopUpDate(popUpType, -1);
 
-							Application.OpenURL(string.Empty + DataManager.feedbackUrl);
+							Application.OpenURL(DataManager.feedbackUrl);
 						};
 				}
 				break;
@@ -197,7 +172,7 @@ public partial class GuiManager : MonoBehaviour
 						{
 							popUpClicked = true;
 
-							Application.OpenURL(string.Empty + DataManager.feedbackUrl);
+							Application.OpenURL(DataManager.feedbackUrl);
 						};
 				}
 
@@ -391,7 +366,7 @@ public partial class GuiManager : MonoBehaviour
 		// Every word is added to the mesh one at a time, so a single word longer than lineLength
 		// is never broken.
 		string returnText = words[0];
-		string returnTextDone = words[0];
+		string previousWord = words[0];
 		Renderer lineRenderer = textMesh.GetComponent<Renderer>();
 		// Length of the space put in front of each word; Chinese mode puts none.
 		int separator = DataManager.language == languages.cn ? 0 : 1;
@@ -423,12 +398,12 @@ public partial class GuiManager : MonoBehaviour
 					// Punctuation that overflows the line is not left alone at the start of a new
 					// line. The preceding word moves down with it, so the cut removes that word,
 					// the separating space and the punctuation together.
-					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + separator + returnTextDone.Length)) + "\n" + returnTextDone + words[i];
+					returnText = returnText.Substring(0, returnText.Length - (words[i].Length + separator + previousWord.Length)) + "\n" + previousWord + words[i];
 				}
 
 				textMesh.text = returnText;
 			}
-			returnTextDone = words[i];
+			previousWord = words[i];
 		}
 	}
 
@@ -590,7 +565,6 @@ public partial class GuiManager : MonoBehaviour
 	#endregion
 
 
-	// replcae AnimationState.enable with add/remove
 	private void PlayAnimation(AnimationState state)
 	{
 		if (!animationStates.Contains(state))

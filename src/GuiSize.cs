@@ -72,7 +72,7 @@ public class GuiSize : MonoBehaviour
 	{
 		// Returning here leaves sRatio unchanged, so the next SetUISize call retries the full
 		// layout.
-		if (GUIM == null || GUIM != null && GUIM.touchCamera == null)
+		if (GUIM == null || GUIM.touchCamera == null)
 		{
 			return;
 		}

@@ -396,21 +396,21 @@ public class ScoreManager : MonoBehaviour {
 	}
 
 	internal void VictoryPostScore(){
-		int i = DataManager.instance.GetLeafSavedAmount(DataManager.saveSlot);
-		int k = DataManager.instance.TreeSavedAmount(DataManager.saveSlot, mapTypes.normal, true);
+		int leaves = DataManager.instance.GetLeafSavedAmount(DataManager.saveSlot);
+		int trees = DataManager.instance.TreeSavedAmount(DataManager.saveSlot, mapTypes.normal, true);
 		if(useGoogle  && DataManager.androidPlatform != androidPlatforms.amazon)
 		{
 			if(Social.localUser != null && Social.localUser.authenticated && googleLoggedIn){
-				Social.ReportScore(i, googleLeaderboardLeafs, GoogleOnSubmitScore);
-				Social.ReportScore(k, googleLeaderboardTrees, GoogleOnSubmitScore);
+				Social.ReportScore(leaves, googleLeaderboardLeafs, GoogleOnSubmitScore);
+				Social.ReportScore(trees, googleLeaderboardTrees, GoogleOnSubmitScore);
 				Social.ReportScore(DataManager.enemiesKilled, googleLeaderboardJacks, GoogleOnSubmitScore);
 			}
 		}
 		else if(useAmazon)
 		{
 			if(Social.localUser != null && Social.localUser.authenticated && amazonLoggedIn){
-				Social.ReportScore(i, "leaf", AmazonOnSubmitScore);
-				Social.ReportScore(k, "tree", AmazonOnSubmitScore);
+				Social.ReportScore(leaves, "leaf", AmazonOnSubmitScore);
+				Social.ReportScore(trees, "tree", AmazonOnSubmitScore);
 				Social.ReportScore(DataManager.enemiesKilled, "jack", AmazonOnSubmitScore);
 			}
 		}
@@ -418,23 +418,23 @@ public class ScoreManager : MonoBehaviour {
 		{
 		}
 		if(DataManager.settings["facebook"] == 1){
-			FacebookPostScore("victory",k,DataManager.enemiesKilled,i,0);
+			FacebookPostScore("victory",trees,DataManager.enemiesKilled,leaves,0);
 		}
 	}
 
 	internal void DefeatPostScore(){
-		int i = DataManager.instance.GetLeafSavedAmount(DataManager.saveSlot);
+		int leaves = DataManager.instance.GetLeafSavedAmount(DataManager.saveSlot);
 		if(useGoogle  && DataManager.androidPlatform != androidPlatforms.amazon)
 		{
 			if(Social.localUser != null && Social.localUser.authenticated && googleLoggedIn){
-				Social.ReportScore(i, googleLeaderboardLeafs, GoogleOnSubmitScore);
+				Social.ReportScore(leaves, googleLeaderboardLeafs, GoogleOnSubmitScore);
 				Social.ReportScore(DataManager.enemiesKilled, googleLeaderboardJacks, GoogleOnSubmitScore);
 			}
 		}
 		else if(useAmazon)
 		{
 			if(Social.localUser != null && Social.localUser.authenticated && amazonLoggedIn){
-				Social.ReportScore(i, "leaf", AmazonOnSubmitScore);
+				Social.ReportScore(leaves, "leaf", AmazonOnSubmitScore);
 				Social.ReportScore(DataManager.enemiesKilled, "jack", AmazonOnSubmitScore);
 			}
 		}
@@ -443,16 +443,16 @@ public class ScoreManager : MonoBehaviour {
 
 		}
 		if(DataManager.settings["facebook"] == 1){
-			FacebookPostScore("defeat",0,DataManager.enemiesKilled,i,0);
+			FacebookPostScore("defeat",0,DataManager.enemiesKilled,leaves,0);
 		}
 	}
 
 	internal void EndlessPostScore(){
-		int i = DataManager.instance.GetLeafSavedAmount(DataManager.saveSlot);
+		int leaves = DataManager.instance.GetLeafSavedAmount(DataManager.saveSlot);
 		if(useGoogle  && DataManager.androidPlatform != androidPlatforms.amazon){
 			if(Social.localUser != null && Social.localUser.authenticated && googleLoggedIn){
 				Social.ReportScore(DataManager.endlessTimeScore, googleLeaderboardEndless, GoogleOnSubmitScore);
-				Social.ReportScore(i, googleLeaderboardLeafs, GoogleOnSubmitScore);
+				Social.ReportScore(leaves, googleLeaderboardLeafs, GoogleOnSubmitScore);
 				Social.ReportScore(DataManager.enemiesKilled, googleLeaderboardJacks, GoogleOnSubmitScore);
 			}
 		}
@@ -462,7 +462,7 @@ public class ScoreManager : MonoBehaviour {
 				// Endless time is sent in seconds to Google but in whole minutes to Amazon. For
 				// example, 150 s gives 2 because of integer division before rounding.
 				Social.ReportScore(Mathf.RoundToInt(DataManager.endlessTimeScore/60), "time", AmazonOnSubmitScore);
-				Social.ReportScore(i, "leaf", AmazonOnSubmitScore);
+				Social.ReportScore(leaves, "leaf", AmazonOnSubmitScore);
 				Social.ReportScore(DataManager.enemiesKilled, "jack", AmazonOnSubmitScore);
 			}
 		}
@@ -471,9 +471,9 @@ public class ScoreManager : MonoBehaviour {
 
 		}
 		if(DataManager.settings["facebook"] == 1){
-			// FacebookPostScore takes (type, tree, acorn, jack, time), so the leaf amount i is
+			// FacebookPostScore takes (type, tree, acorn, jack, time), so the leaf amount is
 			// passed as jack and the kill count as acorn.
-			FacebookPostScore("endless",0,DataManager.enemiesKilled,i,Mathf.FloorToInt(DataManager.endlessTimeScore/60));
+			FacebookPostScore("endless",0,DataManager.enemiesKilled,leaves,Mathf.FloorToInt(DataManager.endlessTimeScore/60));
 		}
 	}
 
@@ -716,8 +716,6 @@ public class ScoreManager : MonoBehaviour {
 				}
 				openAchievementUI = false;
 				openLeaderboardUI = false;
-			}
-		else {
 			}
 		}
 	}
@@ -1248,7 +1246,7 @@ public class ScoreManager : MonoBehaviour {
 			if(DataManager.facebookInvites.Count > 0){
 				try{
 					param = "?excluded_ids=[";
-					string k = string.Empty;
+					string friendId = string.Empty;
 					// At most the first 50 stored invites are excluded, which keeps the query
 					// string bounded. For 3 invites the result is ?excluded_ids=['a','b','c'].
 					for(int i = 0, j = Mathf.Clamp(DataManager.facebookInvites.Count,0,50); i < j; i++){
@@ -1256,8 +1254,8 @@ public class ScoreManager : MonoBehaviour {
 						// 10 characters are taken to be that timestamp. An entry shorter than 10
 						// characters throws here, and the catch then drops the whole exclusion
 						// list for this request.
-						k = DataManager.facebookInvites[i].Substring(0, DataManager.facebookInvites[i].Length-10);
-						param += "'" + k + "'";
+						friendId = DataManager.facebookInvites[i].Substring(0, DataManager.facebookInvites[i].Length-10);
+						param += "'" + friendId + "'";
 						if(i < j -1){
 							param += ",";
 						}
@@ -1346,7 +1344,7 @@ public class ScoreManager : MonoBehaviour {
 		if(!FBIsLoggedIn() && PrefabManager.instance.facebookSignIn != null){
 			PrefabManager.instance.facebookSignIn.StopCoroutine("FacebookConnectAnim");
 			if(PrefabManager.instance.facebookSignIn.gameObject.layer != 1){
-				PrefabManager.instance.facebookSignIn.FaceboookTryAgain();
+				PrefabManager.instance.facebookSignIn.FacebookTryAgain();
 				PrefabManager.instance.facebookSignIn.buttonActive = true;
 			}
 			else{
@@ -1395,27 +1393,16 @@ public class ScoreManager : MonoBehaviour {
 			if(result != null){
 				if(string.IsNullOrEmpty(result.Error) && result.ResultDictionary != null){
 					if(result.ResultDictionary.ContainsKey("data") && result.ResultDictionary["data"] != null){
-						List<object> dataDictionary = (List<object>)result.ResultDictionary["data"];
+						List<object> dataList = (List<object>)result.ResultDictionary["data"];
 						Dictionary<string, object> dic;
-						for(int i = 0; i < dataDictionary.Count; i++){
-							dic = null;
-							dic = (Dictionary<string, object>)dataDictionary[i];
+						for(int i = 0; i < dataList.Count; i++){
+							dic = (Dictionary<string, object>)dataList[i];
 							if(dic != null && dic.ContainsKey("permission") && dic.ContainsKey("status")){
 								if(dic["permission"].ToString() == "user_friends"){
-									if(dic["status"].ToString() == "granted"){
-										facebookFriendsPermission = true;
-									}
-									else{
-										facebookFriendsPermission = false;
-									}
+									facebookFriendsPermission = dic["status"].ToString() == "granted";
 								}
 								else if(dic["permission"].ToString() == "publish_actions"){
-									if(dic["status"].ToString() == "granted"){
-										facebookPublishPermission = true;
-									}
-									else{
-										facebookPublishPermission = false;
-									}
+									facebookPublishPermission = dic["status"].ToString() == "granted";
 								}
 							}
 						}
@@ -1486,7 +1473,6 @@ public class ScoreManager : MonoBehaviour {
 					if(dataList != null && dataList.Count > 0){
 						Dictionary<string,object> dic;
 						foreach(object jsonRaw in dataList){
-							dic = null;
 							dic = jsonRaw as Dictionary<string,object>;
 							if(dic != null && dic.Count > 0){
 								if(dic.ContainsKey("id")){
@@ -1637,15 +1623,15 @@ public class ScoreManager : MonoBehaviour {
 				// This replaces the list rather than clearing it, so code that holds the old list
 				// keeps its previous contents.
 				facebookFriends = new List<Dictionary<string, string>>(); //Clear and rebuild friends list
-				Dictionary<string, object> testDic;
+				Dictionary<string, object> friendDic;
 				foreach(object jsonRaw in (resultDictionary["data"] as List<object>)){
-					testDic = null;
+					friendDic = null;
 					if(jsonRaw != null){
-						testDic = (Dictionary<string, object>)jsonRaw;
+						friendDic = (Dictionary<string, object>)jsonRaw;
 					}
-					if(testDic != null){
+					if(friendDic != null){
 						Dictionary<string,string> localDic = new Dictionary<string, string>();
-						foreach(KeyValuePair<string, object> entry in testDic){
+						foreach(KeyValuePair<string, object> entry in friendDic){
 							if(entry.Key != null && entry.Value != null && !localDic.ContainsKey(entry.Key)){
 								// Values that are not strings become null and are then rejected by
 								// the id and name checks below.

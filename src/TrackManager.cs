@@ -143,7 +143,7 @@ class TrackManager
                     // of 10 gives 10, raised to 20. A level with zero trees divides by zero in
                     // float, so the percentage comes from an infinite or NaN value rather than an
                     // exception.
-                    int defeatTreePercentage = Mathf.Clamp (Mathf.RoundToInt (100 - ((float)GameManager.instance.treeLostAmount /(float)Mathf.Clamp(LevelData.levelTreePos [GameManager.level].Length, 0, 100)) * 100), 20, 100);;
+                    int defeatTreePercentage = Mathf.Clamp (Mathf.RoundToInt (100 - ((float)GameManager.instance.treeLostAmount /(float)Mathf.Clamp(LevelData.levelTreePos [GameManager.level].Length, 0, 100)) * 100), 20, 100);
                     int defeatTime = 0;
                     if (GameManager.level == 0) {
                         defeatTime = GameManager.instance.endlessTimer;

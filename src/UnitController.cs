@@ -203,7 +203,7 @@ public class UnitController : NpcController
     {
 
         //determine the unlock amount based on the unit type
-        int i = DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, type)]["amount"];
+        int amount = DataManager.unlockDataList[GameManager.IndexOfInt(DataManager.unlockList, type)]["amount"];
 
         // The case labels are objectType values, so they must match the enum numbers.
         switch (type)
@@ -211,9 +211,9 @@ public class UnitController : NpcController
             //ape: faster attackspeed
             case 14:
 
-                // i = 1 cuts 15%, i = 3 cuts 45%; the clamp keeps the delay at or above 0.2 s and
+                // amount = 1 cuts 15%, amount = 3 cuts 45%; the clamp keeps the delay at or above 0.2 s and
                 // never longer than before.
-                attackSpeed = Mathf.Clamp(attackSpeed * (1 - ((i * 1.5f) * 0.1f)), 0.2f, attackSpeed);
+                attackSpeed = Mathf.Clamp(attackSpeed * (1 - ((amount * 1.5f) * 0.1f)), 0.2f, attackSpeed);
 
                 break;
 
@@ -221,19 +221,19 @@ public class UnitController : NpcController
             case 1:
 
                 damageType = damageTypes.knockBack;
-                if (i == 1)
+                if (amount == 1)
                 {
                     knockBackPowerBase = 20f;
                     knockBackChance = 30;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         knockBackPowerBase = 20f;
                         knockBackChance = 40;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             knockBackPowerBase = 20f;
                             knockBackChance = 50;
@@ -244,19 +244,19 @@ public class UnitController : NpcController
             //rhino: faster movement, higher chance of poison
             case 2:
 
-                // i = 1 gives 1.2x speed, i = 3 gives 1.4x.
-                speed = speed * (1.1f + (i * 0.1f));
-                if (i == 1)
+                // amount = 1 gives 1.2x speed, amount = 3 gives 1.4x.
+                speed = speed * (1.1f + (amount * 0.1f));
+                if (amount == 1)
                 {
                     dotChance = 50;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         dotChance = 80;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             dotChance = 100;
                         }
@@ -266,34 +266,34 @@ public class UnitController : NpcController
             //tiger: more snare
             case 5:
 
-                // i = 3 gives 5.
-                snareUnlock = 2 + i;
+                // amount = 3 gives 5.
+                snareUnlock = 2 + amount;
                 break;
 
             //cobra: more dot dmg
             case 3:
 
-                // i = 1 gives 1.5, i = 3 gives 2.5.
-                dotUnlock = 1 + (i * 0.5f);
+                // amount = 1 gives 1.5, amount = 3 gives 2.5.
+                dotUnlock = 1 + (amount * 0.5f);
                 break;
 
             //panda: more hp and change currupt in to an immunity
             case 21:
 
-                // Runs after the level stats are set, so i = 2 gives 1.4x the already computed
+                // Runs after the level stats are set, so amount = 2 gives 1.4x the already computed
                 // health.
-                health = health * (1 + (i * 0.2f));
-                if (i == 1)
+                health = health * (1 + (amount * 0.2f));
+                if (amount == 1)
                 {
                     dotDeflectChance = 50;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         dotDeflectChance = 80;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             dotDeflectChance = 100;
                         }
@@ -303,17 +303,17 @@ public class UnitController : NpcController
             //kangaroo: more stun
             case 23:
 
-                if (i == 1)
+                if (amount == 1)
                 {
                     stunUnlock = 2;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         stunUnlock = 3;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             stunUnlock = 4;
                         }
@@ -324,20 +324,20 @@ public class UnitController : NpcController
             //melon mon: more heal, buff to recover bleeding units
             case 26:
 
-                if (i == 1)
+                if (amount == 1)
                 {
-                    // healSpeed is the time between heals; it is cut by 20%, 30% or 40% depending on i.
+                    // healSpeed is the time between heals; it is cut by 20%, 30% or 40% depending on amount.
                     healSpeed = healSpeed * 0.8f;
                     healBleedChance = 20;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         healSpeed = healSpeed * 0.7f;
                         healBleedChance = 40;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             healSpeed = healSpeed * 0.6f;
                             healBleedChance = 60;
@@ -348,21 +348,21 @@ public class UnitController : NpcController
             //deer: more boost, more knockback deflect
             case 25:
 
-                if (i == 1)
+                if (amount == 1)
                 {
-                    // Multiplies the boost power that Init already computed from the level, so i =
+                    // Multiplies the boost power that Init already computed from the level, so amount =
                     // 3 can lift a 0.4 cap to 1.0.
                     boostPower = boostPower * 1.5f;
                     knockBackDeflectBoost = 20;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         boostPower = boostPower * 2;
                         knockBackDeflectBoost = 40;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             boostPower = boostPower * 2.5f;
                             knockBackDeflectBoost = 60;
@@ -373,17 +373,17 @@ public class UnitController : NpcController
             //gorilla: get more rage
             case 24:
 
-                if (i == 1)
+                if (amount == 1)
                 {
                     enrageUnlock = 1.5f;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         enrageUnlock = 1.75f;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             enrageUnlock = 2f;
                         }
@@ -393,17 +393,17 @@ public class UnitController : NpcController
             //leopard: longer freeze
             case 97:
 
-                if (i == 1)
+                if (amount == 1)
                 {
                     freezeTime = 4;
                 }
                 else
-                    if (i == 2)
+                    if (amount == 2)
                     {
                         freezeTime = 5;
                     }
                     else
-                        if (i == 3)
+                        if (amount == 3)
                         {
                             freezeTime = 6;
                         }
@@ -513,8 +513,6 @@ public class UnitController : NpcController
     public void PandaSit()
     {
         thisAnimation.CrossFade("sit", 0.1f);
-        // The method names in Invoke and CancelInvoke calls are strings, so renaming these methods
-        // silently breaks them.
         Invoke("PandaSitAnim", 0.2f);
     }
 
