@@ -270,7 +270,6 @@ public class PreShowManager : MonoBehaviour
       minY = 100f;
 
       if(tempEnemySlots.Count > 0) {
-        slot = 0;
         // Create enemy
         enemy = Instantiate(PrefabManager.instance.prefabTable[spawnedEnemyList[i]], tempEnemySlots[0], Quaternion.identity);
         enemy.SetParent(enemyContainer);

@@ -359,8 +359,8 @@ class TrackManager
 
     /// <summary>
     /// Maps the level number to a progression label. 0 is "Survival", 1..16 Continent01, 17..28
-    /// Continent02, 29..56 Continent03, 57..66 Continent04, and anything above, or a negative
-    /// level, falls to "Winter".
+    /// Continent02, 29..56 Continent03, 57..66 Continent04, and anything above falls to "Winter";
+    /// a negative level counts as Continent01.
     /// </summary>
     private static string GetContinent ()
     {
