@@ -149,7 +149,7 @@ public class PreShowManager : MonoBehaviour
 
     thisTransform.position = new Vector3(GameManager.instance.levelWidth + 15.6f, -1, -5f);
 
-    float unitRarityFullDivision = 0;
+    float enemyRarityThreshold = 0;
     int enemyType = 0;
 
     // Calculate the rarity of each unit
@@ -191,11 +191,11 @@ public class PreShowManager : MonoBehaviour
               enemyRarityDict[enemyType] += 1;
             }
           }
-          // unitRarityFullDivision tracks the highest weight reached by a repeat, and it is the
+          // enemyRarityThreshold tracks the highest weight reached by a repeat, and it is the
           // starting threshold of the selection loop. If no type repeats it stays 0, and the loop
           // makes a single pass.
-          if(enemyRarityDict[enemyType] > unitRarityFullDivision) {
-            unitRarityFullDivision = enemyRarityDict[enemyType];
+          if(enemyRarityDict[enemyType] > enemyRarityThreshold) {
+            enemyRarityThreshold = enemyRarityDict[enemyType];
           }
         }
       }
@@ -232,11 +232,11 @@ public class PreShowManager : MonoBehaviour
     }
 
     // Get unit by rarity
-    while(spawnedEnemyList.Count < enemyAmount && unitRarityFullDivision >= 0) {
+    while(spawnedEnemyList.Count < enemyAmount && enemyRarityThreshold >= 0) {
 
       // Order within a pass follows dictionary key order.
       foreach(int value in tempList) {
-        if(spawnedEnemyList.Count < enemyAmount && enemyRarityDict[value] >= unitRarityFullDivision) {
+        if(spawnedEnemyList.Count < enemyAmount && enemyRarityDict[value] >= enemyRarityThreshold) {
           if(value == 13 || value == 92 || value == 91) {
             // Insert ice_golem or snowmage or snowmage_elf at start
             spawnedEnemyList.Insert(0, value);
@@ -248,7 +248,7 @@ public class PreShowManager : MonoBehaviour
         }
       }
 
-      unitRarityFullDivision -= 1;
+      enemyRarityThreshold -= 1;
     }
 
     // Show unlock item when there is one
